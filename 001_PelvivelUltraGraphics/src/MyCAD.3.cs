@@ -485,7 +485,7 @@ namespace Pelvivel.UltraGraphics
                 MyShape[] shapes = new MyShape[1];
                 shapes[0] = shape;
                 Rectangle shapeRec = this.GetShapesRectangleInZoom(shapes);
-                shapes = (MyShape[])this.Redim(shapes, 0);
+                shapes = (MyShape[])Redim(shapes, 0);
                 Rect cmbRec = new Rect();
 
                 // The detour box is the shape's zoomed bounds enlarged by 20 units on every side.
@@ -624,7 +624,7 @@ namespace Pelvivel.UltraGraphics
                     // parents.
                     if (!this.MyShapes[i].HasParentShape())
                     {
-                        shapesInLayer = (MyShape[])this.Redim(shapesInLayer, shapesInLayer.Length + 1);
+                        shapesInLayer = (MyShape[])Redim(shapesInLayer, shapesInLayer.Length + 1);
                         shapesInLayer[shapesInLayer.Length - 1] = this.MyShapes[i];
                     }
                 }

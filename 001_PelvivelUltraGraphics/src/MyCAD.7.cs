@@ -81,17 +81,6 @@ namespace Pelvivel.UltraGraphics
             public PointF APoint;
         }
 
-        /// <summary>
-        /// Pen线条类型
-        /// </summary> 
-        public enum PenStyles      // PenStyle
-        {
-            PS_SOLID = 0,       // 实线
-            PS_DASH = 1,       	// 虚线
-            PS_DOT = 2,       	// 点线
-            PS_DASHDOT = 3,       	// 点划线
-            PS_DASHDOTDOT = 4        // 双画线
-        }  
 
         #region 公用的成员数属性 **************************************************************
         /// <summary>
