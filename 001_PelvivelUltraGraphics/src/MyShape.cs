@@ -9,48 +9,13 @@ using System.Runtime.InteropServices;
 
 namespace Pelvivel.UltraGraphics
 {
-    public class MyShape
+    public partial class MyShape
     {
         public MyShape(MyCAD AOwner)
         {
         }
 
         public virtual void Dispose()
-        {
-            throw new NotImplementedException();
-        }
-
-        public virtual void Assign(MyShape aShape)
-        {
-            throw new NotImplementedException();
-        }
-
-        public virtual void SaveToVclStream(Stream fileStream)
-        {
-            throw new NotImplementedException();
-        }
-
-        public virtual void SaveToStream(Stream fileStream)
-        {
-            throw new NotImplementedException();
-        }
-
-        public virtual void SaveToDoc(XmlDocument document, XmlElement shape)
-        {
-            throw new NotImplementedException();
-        }
-
-        public virtual void LoadFromStream(Stream fileStream)
-        {
-            throw new NotImplementedException();
-        }
-
-        public virtual void LoadFromOldStream(Stream fileStream, string encoding)
-        {
-            throw new NotImplementedException();
-        }
-
-        public virtual void LoadFromDoc(XmlNode shape)
         {
             throw new NotImplementedException();
         }
@@ -204,11 +169,6 @@ namespace Pelvivel.UltraGraphics
         }
 
         public void AddLinkPoint(PointF aPoint)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void AssignWithoutRelation(MyShape aShape)
         {
             throw new NotImplementedException();
         }
