@@ -9,100 +9,229 @@ using System.Runtime.InteropServices;
 
 namespace Pelvivel.UltraGraphics
 {
+    /// <summary>
+    /// Base of every shape. ThePoints, LinkPoints, CenterPoint and TextOutPoint are stored
+    /// unzoomed; the ...InZoom methods and ZoomedValuePt give them as shown at Owner.Zoom, and
+    /// AddPoint, SetPointInZoom and PointAddXY take screen (zoomed) values and divide by the zoom.
+    /// Angles are in radians, positive clockwise on the screen.
+    /// </summary>
     public partial class MyShape
     {
+        /// <summary>
+        /// A new shape takes the owner's current pen, brush, font, alpha, brush flag and layer. Pen
+        /// and brush are cloned, because the owner's string API changes its own objects in place.
+        /// </summary>
         public MyShape(MyCAD AOwner)
         {
+            Owner = AOwner;
+            ThePoints = new PointF[0];
+            LinkPoints = new PointF[0];
+            ChildShapesNo = new int[0];
+            LinkShapesNo = new int[0];
+            ParentShapeNo = -1;
+            SelectedHotId = -1;
+            Name = "";
+            Caption = "";
+            _Info = "";
+            CaptionShow = true;
+            HotShow = true;
+            Visible = true;
+            _Alpha = AOwner.Alpha;
+            _BrushShow = AOwner.BrushShow;
+            Pen = (Pen)AOwner.Pen.Clone();
+            _Brush = (Brush)AOwner.Brush.Clone();
+            Font = AOwner.Font;
+            LayerId = AOwner.CurrentLayerId;
+            UserData = new MyUserData();
         }
 
         public virtual void Dispose()
         {
-            throw new NotImplementedException();
+            Pen.Dispose();
+            _Brush.Dispose();
         }
 
+        /// <summary>
+        /// Default look: the points joined in order, then the info text. Every shape class draws
+        /// itself, so this is only reached by a shape that does not.
+        /// </summary>
         public virtual void Draw(Graphics grp)
         {
-            throw new NotImplementedException();
+            for (int i = 0; i < GetPointsCount() - 1; i++)
+                grp.DrawLine(Pen, GetPointInZoom(i), GetPointInZoom(i + 1));
+            DrawInfo(grp);
         }
 
+        /// <summary>
+        /// A handle on every point and the diamond of the text position.
+        /// </summary>
         public virtual void DrawHot(Graphics grp)
         {
-            throw new NotImplementedException();
+            if (Owner.HotShow)
+            {
+                for (int i = 0; i < GetPointsCount(); i++)
+                    Owner.DrawSquare(grp, this, GetPointInZoom(i));
+                Owner.DrawDiamond(grp, this, ZoomedValuePt(TextOutPoint), false);
+            }
         }
 
+        /// <summary>
+        /// Rubber band while placing the shape: one line from the press point to the mouse.
+        /// </summary>
         public virtual void Drawing(IntPtr hdc, Point fromPt, Point toPt)
         {
-            throw new NotImplementedException();
+            MoveToEx(hdc, fromPt.X, fromPt.Y, 0);
+            LineTo(hdc, toPt.X, toPt.Y);
         }
 
+        /// <summary>
+        /// Called once the shape is finished with the mouse and added: the centre is worked out
+        /// from the new points and the text position is put 10 below it.
+        /// </summary>
         public virtual void Drawed(Point fromP, Point toP)
         {
-            throw new NotImplementedException();
+            CenterPoint = ComputeCenterPoint();
+            TextOutPoint.X = CenterPoint.X;
+            TextOutPoint.Y = CenterPoint.Y + 10;
         }
 
+        /// <summary>
+        /// Move preview: the points joined in order, shifted by the mouse offset.
+        /// </summary>
         public virtual void Dragging(IntPtr hdc, Point fromPt, Point toPt)
         {
-            throw new NotImplementedException();
+            int dx = 0, dy = 0;
+            GetDxDy(fromPt, toPt, ref dx, ref dy);
+            for (int i = 0; i < GetPointsCount() - 1; i++)
+            {
+                MoveToEx(hdc, Convert.ToInt32(GetPointInZoom(i).X + dx), Convert.ToInt32(GetPointInZoom(i).Y + dy), 0);
+                LineTo(hdc, Convert.ToInt32(GetPointInZoom(i + 1).X + dx), Convert.ToInt32(GetPointInZoom(i + 1).Y + dy));
+            }
         }
 
+        /// <summary>
+        /// Commits a move. fromP and toP are mouse points, so the offset is divided by the zoom
+        /// before it is added to the points, the link points, the centre and the text position.
+        /// For example, a drag of 30 pixels at zoom 1.5 moves everything by 20.
+        /// </summary>
         public virtual void DragChangeValuedxdy(Point fromP, Point toP)
         {
-            throw new NotImplementedException();
-        }
+            float dx = 0, dy = 0;
+            GetDxDy(fromP, toP, ref dx, ref dy);
+            dx = Convert.ToSingle(dx / Owner.Zoom);
+            dy = Convert.ToSingle(dy / Owner.Zoom);
+            for (int i = 0; i < GetPointsCount(); i++)
+            {
+                ThePoints[i].X += dx;
+                ThePoints[i].Y += dy;
+            }
+            for (int i = 0; i < GetLinkPointsCount(); i++)
+            {
+                LinkPoints[i].X += dx;
+                LinkPoints[i].Y += dy;
+            }
+            CenterPoint.X += dx;
+            CenterPoint.Y += dy;
+            TextOutPoint.X += dx;
+            TextOutPoint.Y += dy;
+        }//public virtual void DragChangeValuedxdy(Point fromP, Point toP) end
 
+        /// <summary>
+        /// Nothing is shared here: each shape draws its own handle preview, and MyRectangle calls
+        /// this before drawing its outline.
+        /// </summary>
         public virtual void Sizing(IntPtr hdc, Point fromPt, Point toPt)
         {
-            throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Nothing is shared here: each shape moves its own handle points, and MyLine calls this
+        /// before moving the selected one.
+        /// </summary>
         public virtual void SizeChangeValue(PointF oPoint, PointF dPoint)
         {
-            throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Rotate preview: the zoomed points, rotated about centerPt, joined in order.
+        /// </summary>
         public virtual void Rotating(IntPtr hdc, PointF centerPt, float angle)
         {
-            throw new NotImplementedException();
+            for (int i = 0; i < GetPointsCount() - 1; i++)
+            {
+                Point p1 = Point.Round(RotateAPoint(GetPointInZoom(i), centerPt, angle));
+                Point p2 = Point.Round(RotateAPoint(GetPointInZoom(i + 1), centerPt, angle));
+                MoveToEx(hdc, p1.X, p1.Y, 0);
+                LineTo(hdc, p2.X, p2.Y);
+            }
         }
 
+        /// <summary>
+        /// A click adds the mouse point; AddPoint takes it back to unzoomed units.
+        /// </summary>
         public virtual void AddPointByMouse(Point aPoint)
         {
-            throw new NotImplementedException();
+            AddPoint(aPoint);
         }
 
         public virtual bool IsDrawingFinished(MouseButtons mb, Point msMovePt)
         {
-            throw new NotImplementedException();
+            return GetPointsCount() >= 2;
         }
 
+        /// <summary>
+        /// A click anywhere in the zoomed bounding box of the points hits the shape.
+        /// </summary>
         public virtual bool IsClickedMe(Point aPoint)
         {
-            throw new NotImplementedException();
+            PointF lt = ZoomedValuePt(GetLeftTop());
+            PointF rb = ZoomedValuePt(GetRightBottom());
+            return aPoint.X >= lt.X && aPoint.X <= rb.X && aPoint.Y >= lt.Y && aPoint.Y <= rb.Y;
         }
 
+        /// <summary>
+        /// Each point has a handle, a square of side 2 * HotSize centred on it. The highest index
+        /// that contains aPoint wins; -1 means none. The result is kept in SelectedHotId.
+        /// </summary>
         public virtual int InWhichHot(Point aPoint)
         {
-            throw new NotImplementedException();
+            SelectedHotId = -1;
+            for (int i = 0; i < GetPointsCount(); i++)
+            {
+                Rectangle r = new Rectangle(Convert.ToInt32(GetPointInZoom(i).X - Owner.HotSize), Convert.ToInt32(GetPointInZoom(i).Y - Owner.HotSize), Owner.HotSize * 2, Owner.HotSize * 2);
+                if (r.Contains(aPoint))
+                    SelectedHotId = i;
+            }
+            return SelectedHotId;
         }
 
         public virtual string GetInfo(Graphics grp)
         {
-            throw new NotImplementedException();
+            return Info;
         }
 
+        /// <summary>
+        /// Unzoomed centre; the base uses the centre of the points' bounding box.
+        /// </summary>
         public virtual PointF GetCenterPoint()
         {
-            throw new NotImplementedException();
+            return ComputeCenterPoint();
         }
 
         public virtual PointF GetCenterPointInZoom()
         {
-            throw new NotImplementedException();
+            return ZoomedValuePt(GetCenterPoint());
         }
 
+        /// <summary>
+        /// Over a handle (which InWhichHot records in SelectedHotId) the cursor is SizeAll;
+        /// anywhere else it is the cross the owner shows by default.
+        /// </summary>
         public virtual Cursor GetMouseCursor(int x, int y)
         {
-            throw new NotImplementedException();
+            if (InWhichHot(new Point(x, y)) > -1)
+                return Cursors.SizeAll;
+            return Cursors.Cross;
         }
 
         public PointF[] ThePoints;
@@ -125,7 +254,7 @@ namespace Pelvivel.UltraGraphics
 
         protected string _Info;
 
-        protected Brush Brush { get; set; }
+        protected Brush Brush { get { return _Brush; } set { _Brush = value; } }
 
         protected Pen Pen { get; set; }
 
@@ -135,7 +264,7 @@ namespace Pelvivel.UltraGraphics
 
         public bool Lock { get; set; }
 
-        public string Info { get; set; }
+        public string Info { get { return _Info; } set { _Info = value; } }
 
         public string Name { get; set; }
 
@@ -163,224 +292,390 @@ namespace Pelvivel.UltraGraphics
 
         protected const int ALTERNATE = 1;
 
+        /// <summary>
+        /// Appends a point given as shown on screen; it is stored divided by the zoom.
+        /// </summary>
         public void AddPoint(PointF aPoint)
         {
-            throw new NotImplementedException();
+            ThePoints = (PointF[])Redim(ThePoints, ThePoints.Length + 1);
+            SetPointInZoom(ThePoints.Length - 1, aPoint);
         }
 
+        /// <summary>
+        /// Appends a link point, given and stored unzoomed.
+        /// </summary>
         public void AddLinkPoint(PointF aPoint)
         {
-            throw new NotImplementedException();
+            LinkPoints = (PointF[])Redim(LinkPoints, LinkPoints.Length + 1);
+            LinkPoints[LinkPoints.Length - 1] = aPoint;
         }
 
+        /// <summary>
+        /// The centre of the bounding box of the stored points, unzoomed; (0,0) with no points.
+        /// </summary>
         public PointF ComputeCenterPoint()
         {
-            throw new NotImplementedException();
+            if (GetPointsCount() == 0) return new PointF(0, 0);
+            PointF lt = GetLeftTop();
+            PointF rb = GetRightBottom();
+            return new PointF(lt.X + (rb.X - lt.X) / 2, lt.Y + (rb.Y - lt.Y) / 2);
         }
 
+        /// <summary>
+        /// Draws Info at the zoomed TextOutPoint, centred across it, with the shape's font scaled
+        /// by the zoom. As with the diamond handle (MyCAD.DrawDiamond), nothing is drawn for a
+        /// MyText, which shows Info inside itself, for an empty Info or when CaptionShow is off.
+        /// </summary>
         protected void DrawInfo(Graphics grp)
         {
-            throw new NotImplementedException();
-        }
+            if ((!(this is MyText)) && Info.Length > 0 && CaptionShow)
+            {
+                PointF pt = ZoomedValuePt(TextOutPoint);
+                Font aFont = new Font(Font.FontFamily, Convert.ToSingle(Font.Size * Owner.Zoom), Font.Style);
+                SizeF size = grp.MeasureString(Info, aFont);
+                grp.DrawString(Info, aFont, Brushes.Black, pt.X - size.Width / 2, pt.Y);
+                aFont.Dispose();
+            }
+        }//protected void DrawInfo(Graphics grp) end
 
         protected void GetDxDy(PointF fromPt, PointF toPt, ref int dx, ref int dy)
         {
-            throw new NotImplementedException();
+            dx = Convert.ToInt32(toPt.X - fromPt.X);
+            dy = Convert.ToInt32(toPt.Y - fromPt.Y);
         }
 
         protected void GetDxDy(PointF fromPt, PointF toPt, ref float dx, ref float dy)
         {
-            throw new NotImplementedException();
+            dx = toPt.X - fromPt.X;
+            dy = toPt.Y - fromPt.Y;
         }
 
+        /// <summary>
+        /// Where line p1-p3 crosses line p2-p4: the diagonals of the four corners p1 to p4, so for
+        /// a rectangle its centre. Parallel lines give the midpoint of p1 and p3.
+        /// </summary>
         protected PointF GetIntersection(PointF p1, PointF p2, PointF p3, PointF p4)
         {
-            throw new NotImplementedException();
+            float d = (p3.X - p1.X) * (p4.Y - p2.Y) - (p3.Y - p1.Y) * (p4.X - p2.X);
+            if (d == 0) return new PointF(p1.X + (p3.X - p1.X) / 2, p1.Y + (p3.Y - p1.Y) / 2);
+            float t = ((p2.X - p1.X) * (p4.Y - p2.Y) - (p2.Y - p1.Y) * (p4.X - p2.X)) / d;
+            return new PointF(p1.X + t * (p3.X - p1.X), p1.Y + t * (p3.Y - p1.Y));
         }
 
+        /// <summary>
+        /// Corners of the bounding box of the stored points, unzoomed.
+        /// </summary>
         protected PointF GetLeftTop()
         {
-            throw new NotImplementedException();
+            PointF p = ThePoints[0];
+            for (int i = 1; i < GetPointsCount(); i++) { p.X = Math.Min(p.X, ThePoints[i].X); p.Y = Math.Min(p.Y, ThePoints[i].Y); }
+            return p;
         }
 
         protected PointF GetLeftBottom()
         {
-            throw new NotImplementedException();
+            return new PointF(GetLeftTop().X, GetRightBottom().Y);
         }
 
         protected PointF GetRightTop()
         {
-            throw new NotImplementedException();
+            return new PointF(GetRightBottom().X, GetLeftTop().Y);
         }
 
         public PointF GetRightBottom()
         {
-            throw new NotImplementedException();
+            PointF p = ThePoints[0];
+            for (int i = 1; i < GetPointsCount(); i++) { p.X = Math.Max(p.X, ThePoints[i].X); p.Y = Math.Max(p.Y, ThePoints[i].Y); }
+            return p;
         }
 
+        /// <summary>
+        /// The distance between two screen points in Owner.UnitType, as shown in LabelValue and by
+        /// a rule line. It is taken back to unzoomed pixels, scaled by Owner.Ratio and turned into
+        /// inches by the horizontal DPI of grp. For example, 96 pixels at zoom 1, ratio 1 and 96
+        /// DPI give "25.4MM".
+        /// </summary>
         public string GetLengthByUnit(Graphics grp, Point fromPt, Point toPt)
         {
-            throw new NotImplementedException();
+            double len = GetLengthInPixel(fromPt, toPt) / Owner.Zoom * Owner.Ratio;
+            double inch = len / grp.DpiX;
+            string result = "";
+            switch (Owner.UnitType)
+            {
+                case MyUnitType.Pixel: result = Math.Round(len, 2).ToString() + "Pixel(s)"; break;
+                case MyUnitType.Millimeter: result = Math.Round(inch * 25.4, 2).ToString() + "MM"; break;
+                case MyUnitType.Centimeter: result = Math.Round(inch * 25.4 / 10.0, 2).ToString() + "CM"; break;
+                case MyUnitType.Decimeter: result = Math.Round(inch * 25.4 / 100.0, 2).ToString() + "DM"; break;
+                case MyUnitType.Meter: result = Math.Round(inch * 25.4 / 1000.0, 2).ToString() + "M"; break;
+                case MyUnitType.Inch: result = Math.Round(inch, 2).ToString() + "Inch"; break;
+            }//switch (Owner.UnitType) end
+            return result;
         }
 
         protected float GetLengthInPixel(PointF fromPt, PointF toPt)
         {
-            throw new NotImplementedException();
+            return Convert.ToSingle(Math.Sqrt((toPt.X - fromPt.X) * (toPt.X - fromPt.X) + (toPt.Y - fromPt.Y) * (toPt.Y - fromPt.Y)));
         }
 
+        /// <summary>
+        /// Width and height of the shape along its own axes, unzoomed: the points are turned back
+        /// by Angle about the centre before the bounding box is measured.
+        /// </summary>
         protected float GetMyWidth()
         {
-            throw new NotImplementedException();
+            float min = float.MaxValue, max = float.MinValue;
+            for (int i = 0; i < GetPointsCount(); i++)
+            {
+                float x = RotateAPoint(ThePoints[i], GetCenterPoint(), -Angle).X;
+                min = Math.Min(min, x);
+                max = Math.Max(max, x);
+            }
+            return max - min;
         }
 
         protected float GetMyHeight()
         {
-            throw new NotImplementedException();
+            float min = float.MaxValue, max = float.MinValue;
+            for (int i = 0; i < GetPointsCount(); i++)
+            {
+                float y = RotateAPoint(ThePoints[i], GetCenterPoint(), -Angle).Y;
+                min = Math.Min(min, y);
+                max = Math.Max(max, y);
+            }
+            return max - min;
         }
 
         public PointF GetPoint(int aId)
         {
-            throw new NotImplementedException();
+            return ThePoints[aId];
         }
 
         public PointF GetPointInZoom(int aId)
         {
-            throw new NotImplementedException();
+            return ZoomedValuePt(ThePoints[aId]);
         }
 
         public int GetPointsCount()
         {
-            throw new NotImplementedException();
+            return ThePoints.Length;
         }
 
         public PointF GetLinkPoint(int aId)
         {
-            throw new NotImplementedException();
+            return LinkPoints[aId];
         }
 
         public PointF GetLinkPointInZoom(int aId)
         {
-            throw new NotImplementedException();
+            return ZoomedValuePt(LinkPoints[aId]);
         }
 
         public int GetLinkPointsCount()
         {
-            throw new NotImplementedException();
+            return LinkPoints.Length;
         }
 
+        /// <summary>
+        /// The first bend of a routed link line: the link point aPoint (zoomed) carried straight
+        /// out of aShape, past the side of its zoomed bounds that it is nearest to, by the same 20
+        /// units that MyCAD.AroundAShape keeps around a shape.
+        /// </summary>
         public PointF GetMagicPoint(MyShape aShape, PointF aPoint)
         {
-            throw new NotImplementedException();
-        }
+            Rectangle r = Owner.GetShapesRectangleInZoom(new MyShape[] { aShape });
+            float dl = Math.Abs(aPoint.X - r.Left), dr = Math.Abs(r.Right - aPoint.X);
+            float dt = Math.Abs(aPoint.Y - r.Top), db = Math.Abs(r.Bottom - aPoint.Y);
+            float m = Math.Min(Math.Min(dl, dr), Math.Min(dt, db));
+            if (m == dl) return new PointF(r.Left - 20, aPoint.Y);
+            if (m == dr) return new PointF(r.Right + 20, aPoint.Y);
+            if (m == dt) return new PointF(aPoint.X, r.Top - 20);
+            return new PointF(aPoint.X, r.Bottom + 20);
+        }//public PointF GetMagicPoint(MyShape aShape, PointF aPoint) end
 
+        /// <summary>
+        /// The angle in radians swept about centerPt from fromPt to toPt, in the sense RotateAPoint
+        /// uses: rotating fromPt by it about centerPt puts it on the ray through toPt.
+        /// </summary>
         public float GetRotatedAngle(PointF fromPt, PointF toPt, PointF centerPt)
         {
-            throw new NotImplementedException();
+            return Convert.ToSingle(Math.Atan2(toPt.Y - centerPt.Y, toPt.X - centerPt.X) - Math.Atan2(fromPt.Y - centerPt.Y, fromPt.X - centerPt.X));
         }
 
         protected SizeF GetTextWidthHeight(Graphics grp, string text)
         {
-            throw new NotImplementedException();
+            return grp.MeasureString(text, Font);
         }
 
         public bool HasChildShapes()
         {
-            throw new NotImplementedException();
+            return ChildShapesNo.Length > 0;
         }
 
         public bool HasLinkShapes()
         {
-            throw new NotImplementedException();
+            return LinkShapesNo.Length > 0;
         }
 
         public bool HasParentShape()
         {
-            throw new NotImplementedException();
+            return ParentShapeNo != -1;
         }
 
+        /// <summary>
+        /// True when aPoint lies on the handle of the text position: a square of side 2 * HotSize
+        /// centred on the zoomed TextOutPoint.
+        /// </summary>
         public bool InTextPointHot(Point aPoint)
         {
-            throw new NotImplementedException();
+            PointF pt = ZoomedValuePt(TextOutPoint);
+            Rectangle r = new Rectangle(Convert.ToInt32(pt.X - Owner.HotSize), Convert.ToInt32(pt.Y - Owner.HotSize), Owner.HotSize * 2, Owner.HotSize * 2);
+            return r.Contains(aPoint);
         }
 
+        /// <summary>
+        /// The link point whose handle (side 2 * HotSize, centred on it when zoomed) holds aPoint,
+        /// the highest index winning, or -1. When the owner shows hot links, the handle found is
+        /// drawn on grp.
+        /// </summary>
         public int InWhichLinkHot(Graphics grp, Point aPoint)
         {
-            throw new NotImplementedException();
+            int result = -1;
+            for (int i = 0; i < GetLinkPointsCount(); i++)
+            {
+                Rectangle r = new Rectangle(Convert.ToInt32(GetLinkPointInZoom(i).X - Owner.HotSize), Convert.ToInt32(GetLinkPointInZoom(i).Y - Owner.HotSize), Owner.HotSize * 2, Owner.HotSize * 2);
+                if (r.Contains(aPoint))
+                    result = i;
+            }
+            if (result > -1 && Owner.ShowHotLink)
+                Owner.DrawSquare(grp, this, GetLinkPointInZoom(result));
+            return result;
         }
 
+        /// <summary>
+        /// Moves point aId by a screen offset, which is divided by the zoom first.
+        /// </summary>
         protected void PointAddXY(int aId, float dx, float dy)
         {
-            throw new NotImplementedException();
+            ThePoints[aId].X = Convert.ToSingle(ThePoints[aId].X + dx / Owner.Zoom);
+            ThePoints[aId].Y = Convert.ToSingle(ThePoints[aId].Y + dy / Owner.Zoom);
         }
 
+        /// <summary>
+        /// The side of cp that fp lies on along X (and along Y in PointInQuadrantY): 1 when fp
+        /// is greater, -1 when it is smaller, 0 when equal. Screen Y grows downwards.
+        /// </summary>
         protected int PointInQuadrantX(PointF fp, PointF cp)
         {
-            throw new NotImplementedException();
+            return Math.Sign(fp.X - cp.X);
         }
 
         protected int PointInQuadrantY(PointF fp, PointF cp)
         {
-            throw new NotImplementedException();
+            return Math.Sign(fp.Y - cp.Y);
         }
 
+        /// <summary>
+        /// Brings a line's angle into [0, PI). A line has the same direction both ways, so for
+        /// example 4.0 rad becomes about 0.86 rad.
+        /// </summary>
         protected void RecaclinRad(ref float fR)
         {
-            throw new NotImplementedException();
+            while (fR >= Math.PI) fR = Convert.ToSingle(fR - Math.PI);
+            while (fR < 0) fR = Convert.ToSingle(fR + Math.PI);
         }
 
+        /// <summary>
+        /// Removes element aId from aPoints; the later elements move down one place.
+        /// </summary>
         public void RemovePoint(int aId, ref PointF[] aPoints)
         {
-            throw new NotImplementedException();
+            for (int i = aId; i < aPoints.Length - 1; i++)
+                aPoints[i] = aPoints[i + 1];
+            aPoints = (PointF[])Redim(aPoints, aPoints.Length - 1);
         }
 
+        /// <summary>
+        /// aPoint turned by angle radians about centerPt, clockwise on the screen. For example,
+        /// (10,0) about (0,0) by PI/2 gives (0,10).
+        /// </summary>
         protected PointF RotateAPoint(PointF aPoint, PointF centerPt, float angle)
         {
-            throw new NotImplementedException();
+            double cos = Math.Cos(angle), sin = Math.Sin(angle);
+            double x = aPoint.X - centerPt.X, y = aPoint.Y - centerPt.Y;
+            return new PointF(Convert.ToSingle(centerPt.X + x * cos - y * sin), Convert.ToSingle(centerPt.Y + x * sin + y * cos));
         }
 
+        /// <summary>
+        /// Commits a rotation by aAngle about cPoint (unzoomed): the points, link points and text
+        /// position turn, the centre is worked out again and aAngle is added to Angle.
+        /// </summary>
         public void RotateChangeValueByAngle(PointF cPoint, float aAngle)
         {
-            throw new NotImplementedException();
+            for (int i = 0; i < GetPointsCount(); i++)
+                ThePoints[i] = RotateAPoint(ThePoints[i], cPoint, aAngle);
+            for (int i = 0; i < GetLinkPointsCount(); i++)
+                LinkPoints[i] = RotateAPoint(LinkPoints[i], cPoint, aAngle);
+            TextOutPoint = RotateAPoint(TextOutPoint, cPoint, aAngle);
+            CenterPoint = ComputeCenterPoint();
+            Angle = Angle + aAngle;
         }
 
+        /// <summary>
+        /// Drawing mode for the XOR previews drawn straight on hdc, set by the owner the same way
+        /// as for its own previews. MyCAD's method is private, so it is reached by reflection.
+        /// </summary>
         protected void SetDragResizeRotateMode(IntPtr hdc)
         {
-            throw new NotImplementedException();
+            typeof(MyCAD).GetMethod("SetDragResizeRotateMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new Type[] { typeof(IntPtr) }, null).Invoke(Owner, new object[] { hdc });
         }
 
         public void SetPoint(int aId, PointF aPoint)
         {
-            throw new NotImplementedException();
+            ThePoints[aId] = aPoint;
         }
 
         protected void SetPointInZoom(int aId, PointF aPoint)
         {
-            throw new NotImplementedException();
+            ThePoints[aId] = new PointF(Convert.ToSingle(aPoint.X / Owner.Zoom), Convert.ToSingle(aPoint.Y / Owner.Zoom));
         }
 
         protected void SetPointX(int aId, float x)
         {
-            throw new NotImplementedException();
+            ThePoints[aId].X = x;
         }
 
         protected void SetPointY(int aId, float y)
         {
-            throw new NotImplementedException();
+            ThePoints[aId].Y = y;
         }
 
+        /// <summary>
+        /// Sets the absolute angle: the shape is turned about its own centre by the difference
+        /// from its current Angle.
+        /// </summary>
         public void SetShapeAngle(float angle)
         {
-            throw new NotImplementedException();
+            RotateChangeValueByAngle(GetCenterPoint(), angle - Angle);
         }
 
+        /// <summary>
+        /// An unzoomed point as shown at Owner.Zoom.
+        /// </summary>
         public PointF ZoomedValuePt(PointF aPoint)
         {
-            throw new NotImplementedException();
+            return new PointF(Convert.ToSingle(aPoint.X * Owner.Zoom), Convert.ToSingle(aPoint.Y * Owner.Zoom));
         }
 
+        /// <summary>
+        /// Returns a new array of the same element type and the requested length, with the old
+        /// elements copied up to the shorter of the two lengths.
+        /// </summary>
         protected static Array Redim(Array origArray, long desiredSize)
         {
-            throw new NotImplementedException();
+            System.Type t = origArray.GetType().GetElementType();
+            System.Array newArray = System.Array.CreateInstance(t, desiredSize);
+            System.Array.Copy(origArray, 0, newArray, 0, System.Math.Min((long)origArray.Length, desiredSize));
+            return newArray;
         }
 
         [DllImport("gdi32.dll")] protected static extern void MoveToEx(IntPtr hdc, int X, int Y, int lpPoint);
