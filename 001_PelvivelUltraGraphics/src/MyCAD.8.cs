@@ -491,7 +491,7 @@ namespace Pelvivel.UltraGraphics
         /// <summary>
         /// XOR mix with the stock black pen, so drawing the same outline twice erases it.
         /// </summary>
-        private void SetDragResizeRotateMode(IntPtr hdc)
+        internal void SetDragResizeRotateMode(IntPtr hdc)
         {
             SetROP2(hdc, R2_XORPEN);
             SetDragResizeRotateMode(hdc, GetStockObject(BLACK_PEN));

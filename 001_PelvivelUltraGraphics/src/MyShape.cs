@@ -423,10 +423,11 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         protected float GetMyWidth()
         {
+            PointF c = GetCenterPoint();
             float min = float.MaxValue, max = float.MinValue;
             for (int i = 0; i < GetPointsCount(); i++)
             {
-                float x = RotateAPoint(ThePoints[i], GetCenterPoint(), -Angle).X;
+                float x = RotateAPoint(ThePoints[i], c, -Angle).X;
                 min = Math.Min(min, x);
                 max = Math.Max(max, x);
             }
@@ -435,10 +436,11 @@ namespace Pelvivel.UltraGraphics
 
         protected float GetMyHeight()
         {
+            PointF c = GetCenterPoint();
             float min = float.MaxValue, max = float.MinValue;
             for (int i = 0; i < GetPointsCount(); i++)
             {
-                float y = RotateAPoint(ThePoints[i], GetCenterPoint(), -Angle).Y;
+                float y = RotateAPoint(ThePoints[i], c, -Angle).Y;
                 min = Math.Min(min, y);
                 max = Math.Max(max, y);
             }
@@ -501,9 +503,16 @@ namespace Pelvivel.UltraGraphics
             return Convert.ToSingle(Math.Atan2(toPt.Y - centerPt.Y, toPt.X - centerPt.X) - Math.Atan2(fromPt.Y - centerPt.Y, fromPt.X - centerPt.X));
         }
 
+        /// <summary>
+        /// The size of text on screen: measured with the shape's font scaled by the zoom, as MyText
+        /// draws it.
+        /// </summary>
         protected SizeF GetTextWidthHeight(Graphics grp, string text)
         {
-            return grp.MeasureString(text, Font);
+            Font aFont = new Font(Font.FontFamily, Convert.ToSingle(Font.Size * Owner.Zoom), Font.Style);
+            SizeF size = grp.MeasureString(text, aFont);
+            aFont.Dispose();
+            return size;
         }
 
         public bool HasChildShapes()
@@ -626,7 +635,7 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         protected void SetDragResizeRotateMode(IntPtr hdc)
         {
-            typeof(MyCAD).GetMethod("SetDragResizeRotateMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new Type[] { typeof(IntPtr) }, null).Invoke(Owner, new object[] { hdc });
+            Owner.SetDragResizeRotateMode(hdc);
         }
 
         public void SetPoint(int aId, PointF aPoint)
