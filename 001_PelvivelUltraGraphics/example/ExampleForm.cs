@@ -25,7 +25,8 @@ namespace Pelvivel.UltraGraphics.Example
             drawType.Items.AddRange(Array.ConvertAll((MyDrawType[])Enum.GetValues(typeof(MyDrawType)), t => (object)t));
             drawType.SelectedItem = cad.DrawType;
             drawType.SelectedIndexChanged += delegate { cad.DrawType = (MyDrawType)drawType.SelectedItem; };
-            cad.DrawTypeToSelecting += delegate { drawType.SelectedItem = cad.DrawType; };
+            // raised just before the control goes back to Selecting
+            cad.DrawTypeToSelecting += delegate { drawType.SelectedItem = MyDrawType.Selecting; };
             Label labelXY = new Label();
             labelXY.AutoSize = true;
             Label labelValue = new Label();

@@ -676,6 +676,7 @@ namespace Pelvivel.UltraGraphics
 											else
 											{
 												PointIndex = -8;
+												ShapeIndex = i;
 											}
 										}
 										else

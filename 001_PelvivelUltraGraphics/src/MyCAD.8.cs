@@ -282,11 +282,12 @@ namespace Pelvivel.UltraGraphics
 
         /// <summary>
         /// With Shift held, a rectangle-like shape becomes a square on the larger side and a line
-        /// becomes horizontal or vertical, both measured from fromP.
+        /// becomes horizontal or vertical, both measured from fromP. A wave line is always
+        /// horizontal or vertical: MyWaveLine.Draw builds its wave only along one axis.
         /// </summary>
         private void DrawMakeSquareorHV(MyShape aShape, Point fromP, ref Point toP)
         {
-            if (ModifierKeys != Keys.Shift) return;
+            if (ModifierKeys != Keys.Shift && !(aShape is MyWaveLine)) return;
             int dx = toP.X - fromP.X, dy = toP.Y - fromP.Y;
             if (aShape is MyRectangle)
             {

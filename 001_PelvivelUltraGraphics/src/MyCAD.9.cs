@@ -317,7 +317,7 @@ namespace Pelvivel.UltraGraphics
             for (int i = 0; i < shapes.Length; i++)
                 members[i] = GetShapeById(shapes[i].ShapeId);
             Rectangle r = GetShapesRectangle(members);
-            MyShape aGroup = new MyGroup(this);
+            MyGroup aGroup = new MyGroup(this);
             aGroup.ThePoints = new PointF[] { new PointF(r.Left, r.Top), new PointF(r.Right, r.Top), new PointF(r.Right, r.Bottom), new PointF(r.Left, r.Bottom) };
             aGroup.ShapeId = NextShapeId;
             aGroup.ShapeNo = GetShapesCount();
@@ -331,6 +331,8 @@ namespace Pelvivel.UltraGraphics
                 members[i].ParentShapeNo = aGroup.ShapeNo;
                 aGroup.ChildShapesNo[i] = members[i].ShapeNo;
             }
+            // The children are drawn in ChildShapesNo order, so they keep their drawing order.
+            SortChildShapes(aGroup, 0, aGroup.ChildShapesNo.Length - 1);
             RemoveAllWorkingShapes();
             AddWorkingShapes(aGroup);
             if (needSaved)

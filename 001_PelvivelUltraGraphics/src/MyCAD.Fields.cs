@@ -292,8 +292,8 @@ namespace Pelvivel.UltraGraphics{
                 // The processing flag stays raised while Height is assigned, so any code that
                 // reads it during the resize knows the change comes from a page setting and not
                 // from the user.
-                processing = true;
                 if (value < 1) throw new ArgumentOutOfRangeException("Page height must be greater than or equal to 1");
+                processing = true;
                 _PageHeight = value;
                 // The control height follows the page height in millimetres: zoom times
                 // millimetres times vertical DPI, divided by 25.4 millimetres per inch. For
@@ -386,8 +386,8 @@ namespace Pelvivel.UltraGraphics{
         public int PageWidth {
             get { return _PageWidth; }
             set {
-                processing = true;
                 if (value < 1) throw new ArgumentOutOfRangeException("Page width must be greater than or equal to 1");
+                processing = true;
                 _PageWidth = value;
                 // Only the width is recalculated here, because the height has not changed. The
                 // style is then matched again from both values.

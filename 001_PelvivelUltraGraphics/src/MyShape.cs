@@ -496,11 +496,19 @@ namespace Pelvivel.UltraGraphics
 
         /// <summary>
         /// The angle in radians swept about centerPt from fromPt to toPt, in the sense RotateAPoint
-        /// uses: rotating fromPt by it about centerPt puts it on the ray through toPt.
+        /// uses: rotating fromPt by it about centerPt puts it on the ray through toPt. When the
+        /// owner rotates shapes (RotateSelecting) with a RotateConstraintDegree above 0, the angle
+        /// is rounded to the nearest multiple of that many degrees.
         /// </summary>
         public float GetRotatedAngle(PointF fromPt, PointF toPt, PointF centerPt)
         {
-            return Convert.ToSingle(Math.Atan2(toPt.Y - centerPt.Y, toPt.X - centerPt.X) - Math.Atan2(fromPt.Y - centerPt.Y, fromPt.X - centerPt.X));
+            double a = Math.Atan2(toPt.Y - centerPt.Y, toPt.X - centerPt.X) - Math.Atan2(fromPt.Y - centerPt.Y, fromPt.X - centerPt.X);
+            if (Owner.RotateConstraintDegree > 0 && Owner.DrawType == MyDrawType.RotateSelecting)
+            {
+                double step = Owner.RotateConstraintDegree * Math.PI / 180;
+                a = Math.Round(a / step) * step;
+            }
+            return Convert.ToSingle(a);
         }
 
         /// <summary>
