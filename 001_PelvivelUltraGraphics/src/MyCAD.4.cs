@@ -953,6 +953,7 @@ namespace Pelvivel.UltraGraphics
 					newXml.Save(FilesPath + fileName);
 			}catch (System.Exception error)
 			{
+				ret = false;
 				MessageBox.Show(error.Message);
 				MessageBox.Show("Save to file failed!");
 			}

@@ -17,15 +17,15 @@ namespace Pelvivel.UltraGraphics
         /// count and the bytes in the system code page; CaptionShow, HotShow, Visible, Lock as one
         /// byte each; Angle (Double); Alpha and BrushShow bytes; pen colour (TColor, 0x00BBGGRR),
         /// pen width (Int32), pen style byte; brush colour (TColor); font name, font size (Int32),
-        /// font style byte; points and link points as an Int32 count and Int32 X, Y pairs; centre
-        /// and text point as Int32 X, Y; child and link shape numbers as a count and Int32s; user
+        /// font style byte; points and link points as an Int32 count and Double X, Y pairs (a shape
+        /// library keeps them as fractions of its box); centre and text point as Double X, Y; child and link shape numbers as a count and Int32s; user
         /// data as a count and key, value strings.
         /// </summary>
         public virtual void SaveToVclStream(Stream fileStream)
         {
             BinaryWriter bw = new BinaryWriter(fileStream);
             Action<string> ws = s => { byte[] b = System.Text.Encoding.Default.GetBytes(s); bw.Write(b.Length); bw.Write(b); };
-            Action<PointF> wp = p => { bw.Write((int)Math.Round(p.X)); bw.Write((int)Math.Round(p.Y)); };
+            Action<PointF> wp = p => { bw.Write((double)p.X); bw.Write((double)p.Y); };
             Action<int[]> wn = a => { bw.Write(a.Length); foreach (int n in a) bw.Write(n); };
             bw.Write(ShapeId); bw.Write(ShapeNo); bw.Write(ParentShapeNo); bw.Write(LayerId);
             ws(Name); ws(Caption); ws(Info);
@@ -178,7 +178,7 @@ namespace Pelvivel.UltraGraphics
             BinaryReader br = new BinaryReader(fileStream);
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding(encoding);
             Func<string> rs = () => enc.GetString(br.ReadBytes(br.ReadInt32()));
-            Func<PointF> rp = () => new PointF(br.ReadInt32(), br.ReadInt32());
+            Func<PointF> rp = () => new PointF((float)br.ReadDouble(), (float)br.ReadDouble());
             Func<int[]> rn = () => { int[] a = new int[br.ReadInt32()]; for (int i = 0; i < a.Length; i++) a[i] = br.ReadInt32(); return a; };
             ShapeId = br.ReadInt32(); ShapeNo = br.ReadInt32(); ParentShapeNo = br.ReadInt32(); LayerId = br.ReadInt32();
             Name = rs(); Caption = rs(); Info = rs();
