@@ -9,14 +9,6 @@ using Xunit;
 /// <summary>Jobs 1, 2 and 5: drawing with the mouse, adding by code, adding/removing polyline points.</summary>
 public class DrawingTests
 {
-    // xunit shadow-copies the library, so the gdi32/user32 stand-in is not beside it: copy it there.
-    static DrawingTests()
-    {
-        var a = typeof(MyCAD).Assembly;
-        string dst = Path.Combine(Path.GetDirectoryName(a.Location), "libwin32stub.so");
-        if (!File.Exists(dst)) File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(a.CodeBase).LocalPath), "libwin32stub.so"), dst);
-    }
-
     static void Run(Action<MyCAD> test)
     {
         Form form;

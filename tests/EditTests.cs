@@ -10,14 +10,6 @@ using Xunit;
 // Jobs 7-13: group, order, align/flip, lock, clipboard, undo and delete, through MyCAD's public methods.
 public class EditTests
 {
-    // xunit shadow-copies the library but not the native stand-in beside it.
-    static EditTests()
-    {
-        var a = typeof(MyCAD).Assembly;
-        string to = Path.Combine(Path.GetDirectoryName(a.Location), "libwin32stub.so");
-        if (!File.Exists(to)) File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(a.CodeBase).LocalPath), "libwin32stub.so"), to);
-    }
-
     static void Run(Action<MyCAD> act)
     {
         Form form;

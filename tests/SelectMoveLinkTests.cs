@@ -13,13 +13,6 @@ public class SelectMoveLinkTests : IDisposable
     Form form;
     MyCAD cad;
 
-    // xunit shadow-copies the library but not the native stand-in beside it.
-    static SelectMoveLinkTests()
-    {
-        var a = typeof(MyCAD).Assembly;
-        string to = Path.Combine(Path.GetDirectoryName(a.Location), "libwin32stub.so");
-        if (!File.Exists(to)) File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(a.CodeBase).LocalPath), "libwin32stub.so"), to);
-    }
 
     public SelectMoveLinkTests()
     {

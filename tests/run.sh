@@ -6,7 +6,7 @@ dotnet build -nologo -v q 001_PelvivelUltraGraphics/example/Example.csproj || ex
 dotnet build -nologo -v q tests/Tests.csproj || exit 1
 cd tests/bin/Debug/net48 || exit 1
 export MONO_IOMAP=all
-xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Tests.dll -parallel none -noshadow 2>&1 | tee /tmp/xunit.out
+timeout 1800 xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Tests.dll -parallel none -noshadow 2>&1 | tee /tmp/xunit.out
 rc=$?
 total=$(grep -o 'Total: [0-9]*' /tmp/xunit.out | tail -1 | grep -o '[0-9]*')
 failed=$(grep -o 'Failed: [0-9]*' /tmp/xunit.out | tail -1 | grep -o '[0-9]*')
