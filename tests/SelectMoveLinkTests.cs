@@ -155,13 +155,17 @@ public class SelectMoveLinkTests : IDisposable
         CadHost.Drag(cad, 230, 220, 260, 250); // corner 2 is a hot point
         Assert.Equal(P(130, 120), r.ThePoints[0]);
         Assert.Equal(P(260, 250), r.ThePoints[2]);
+        CadHost.Drag(cad, 260, 185, 290, 185); // the right edge's middle handle (hot id 5) moves only that edge
+        Assert.Equal(P(130, 120), r.ThePoints[0]);
+        Assert.Equal(P(290, 250), r.ThePoints[2]);
+        CadHost.Drag(cad, 290, 250, 260, 250);
 
         cad.DrawType = MyDrawType.RotateSelecting; // centre (195, 185)
         CadHost.Drag(cad, 260, 250, 130, 250); // corner 2 swept a quarter turn about the centre
         Assert.Equal(Math.PI / 2, r.Angle, 3);
         Assert.Equal(130, r.ThePoints[2].X, 1);
         Assert.Equal(250, r.ThePoints[2].Y, 1);
-        Assert.Equal(new[] { "dragging", "dragging", "dragged", "resizing", "resizing", "resized", "rotating", "rotating", "rotated" }, fired);
+        Assert.Equal(new[] { "dragging", "dragging", "dragged", "resizing", "resizing", "resized", "resizing", "resizing", "resized", "resizing", "resizing", "resized", "rotating", "rotating", "rotated" }, fired);
     }
 
     [Fact]

@@ -94,7 +94,8 @@ namespace Pelvivel.UltraGraphics
             MemShapes = new MyShape[0];
             WillDrawShapesNo = new int[0];
             _Pen = new Pen(Color.Black, 1);
-            _Brush = new SolidBrush(Color.White);
+            // Black: unfilled MyText and MyRuleLine write their text in the brush colour.
+            _Brush = new SolidBrush(Color.Black);
             ResetPageHeadFont();
             ResetPageFootFont();
             // The page starts as A4 portrait; the PageStyle setter sizes the control and clears

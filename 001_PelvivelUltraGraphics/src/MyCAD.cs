@@ -535,7 +535,7 @@ namespace Pelvivel.UltraGraphics
                                 // start from the hot point itself, so the resize is measured from
                                 // the exact corner.
                                 if (!(WorkingShape is MyLinkLine))
-                                    originPosition = Point.Round(WorkingShape.GetPointInZoom(WorkingShape.SelectedHotId));
+                                    originPosition = Point.Round(WorkingShape.GetPointInZoom(WorkingShape is MyRectangle && WorkingShape.SelectedHotId > 3 ? WorkingShape.SelectedHotId - 4 : WorkingShape.SelectedHotId));
 
                                 if (actionType == MyActionType.Selecting)
                                     if (_ResizeEnable)
