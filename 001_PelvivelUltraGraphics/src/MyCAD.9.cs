@@ -157,30 +157,7 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         private void FlipHorizontalIt(MyShape aShape)
         {
-            float min = aShape.ThePoints[0].X, max = min;
-            foreach (PointF p in aShape.ThePoints) { min = Math.Min(min, p.X); max = Math.Max(max, p.X); }
-            void Flip(MyShape s)
-            {
-                if (!s.Lock)
-                {
-                    for (int i = 0; i < s.GetPointsCount(); i++) s.ThePoints[i].X = min + max - s.ThePoints[i].X;
-                    for (int i = 0; i < s.GetLinkPointsCount(); i++) s.LinkPoints[i].X = min + max - s.LinkPoints[i].X;
-                    s.TextOutPoint.X = min + max - s.TextOutPoint.X;
-                    if (s is MyRectangle && s.GetPointsCount() == 4)
-                    {
-                        PointF t = s.ThePoints[0]; s.ThePoints[0] = s.ThePoints[1]; s.ThePoints[1] = t;
-                        t = s.ThePoints[2]; s.ThePoints[2] = s.ThePoints[3]; s.ThePoints[3] = t;
-                        s.Angle = -s.Angle;
-                    }
-                    s.CenterPoint = s.ComputeCenterPoint();
-                }
-                if (s.HasChildShapes())
-                    for (int i = 0; i < s.ChildShapesNo.Length; i++)
-                        Flip(MyShapes[s.ChildShapesNo[i]]);
-            }
-            Flip(aShape);
-            ChangeLinkShapes(aShape);
-            Invalidate();
+            FlipIt(aShape, false);
         }
 
         /// <summary>
@@ -188,19 +165,27 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         private void FlipVerticalIt(MyShape aShape)
         {
-            float min = aShape.ThePoints[0].Y, max = min;
-            foreach (PointF p in aShape.ThePoints) { min = Math.Min(min, p.Y); max = Math.Max(max, p.Y); }
+            FlipIt(aShape, true);
+        }
+
+        private void FlipIt(MyShape aShape, bool vertical)
+        {
+            Func<PointF, float> at = p => vertical ? p.Y : p.X;
+            float min = at(aShape.ThePoints[0]), max = min;
+            foreach (PointF p in aShape.ThePoints) { min = Math.Min(min, at(p)); max = Math.Max(max, at(p)); }
+            Func<PointF, PointF> mirror = p => vertical ? new PointF(p.X, min + max - p.Y) : new PointF(min + max - p.X, p.Y);
             void Flip(MyShape s)
             {
                 if (!s.Lock)
                 {
-                    for (int i = 0; i < s.GetPointsCount(); i++) s.ThePoints[i].Y = min + max - s.ThePoints[i].Y;
-                    for (int i = 0; i < s.GetLinkPointsCount(); i++) s.LinkPoints[i].Y = min + max - s.LinkPoints[i].Y;
-                    s.TextOutPoint.Y = min + max - s.TextOutPoint.Y;
+                    for (int i = 0; i < s.GetPointsCount(); i++) s.ThePoints[i] = mirror(s.ThePoints[i]);
+                    for (int i = 0; i < s.GetLinkPointsCount(); i++) s.LinkPoints[i] = mirror(s.LinkPoints[i]);
+                    s.TextOutPoint = mirror(s.TextOutPoint);
                     if (s is MyRectangle && s.GetPointsCount() == 4)
                     {
-                        PointF t = s.ThePoints[0]; s.ThePoints[0] = s.ThePoints[3]; s.ThePoints[3] = t;
-                        t = s.ThePoints[1]; s.ThePoints[1] = s.ThePoints[2]; s.ThePoints[2] = t;
+                        int a = vertical ? 3 : 1, b = vertical ? 1 : 3;
+                        PointF t = s.ThePoints[0]; s.ThePoints[0] = s.ThePoints[a]; s.ThePoints[a] = t;
+                        t = s.ThePoints[b]; s.ThePoints[b] = s.ThePoints[2]; s.ThePoints[2] = t;
                         s.Angle = -s.Angle;
                     }
                     s.CenterPoint = s.ComputeCenterPoint();
