@@ -399,7 +399,7 @@ namespace Pelvivel.UltraGraphics
         /// Shifts every point, link point, the text anchor and the centre of one shape (not its
         /// children) by dx, dy in unzoomed units.
         /// </summary>
-        private void OffsetAllPoints(MyShape aShape, float dx, float dy)
+        internal void OffsetAllPoints(MyShape aShape, float dx, float dy)
         {
             int i;
             for (i = 0; i < aShape.GetPointsCount(); i++)

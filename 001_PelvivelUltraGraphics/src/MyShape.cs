@@ -118,22 +118,7 @@ namespace Pelvivel.UltraGraphics
         {
             float dx = 0, dy = 0;
             GetDxDy(fromP, toP, ref dx, ref dy);
-            dx = Convert.ToSingle(dx / Owner.Zoom);
-            dy = Convert.ToSingle(dy / Owner.Zoom);
-            for (int i = 0; i < GetPointsCount(); i++)
-            {
-                ThePoints[i].X += dx;
-                ThePoints[i].Y += dy;
-            }
-            for (int i = 0; i < GetLinkPointsCount(); i++)
-            {
-                LinkPoints[i].X += dx;
-                LinkPoints[i].Y += dy;
-            }
-            CenterPoint.X += dx;
-            CenterPoint.Y += dy;
-            TextOutPoint.X += dx;
-            TextOutPoint.Y += dy;
+            Owner.OffsetAllPoints(this, Convert.ToSingle(dx / Owner.Zoom), Convert.ToSingle(dy / Owner.Zoom));
         }//public virtual void DragChangeValuedxdy(Point fromP, Point toP) end
 
         /// <summary>
