@@ -102,13 +102,18 @@ public class DrawingTests
             int a = cad.AddShapeByCode(cad, "a", MyDrawType.LineLinkLine, Pts(96, 96, 104, 96, 104, 104, 96, 104), 0, "");
             int b = cad.AddShapeByCode(cad, "b", MyDrawType.LineLinkLine, Pts(296, 196, 304, 196, 304, 204, 296, 204), 0, "");
             cad.DrawType = MyDrawType.LinkLine;
-            Clicks(cad, 101, 99, 302, 201);
+            Clicks(cad, 101, 99);
+            CadHost.Move(cad, 302, 201, MouseButtons.None);
+            Clicks(cad, 302, 201);
             MyLinkLine line = Assert.IsType<MyLinkLine>(cad.GetShapeByNo(2));
             Assert.Equal("Shape2", line.Name);
             Assert.Equal(0, line.StartSpNo);
             Assert.Equal(1, line.EndSpNo);
             Assert.Equal(new PointF(100, 100), line.ThePoints[0]);
             Assert.Equal(new PointF(300, 200), line.ThePoints[line.GetPointsCount() - 1]);
+            // The route is laid to the end shape's link point, not to the click beside it: every leg stays horizontal or vertical.
+            for (int i = 0; i < line.GetPointsCount() - 1; i++)
+                Assert.True(line.ThePoints[i].X == line.ThePoints[i + 1].X || line.ThePoints[i].Y == line.ThePoints[i + 1].Y, string.Join(";", line.ThePoints));
             Assert.Equal(new[] { 2 }, cad.GetShapeById(a).LinkShapesNo);
             Assert.Equal(new[] { 2 }, cad.GetShapeById(b).LinkShapesNo);
             Assert.Equal(MyDrawType.Selecting, cad.DrawType);
@@ -203,6 +208,9 @@ public class DrawingTests
             Assert.Same(ln, cad.GetShapeById(id));
             Assert.Equal("Shape" + id, ln.Name);
             Assert.Equal(4, cad.GetShapesCount());
+            cad.DeleteShapeById(id, true);
+            Assert.Null(cad.GetShapeById(id));
+            Assert.NotNull(cad.GetShapeByName("box"));
         });
     }
 

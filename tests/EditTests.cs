@@ -97,6 +97,11 @@ public class EditTests
             cad.AlignHorizontalCenter(); Assert.Equal(35, S(cad, b).CenterPoint.X); Assert.Equal(35, S(cad, a).CenterPoint.X);
             cad.AlignVerticalCenter(); Assert.Equal(30, S(cad, b).CenterPoint.Y); Assert.Equal(30, S(cad, a).CenterPoint.Y);
             Assert.Equal(new Rectangle(20, 15, 30, 30), Box(cad, b));
+            int im = cad.AddImageShapeByCode("img", new Point(600, 100), new Bitmap(40, 30)), r = Rect(cad, 120, 80, 100, 70);
+            Assert.Equal(new PointF(620, 115), S(cad, im).CenterPoint);
+            Select(cad, im, r);
+            cad.AlignHorizontalCenter();
+            Assert.Equal(Box(cad, r).Left + Box(cad, r).Right, Box(cad, im).Left + Box(cad, im).Right);
 
             int l = cad.AddShapeByCode(cad, "l", MyDrawType.Line, new[] { new PointF(10, 100), new PointF(50, 130) }, 0, "");
             cad.FlipHorizontal(S(cad, l));
@@ -176,6 +181,23 @@ public class EditTests
             Assert.Equal(7, cad.GetShapesCount());
             cad.PopfromUndoRedoShapeList();
             Assert.Equal(new Rectangle(250, 20, 10, 10), Box(cad, c));
+
+            // Links among the copied shapes are kept for the copies; links to shapes not copied are dropped.
+            MyShape p = S(cad, Rect(cad, 400, 400, 40, 40)), q = S(cad, Rect(cad, 600, 400, 40, 40));
+            p.AddLinkPoint(new PointF(440, 420));
+            q.AddLinkPoint(new PointF(600, 420));
+            int link = cad.CreateLink("l", p, 0, q, 0), n = cad.GetShapesCount();
+            Select(cad, p.ShapeId, q.ShapeId, link);
+            cad.Copy();
+            cad.Paste();
+            MyShape p2 = cad.GetShapeByNo(n), q2 = cad.GetShapeByNo(n + 1), line2 = cad.GetShapeByNo(n + 2);
+            Assert.Equal(line2.ShapeId, cad.IsLinked(p2, q2));
+            cad.ShapeMove(p2, 0, 30);
+            Assert.Equal(new PointF(444, 454), line2.ThePoints[0]);
+            Select(cad, p.ShapeId);
+            cad.Copy();
+            cad.Paste();
+            Assert.Empty(cad.GetShapeByNo(n + 3).LinkShapesNo);
         });
     }
 

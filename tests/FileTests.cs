@@ -97,6 +97,15 @@ public class FileTests
             Assert.Equal("XP.NET200710", cad.DiskFileVersion);
             Assert.False(cad.LoadFromFile(Path.Combine(dir, "missing.ucd"), "utf-8"));
             Assert.Equal(before, Describe(cad));
+
+            // An image frame drawn with the mouse has no bitmap; it is saved and read back all the same.
+            cad.DrawType = MyDrawType.Image;
+            CadHost.Click(cad, 100, 500);
+            CadHost.Click(cad, 200, 560);
+            Assert.True(cad.SaveToFile(file));
+            Assert.True(cad.LoadFromFile(file, "utf-8"));
+            Assert.Null(((MyImage)cad.GetShapeByNo(cad.GetShapesCount() - 1)).Bitmap);
+            Assert.True(cad.SaveToVclFile(Path.Combine(dir, "a.vcl")));
         });
     }
 
@@ -178,11 +187,13 @@ public class FileTests
             {
                 Build(cad);
                 string before = Shapes(cad);
+                int next = cad.NextShapeId;
                 Assert.True(cad.SaveFile(name));
                 Assert.True(File.Exists("C:/UltraGraphics/" + name));
                 cad.DeleteAllShapes();
                 Assert.True(cad.LoadFile(name));
                 Assert.Equal(before, Shapes(cad));
+                Assert.Equal(next, cad.NextShapeId);
                 Assert.Equal(0, dialogs);
                 Assert.False(cad.SaveFile("no-such-folder/" + name));
                 Assert.Equal(2, dialogs);
@@ -213,7 +224,8 @@ public class FileTests
             {
                 BinaryReader r = new BinaryReader(fs);
                 Assert.Equal("Contoso Labs".PadRight(64) + "TCAD for Borland Delphi & C++ Builder".PadRight(64) + "XP.h".PadRight(16) + "20060508".PadRight(10) + new string(' ', 64), new string(r.ReadChars(218)));
-                Assert.Equal(new object[] { 0x123456, cad.Width, cad.Height, (byte)cad.UnitType }, new object[] { r.ReadInt32(), r.ReadInt32(), r.ReadInt32(), r.ReadByte() });
+                // The background colour is written in the Delphi order BBGGRR.
+                Assert.Equal(new object[] { 0x563412, cad.Width, cad.Height, (byte)cad.UnitType }, new object[] { r.ReadInt32(), r.ReadInt32(), r.ReadInt32(), r.ReadByte() });
                 Assert.Equal(new Size(4, 3), new Bitmap(new MemoryStream(r.ReadBytes((int)r.ReadInt64()))).Size);
                 Assert.Equal(new object[] { (int)cad.BackgroundBitmapMode, cad.Ratio, 0, 0, 1 }, new object[] { r.ReadInt32(), r.ReadDouble(), r.ReadInt32(), r.ReadInt32(), r.ReadInt32() });
                 Assert.Equal(cad.GetLayerNameById(0), new string(r.ReadChars(r.ReadInt32())));
@@ -298,8 +310,10 @@ public class FileTests
                 MyShape s = cad.GetShapeByNo(i);
                 got += s.GetType().Name + "@" + cad.GetLayerNameById(s.LayerId) + " " + Pts(s) + (s.Info != "" ? " " + s.Info : "") + "\n";
             }
-            Assert.Equal("MyLine@L2 22,6;26,12\nMyElliArc@Layer0 100,150;120,180;140,150\nMyEllipse@Layer0 210,285;230,285;230,315;210,315\n"
-                + "MyText@L2 34,24;234,24;234,174;34,174 hi\nMyPolygon@L2 22,3;30,3;30,15;22,3\nMyPolyLine@Layer0 20,0;22,0;22,3;20,3\n", got);
+            // y is turned with the control's height, as SaveToDXF writes it.
+            string want = "MyLine@L2 22,6;26,12\nMyElliArc@Layer0 100,150;120,180;140,150\nMyEllipse@Layer0 210,285;230,285;230,315;210,315\n"
+                + "MyText@L2 34,24;234,24;234,174;34,174 hi\nMyPolygon@L2 22,3;30,3;30,15;22,3\nMyPolyLine@Layer0 20,0;22,0;22,3;20,3\n";
+            Assert.Equal(System.Text.RegularExpressions.Regex.Replace(want, @"(\d+),(\d+)", m => m.Groups[1].Value + "," + (cad.Height - int.Parse(m.Groups[2].Value))), got);
             imp.Dispose();
 
             File.WriteAllText(r12, dxf("AC1015 0 ENDSEC"));

@@ -260,7 +260,9 @@ public class LayerPageTests
             string family = FontFamily.GenericSerif.Name;
             cad.SetFontName(family); cad.SetFontSize(14);
             cad.SetFontStyle(1); cad.SetFontStyle(2);
-            Assert.Equal(new object[] { family, 14f, (byte)3 }, new object[] { cad.GetFontName(), cad.GetFontSize(), cad.GetFontStyle() });
+            Assert.Equal(new object[] { family, 14f, (byte)2 }, new object[] { cad.GetFontName(), cad.GetFontSize(), cad.GetFontStyle() });
+            cad.SetFontStyle(0);
+            Assert.Equal((byte)0, cad.GetFontStyle());
             cad.SetFontUnderline(true); cad.SetFontStrikeout(true); cad.SetFontStrikeout(false);
             Assert.Equal(new[] { true, false }, new[] { cad.GetFontUnderline(), cad.GetFontStrikeout() });
             cad.SetFontStyle(3);
@@ -280,7 +282,7 @@ public class LayerPageTests
             Assert.True(u.AddKeyAndValue("a", "1"));
             Assert.False(u.AddKeyAndValue("a", "2"));
             u.AddKeyAndValue("c", "3");
-            u.InsertKeyAndValue("b", "2", 1, true);
+            Assert.True(u.InsertKeyAndValue("b", "2", 1, true));
             u.InsertKeyAndValue("d", "4", 2, false);
             u.InsertKeyAndValue("z", "0", 0, true);
             Assert.True(u.ChangeValueByKey("b", "20"));

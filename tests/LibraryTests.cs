@@ -105,7 +105,7 @@ public class LibraryTests
             lib.AppendNewShape("A", Shapes(cad, MyDrawType.Rectangle), Data("k", "a"), 200, 100);
             lib.AppendNewShape("B", Shapes(cad, MyDrawType.Rectangle), Data("k", "b"), 200, 100);
             lib.AppendNewShape("C", Shapes(cad, MyDrawType.Rectangle), Data("k", "c"), 200, 100);
-            lib.ReplaceExistShape("B", Shapes(cad, MyDrawType.Ellipse), Data("k", "b2"), 400, 50, Enc);
+            Assert.True(lib.ReplaceExistShape("B", Shapes(cad, MyDrawType.Ellipse), Data("k", "b2"), 400, 50, Enc));
             Assert.True(lib.RenameCombineShapeName("A", "A2", Enc));
             Assert.False(lib.RenameCombineShapeName("X", "Y", Enc));
             Assert.Equal(new[] { "A2", "B", "C" }, Names(lib));

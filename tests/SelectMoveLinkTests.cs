@@ -166,6 +166,15 @@ public class SelectMoveLinkTests : IDisposable
         Assert.Equal(130, r.ThePoints[2].X, 1);
         Assert.Equal(250, r.ThePoints[2].Y, 1);
         Assert.Equal(new[] { "dragging", "dragging", "dragged", "resizing", "resizing", "resized", "resizing", "resizing", "resized", "resizing", "resizing", "resized", "rotating", "rotating", "rotated" }, fired);
+
+        // A wave line refuses to rotate, and the next click still selects.
+        MyShape w = cad.GetShapeById(cad.AddShapeByCode(cad, "w", MyDrawType.WaveLine, new[] { P(400, 500), P(600, 500) }, 0, ""));
+        MyShape e = Rect(400, 600, 100, 50);
+        cad.SelectShapeByCode(w.ShapeId, true);
+        CadHost.Drag(cad, 600, 500, 600, 400);
+        Assert.Equal(0, w.Angle);
+        CadHost.Click(cad, 450, 625);
+        Assert.Equal(new[] { e }, Sel());
     }
 
     [Fact]
@@ -299,6 +308,10 @@ public class SelectMoveLinkTests : IDisposable
         Assert.Equal(new[] { P(300, 500), P(300, 600) }, rest.ThePoints);
         Assert.Equal(dot, rest.GetStartShape());
         Assert.Equal(P(300, 500), dot.GetCenterPoint());
+        // The broken line now ends at the junction, which lists it.
+        Assert.Equal(new[] { P(200, 400), P(300, 400), P(300, 500) }, tail.ThePoints);
+        Assert.Equal(dot, tail.GetEndShape());
+        Assert.Contains(tail.ShapeNo, dot.LinkShapesNo);
     }
 
     [Fact]

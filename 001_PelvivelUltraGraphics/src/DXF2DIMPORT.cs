@@ -500,6 +500,7 @@ namespace Pelvivel.UltraGraphics
 		private PointF ModeChange(PointF myPoint,int height)
 		{
 			PointF Point=myPoint;
+			Point.Y=height-myPoint.Y;
 			return Point;
 		}
 		public void ReadDXF()

@@ -517,6 +517,7 @@ namespace Pelvivel.UltraGraphics
 
 						if (this.WorkingShape is MyFreeLine)
 						{
+							actionType = lastAction;
 							break;
 						}
 						Global_Changed = true;
@@ -570,6 +571,7 @@ namespace Pelvivel.UltraGraphics
 					case MyActionType.Rotating:
 						if (this.WorkingShape is MyWaveLine)
 						{
+							actionType = lastAction;
 							break;
 						}
 						Global_Changed = true;
@@ -815,6 +817,7 @@ namespace Pelvivel.UltraGraphics
             WorkingShape.Name = shapeName;
             WorkingShape.ShapeId = NextShapeId;
             WorkingShape.ShapeNo = GetShapesCount();
+            WorkingShape.CenterPoint = WorkingShape.ComputeCenterPoint();
             if (AddShape(WorkingShape, false, false))
             {
                 if (ShapeAdded != null)

@@ -40,9 +40,9 @@ namespace Pelvivel.UltraGraphics
 				{
 					for(j =0; j< MemShapes[i].LinkShapesNo.Length;j++)
 					{
-						// Entries in a copied shape's link list that point to another copied shape
-						// are removed before cloning.
-						if (IsInMem(MemShapes[i].LinkShapesNo[j]))
+						// Entries in a copied shape's link list that point to a shape that was not
+						// copied are removed before cloning.
+						if (!IsInMem(MemShapes[i].LinkShapesNo[j]))
 						{ RemoveLinklineShape(MemShapes[i], MemShapes[i].LinkShapesNo[j]); }
 					}
 				}
@@ -802,20 +802,18 @@ namespace Pelvivel.UltraGraphics
 		/// </summary>
 		public void SetFontStyle(byte fontStyle)
 		{
-			// Codes 0 to 2 OR the requested flag into the current style, so they never remove bold
-			// or italic that is already set. Code 3 replaces the style, dropping underline and
-			// strikeout. Other values do nothing.
-			FontStyle tmpFS = this.Font.Style;
+			// Each code replaces the style, dropping underline and strikeout. Other values do
+			// nothing.
 			switch (fontStyle)
 			{
 				case 0:
-					this.Font = new Font(this.Font.FontFamily, Font.Size, tmpFS | FontStyle.Regular);
+					this.Font = new Font(this.Font.FontFamily, Font.Size, FontStyle.Regular);
 					break;
 				case 1:
-					this.Font = new Font(this.Font.FontFamily, Font.Size, tmpFS | FontStyle.Bold);
+					this.Font = new Font(this.Font.FontFamily, Font.Size, FontStyle.Bold);
 					break;
 				case 2:
-					this.Font = new Font(this.Font.FontFamily, Font.Size, tmpFS | FontStyle.Italic);
+					this.Font = new Font(this.Font.FontFamily, Font.Size, FontStyle.Italic);
 					break;
 				case 3:
 					this.Font = new Font(this.Font.FontFamily, Font.Size, FontStyle.Bold | FontStyle.Italic);

@@ -788,6 +788,7 @@ namespace Pelvivel.UltraGraphics
                 // index i in the loop matches the slot passed to AddShapeforLoadFromStream.
                 XmlNodeList node80 = document.SelectNodes("/UltraGraphics/Shapes/Shape");
                 MyShapes = (MyShape[])Redim(MyShapes, node80.Count);
+                int maxShapeId = -1;
 
                 for (int i = 0; i < node80.Count; i++)
                 {
@@ -798,8 +799,13 @@ namespace Pelvivel.UltraGraphics
                     // created from the class name.
                     MyShape shape1 = CreateShapeByName(text1b);
                     shape1.LoadFromDoc(node80.Item(i));
+                    if (maxShapeId < shape1.ShapeId)
+                        maxShapeId = shape1.ShapeId;
                     AddShapeforLoadFromStream(i, shape1, true);
                 }
+
+                // The next ids continue one past the largest id read, as LoadFromFile sets them.
+                this.NextShapeId = maxShapeId + 1;
 
                 // Invalidate is called once after all settings and shapes are in place, so the
                 // control redraws only after the whole load succeeds.

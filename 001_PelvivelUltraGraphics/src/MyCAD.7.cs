@@ -270,8 +270,8 @@ namespace Pelvivel.UltraGraphics
                 for (int i = 0; i < Author.Length; i++)
                     myBw.Write(Author[i]);
 
-                // Each channel becomes two hex digits and they are joined as RRGGBB; red 0x12,
-                // green 0x34, blue 0x56 becomes the int 0x123456. Alpha is dropped.
+                // Each channel becomes two hex digits and they are joined in the Delphi order
+                // BBGGRR; red 0x12, green 0x34, blue 0x56 becomes the int 0x563412. Alpha is dropped.
                 String R = Convert.ToString(this.BackgroundColor.R, 16);
                 if (R.Length < 2)
                     R = "0" + R;
@@ -283,7 +283,7 @@ namespace Pelvivel.UltraGraphics
                 String B = Convert.ToString(this.BackgroundColor.B, 16);
                 if (B.Length < 2)
                     B = "0" + B;
-                int backgroundColor = Convert.ToInt32(R + G + B, 16);
+                int backgroundColor = Convert.ToInt32(B + G + R, 16);
                 myBw.Write(backgroundColor);
 
                 int w = Convert.ToInt32(this.Width / this.Zoom);

@@ -465,7 +465,7 @@ namespace Pelvivel.UltraGraphics
 		}
 		/// <summary>
 		/// Attaches the tail of LinkLineShape after AfterId to an existing junction node as a new
-		/// line. It always returns true.
+		/// line, and ends LinkLineShape on that node. It always returns true.
 		/// </summary>
 		public bool BreakLineByAPoint(PointF APoint, MyLinkLine LinkLineShape, int AfterId, MyLineLinkLine LineLinkLineShape)
 		{
@@ -492,6 +492,11 @@ namespace Pelvivel.UltraGraphics
 				AddLinklineShape(tmpMyLinkLine.GetEndShape(), tmpMyLinkLine.ShapeNo);
 			}
 			AddShape(tmpMyLinkLine, false, false);
+			LinkLineShape.ThePoints = (PointF[])Redim(LinkLineShape.ThePoints, AfterId + 1);
+			LinkLineShape.AddPoint(APoint);
+			LinkLineShape.EndSpNo = LineLinkLineShape.ShapeNo;
+			LinkLineShape.EndSpPtId = 0;
+			AddLinklineShape(LineLinkLineShape, LinkLineShape.ShapeNo);
 			return result;
 		}
 
@@ -595,6 +600,7 @@ namespace Pelvivel.UltraGraphics
 				result.Assign(sourceShape);
 			result.ShapeId = NextShapeId;
 			result.Name = "Shape" + NextShapeId.ToString();
+			result.ShapeNo = GetShapesCount();
 			AddShape(result, false, false);
 			NextShapeId++;
 			return result;

@@ -214,13 +214,14 @@ namespace Pelvivel.UltraGraphics
         {
             base.SaveToStream(fileStream);
             System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fileStream);
-            // Bitmap data is written only when a bitmap is set. The reader relies on the owner's
-            // ReadBitmap to tell whether a bitmap is present.
+            // With no bitmap set, WriteBitmap writes only a length of 0, which the owner's
+            // ReadBitmap reads as no bitmap.
+            Bitmap aImage = null;
             if (this.Bitmap != null)
             {
-                Bitmap aImage = new Bitmap(this.Bitmap);
-                this.Owner.WriteBitmap(fileStream, aImage);
+                aImage = new Bitmap(this.Bitmap);
             }
+            this.Owner.WriteBitmap(fileStream, aImage);
 
             // Field order must match LoadFromStream: Border, Brightness, Contrast, GrayScale,
             // Transparent.
@@ -248,7 +249,9 @@ namespace Pelvivel.UltraGraphics
             BinaryWriter bw = new BinaryWriter(fileStream);
             // In the old format the flags are single bytes in the order Transparent, Border,
             // GrayScale, followed by two Int32 values, matching LoadFromOldStream.
-            Bitmap aImage = new Bitmap(this.Bitmap); 
+            Bitmap aImage = null;
+            if (this.Bitmap != null)
+                aImage = new Bitmap(this.Bitmap);
             this.Owner.WriteBitmapVcl(fileStream, aImage);
             byte Transparent = System.Convert.ToByte(this.Transparent);
             bw.Write(Transparent);

@@ -256,6 +256,7 @@ namespace Pelvivel.UltraGraphics
 			{
 				DeleteShape(combineShapeName, encoding);
 				InsertNewShape(position, combineShapeName, lstShape, myUserData, baseWidth, baseHeight);
+				Result = true;
 			}
 			return Result;
 		}

@@ -226,7 +226,7 @@ namespace Pelvivel.UltraGraphics
             Temp1 = GetStartShape();
             if (Temp1 == null) { p1 = (PointF)fromPt; } else p1 = GetStartPoint();
             Temp2 = GetEndShape();
-            p2 = (PointF)toPt;
+            if (Temp2 == null) { p2 = (PointF)toPt; } else p2 = GetEndPoint();
             if (_LinklineDrawStyle == MyLinklineDrawStyle.HorizontalVertical) 
             { Owner.GetPath(hdc, ref aLine, Temp1, p1, Temp2, p2, MyCAD.MyDirection.None); } 
             else 

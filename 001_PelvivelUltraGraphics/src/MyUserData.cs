@@ -244,6 +244,7 @@ namespace Pelvivel.UltraGraphics
 				_UserDataRecord[index + 1].Key = newKey;
 				_UserDataRecord[index + 1].Value = newValue;	
 			}
+			bln_Result = true;
 			return bln_Result;
 		}
 		#endregion
