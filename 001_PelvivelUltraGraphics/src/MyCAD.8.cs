@@ -265,11 +265,13 @@ namespace Pelvivel.UltraGraphics
         {
             float kx = (float)(_Zoom * g.DpiX / 25.4), ky = (float)(_Zoom * g.DpiY / 25.4);
             string[] texts = { _PageHead, _PageFoot };
-            Font[] fonts = { _PageHeadFont ?? Font, _PageFootFont ?? Font };
+            Font[] fonts = { _PageHeadFont, _PageFootFont };
             MyAlignment[] aligns = { _PageHeadAlignment, _PageFootAlignment };
             for (int i = 0; i < 2; i++)
             {
                 if (string.IsNullOrEmpty(texts[i])) continue;
+                if (fonts[i] == null)
+                    fonts[i] = Font;
                 Font f = new Font(fonts[i].FontFamily, (float)(fonts[i].SizeInPoints * _Zoom), fonts[i].Style, GraphicsUnit.Point);
                 SizeF size = grp.MeasureString(texts[i], f);
                 float x = (_PageWidth * kx - size.Width) / 2;
@@ -297,7 +299,10 @@ namespace Pelvivel.UltraGraphics
             }
             else if (aShape is MyLine && !(aShape is MyLinkLine) && !(aShape is MyFreeLine))
             {
-                if (Math.Abs(dx) >= Math.Abs(dy)) toP.Y = fromP.Y; else toP.X = fromP.X;
+                if (Math.Abs(dx) >= Math.Abs(dy))
+                    toP.Y = fromP.Y;
+                else
+                    toP.X = fromP.X;
             }
         }
 

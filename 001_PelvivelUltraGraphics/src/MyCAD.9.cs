@@ -84,7 +84,10 @@ namespace Pelvivel.UltraGraphics
                         if (endShape == null) continue;
                         int e = k == 0 ? 0 : n, nb = k == 0 ? 1 : n - 1;
                         PointF lp = endShape.GetLinkPoint(k == 0 ? aLine.StartSpPtId : aLine.EndSpPtId);
-                        if (aLine.IsLineHV(p[e], p[nb]) == MyLinklineStyle.Horizontal) p[nb].Y = lp.Y; else p[nb].X = lp.X;
+                        if (aLine.IsLineHV(p[e], p[nb]) == MyLinklineStyle.Horizontal)
+                            p[nb].Y = lp.Y;
+                        else
+                            p[nb].X = lp.X;
                         p[e] = lp;
                     }
                     aLine.CenterPoint = aLine.ComputeCenterPoint();
@@ -170,33 +173,54 @@ namespace Pelvivel.UltraGraphics
 
         private void FlipIt(MyShape aShape, bool vertical)
         {
-            Func<PointF, float> at = p => vertical ? p.Y : p.X;
-            float min = at(aShape.ThePoints[0]), max = min;
-            foreach (PointF p in aShape.ThePoints) { min = Math.Min(min, at(p)); max = Math.Max(max, at(p)); }
-            Func<PointF, PointF> mirror = p => vertical ? new PointF(p.X, min + max - p.Y) : new PointF(min + max - p.X, p.Y);
-            void Flip(MyShape s)
+            float min = vertical ? aShape.ThePoints[0].Y : aShape.ThePoints[0].X;
+            float max = min;
+            for (int i = 1; i < aShape.GetPointsCount(); i++)
             {
-                if (!s.Lock)
-                {
-                    for (int i = 0; i < s.GetPointsCount(); i++) s.ThePoints[i] = mirror(s.ThePoints[i]);
-                    for (int i = 0; i < s.GetLinkPointsCount(); i++) s.LinkPoints[i] = mirror(s.LinkPoints[i]);
-                    s.TextOutPoint = mirror(s.TextOutPoint);
-                    if (s is MyRectangle && s.GetPointsCount() == 4)
-                    {
-                        int a = vertical ? 3 : 1, b = vertical ? 1 : 3;
-                        PointF t = s.ThePoints[0]; s.ThePoints[0] = s.ThePoints[a]; s.ThePoints[a] = t;
-                        t = s.ThePoints[b]; s.ThePoints[b] = s.ThePoints[2]; s.ThePoints[2] = t;
-                        s.Angle = -s.Angle;
-                    }
-                    s.CenterPoint = s.ComputeCenterPoint();
-                }
-                if (s.HasChildShapes())
-                    for (int i = 0; i < s.ChildShapesNo.Length; i++)
-                        Flip(MyShapes[s.ChildShapesNo[i]]);
+                float v = vertical ? aShape.ThePoints[i].Y : aShape.ThePoints[i].X;
+                min = Math.Min(min, v);
+                max = Math.Max(max, v);
             }
-            Flip(aShape);
+            FlipShapes(aShape, vertical, min, max);
             ChangeLinkShapes(aShape);
             Invalidate();
+        }
+
+        /// <summary>
+        /// Mirrors the shape and its descendants between min and max, along y when vertical and
+        /// along x otherwise. A locked shape stays, but its children are flipped.
+        /// </summary>
+        private void FlipShapes(MyShape aShape, bool vertical, float min, float max)
+        {
+            if (!aShape.Lock)
+            {
+                for (int i = 0; i < aShape.GetPointsCount(); i++) aShape.ThePoints[i] = FlipPoint(aShape.ThePoints[i], vertical, min, max);
+                for (int i = 0; i < aShape.GetLinkPointsCount(); i++) aShape.LinkPoints[i] = FlipPoint(aShape.LinkPoints[i], vertical, min, max);
+                aShape.TextOutPoint = FlipPoint(aShape.TextOutPoint, vertical, min, max);
+                if (aShape is MyRectangle && aShape.GetPointsCount() == 4)
+                {
+                    int a = vertical ? 3 : 1;
+                    int b = vertical ? 1 : 3;
+                    PointF t = aShape.ThePoints[0];
+                    aShape.ThePoints[0] = aShape.ThePoints[a];
+                    aShape.ThePoints[a] = t;
+                    t = aShape.ThePoints[b];
+                    aShape.ThePoints[b] = aShape.ThePoints[2];
+                    aShape.ThePoints[2] = t;
+                    aShape.Angle = -aShape.Angle;
+                }
+                aShape.CenterPoint = aShape.ComputeCenterPoint();
+            }
+            if (aShape.HasChildShapes())
+                for (int i = 0; i < aShape.ChildShapesNo.Length; i++)
+                    FlipShapes(MyShapes[aShape.ChildShapesNo[i]], vertical, min, max);
+        }
+
+        private PointF FlipPoint(PointF aPoint, bool vertical, float min, float max)
+        {
+            if (vertical)
+                return new PointF(aPoint.X, min + max - aPoint.Y);
+            return new PointF(min + max - aPoint.X, aPoint.Y);
         }
 
         /// <summary>
@@ -242,17 +266,32 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         private void GetRA1A2By3Points(PointF p1, PointF p2, PointF p3, PointF center, ref double r, ref double a1, ref double a2)
         {
-            double AngleOf(PointF p)
-            {
-                double a = Math.Atan2(Height - p.Y - center.Y, p.X - center.X) * 180 / Math.PI;
-                return a < 0 ? a + 360 : a;
-            }
             r = Math.Sqrt((p1.X - center.X) * (p1.X - center.X) + (Height - p1.Y - center.Y) * (Height - p1.Y - center.Y));
-            double s = AngleOf(p1), m = AngleOf(p2), e = AngleOf(p3);
+            double s = GetDXFAngle(p1, center);
+            double m = GetDXFAngle(p2, center);
+            double e = GetDXFAngle(p3, center);
             // Going counter-clockwise from p1, the arc reaches p2 before p3; otherwise it runs
             // counter-clockwise from p3 to p1.
-            if ((m - s + 360) % 360 < (e - s + 360) % 360) { a1 = s; a2 = e; }
-            else { a1 = e; a2 = s; }
+            if ((m - s + 360) % 360 < (e - s + 360) % 360)
+            {
+                a1 = s;
+                a2 = e;
+            }
+            else
+            {
+                a1 = e;
+                a2 = s;
+            }
+        }
+
+        /// <summary>
+        /// The angle of p about center as GetRA1A2By3Points needs it: p flipped to y up, in
+        /// degrees from the x axis, from 0 up to 360.
+        /// </summary>
+        private double GetDXFAngle(PointF p, PointF center)
+        {
+            double a = Math.Atan2(Height - p.Y - center.Y, p.X - center.X) * 180 / Math.PI;
+            return a < 0 ? a + 360 : a;
         }
 
         /// <summary>
@@ -353,7 +392,12 @@ namespace Pelvivel.UltraGraphics
                 br.ReadString();
                 br.ReadString();
                 // Background colour, width, height, ratio, unit type, background bitmap mode.
-                br.ReadInt32(); br.ReadInt32(); br.ReadInt32(); br.ReadDouble(); br.ReadByte(); br.ReadByte();
+                br.ReadInt32();
+                br.ReadInt32();
+                br.ReadInt32();
+                br.ReadDouble();
+                br.ReadByte();
+                br.ReadByte();
                 Bitmap bkgBitmap = null;
                 ReadBitmap(f, ref bkgBitmap);
                 if (bkgBitmap != null) bkgBitmap.Dispose();
@@ -462,28 +506,39 @@ namespace Pelvivel.UltraGraphics
             float ux = o[1].X - o[0].X, uy = o[1].Y - o[0].Y, vx = o[3].X - o[0].X, vy = o[3].Y - o[0].Y;
             float det = ux * vy - uy * vx;
             if (det == 0) return;
-            PointF Map(PointF p)
+            SizeChangeValueforChildShapes(aShape, o, n);
+        }
+
+        /// <summary>
+        /// Moves the descendants of aShape (locked ones stay) from the box of corners o to the box
+        /// of corners n, as SizeChangeValueforShapes describes.
+        /// </summary>
+        private void SizeChangeValueforChildShapes(MyShape aShape, PointF[] o, PointF[] n)
+        {
+            for (int i = 0; i < aShape.ChildShapesNo.Length; i++)
             {
-                float a = ((p.X - o[0].X) * vy - (p.Y - o[0].Y) * vx) / det;
-                float b = (ux * (p.Y - o[0].Y) - uy * (p.X - o[0].X)) / det;
-                return new PointF(n[0].X + a * (n[1].X - n[0].X) + b * (n[3].X - n[0].X), n[0].Y + a * (n[1].Y - n[0].Y) + b * (n[3].Y - n[0].Y));
-            }
-            void Follow(MyShape s)
-            {
-                for (int i = 0; i < s.ChildShapesNo.Length; i++)
+                MyShape c = MyShapes[aShape.ChildShapesNo[i]];
+                if (!c.Lock)
                 {
-                    MyShape c = MyShapes[s.ChildShapesNo[i]];
-                    if (!c.Lock)
-                    {
-                        for (int j = 0; j < c.GetPointsCount(); j++) c.ThePoints[j] = Map(c.ThePoints[j]);
-                        for (int j = 0; j < c.GetLinkPointsCount(); j++) c.LinkPoints[j] = Map(c.LinkPoints[j]);
-                        c.TextOutPoint = Map(c.TextOutPoint);
-                        c.CenterPoint = c.ComputeCenterPoint();
-                    }
-                    Follow(c);
+                    for (int j = 0; j < c.GetPointsCount(); j++) c.ThePoints[j] = GetPointInNewBox(c.ThePoints[j], o, n);
+                    for (int j = 0; j < c.GetLinkPointsCount(); j++) c.LinkPoints[j] = GetPointInNewBox(c.LinkPoints[j], o, n);
+                    c.TextOutPoint = GetPointInNewBox(c.TextOutPoint, o, n);
+                    c.CenterPoint = c.ComputeCenterPoint();
                 }
+                SizeChangeValueforChildShapes(c, o, n);
             }
-            Follow(aShape);
+        }
+
+        /// <summary>
+        /// p has the same place relative to corners 0, 1 and 3 of box n as it has in box o.
+        /// </summary>
+        private PointF GetPointInNewBox(PointF p, PointF[] o, PointF[] n)
+        {
+            float ux = o[1].X - o[0].X, uy = o[1].Y - o[0].Y, vx = o[3].X - o[0].X, vy = o[3].Y - o[0].Y;
+            float det = ux * vy - uy * vx;
+            float a = ((p.X - o[0].X) * vy - (p.Y - o[0].Y) * vx) / det;
+            float b = (ux * (p.Y - o[0].Y) - uy * (p.X - o[0].X)) / det;
+            return new PointF(n[0].X + a * (n[1].X - n[0].X) + b * (n[3].X - n[0].X), n[0].Y + a * (n[1].Y - n[0].Y) + b * (n[3].Y - n[0].Y));
         }
     }
 }

@@ -353,7 +353,11 @@ namespace Pelvivel.UltraGraphics
         protected PointF GetLeftTop()
         {
             PointF p = ThePoints[0];
-            for (int i = 1; i < GetPointsCount(); i++) { p.X = Math.Min(p.X, ThePoints[i].X); p.Y = Math.Min(p.Y, ThePoints[i].Y); }
+            for (int i = 1; i < GetPointsCount(); i++)
+            {
+                p.X = Math.Min(p.X, ThePoints[i].X);
+                p.Y = Math.Min(p.Y, ThePoints[i].Y);
+            }
             return p;
         }
 
@@ -370,7 +374,11 @@ namespace Pelvivel.UltraGraphics
         public PointF GetRightBottom()
         {
             PointF p = ThePoints[0];
-            for (int i = 1; i < GetPointsCount(); i++) { p.X = Math.Max(p.X, ThePoints[i].X); p.Y = Math.Max(p.Y, ThePoints[i].Y); }
+            for (int i = 1; i < GetPointsCount(); i++)
+            {
+                p.X = Math.Max(p.X, ThePoints[i].X);
+                p.Y = Math.Max(p.Y, ThePoints[i].Y);
+            }
             return p;
         }
 
@@ -387,12 +395,24 @@ namespace Pelvivel.UltraGraphics
             string result = "";
             switch (Owner.UnitType)
             {
-                case MyUnitType.Pixel: result = Math.Round(len, 2).ToString() + "Pixel(s)"; break;
-                case MyUnitType.Millimeter: result = Math.Round(inch * 25.4, 2).ToString() + "MM"; break;
-                case MyUnitType.Centimeter: result = Math.Round(inch * 25.4 / 10.0, 2).ToString() + "CM"; break;
-                case MyUnitType.Decimeter: result = Math.Round(inch * 25.4 / 100.0, 2).ToString() + "DM"; break;
-                case MyUnitType.Meter: result = Math.Round(inch * 25.4 / 1000.0, 2).ToString() + "M"; break;
-                case MyUnitType.Inch: result = Math.Round(inch, 2).ToString() + "Inch"; break;
+                case MyUnitType.Pixel:
+                    result = Math.Round(len, 2).ToString() + "Pixel(s)";
+                    break;
+                case MyUnitType.Millimeter:
+                    result = Math.Round(inch * 25.4, 2).ToString() + "MM";
+                    break;
+                case MyUnitType.Centimeter:
+                    result = Math.Round(inch * 25.4 / 10.0, 2).ToString() + "CM";
+                    break;
+                case MyUnitType.Decimeter:
+                    result = Math.Round(inch * 25.4 / 100.0, 2).ToString() + "DM";
+                    break;
+                case MyUnitType.Meter:
+                    result = Math.Round(inch * 25.4 / 1000.0, 2).ToString() + "M";
+                    break;
+                case MyUnitType.Inch:
+                    result = Math.Round(inch, 2).ToString() + "Inch";
+                    break;
             }//switch (Owner.UnitType) end
             return result;
         }
@@ -624,7 +644,7 @@ namespace Pelvivel.UltraGraphics
 
         /// <summary>
         /// Drawing mode for the XOR previews drawn straight on hdc, set by the owner the same way
-        /// as for its own previews. MyCAD's method is private, so it is reached by reflection.
+        /// as for its own previews. MyCAD's method is internal, so it is called directly.
         /// </summary>
         protected void SetDragResizeRotateMode(IntPtr hdc)
         {
@@ -711,27 +731,42 @@ namespace Pelvivel.UltraGraphics
         public virtual void SaveToVclStream(Stream fileStream)
         {
             BinaryWriter bw = new BinaryWriter(fileStream);
-            Action<string> ws = s => { byte[] b = System.Text.Encoding.Default.GetBytes(s); bw.Write(b.Length); bw.Write(b); };
-            Action<PointF> wp = p => { bw.Write((double)p.X); bw.Write((double)p.Y); };
-            Action<int[]> wn = a => { bw.Write(a.Length); foreach (int n in a) bw.Write(n); };
-            bw.Write(ShapeId); bw.Write(ShapeNo); bw.Write(ParentShapeNo); bw.Write(LayerId);
-            ws(Name); ws(Caption); ws(Info);
-            bw.Write(Convert.ToByte(CaptionShow)); bw.Write(Convert.ToByte(HotShow));
-            bw.Write(Convert.ToByte(Visible)); bw.Write(Convert.ToByte(Lock));
+            bw.Write(ShapeId);
+            bw.Write(ShapeNo);
+            bw.Write(ParentShapeNo);
+            bw.Write(LayerId);
+            WriteVclString(bw, Name);
+            WriteVclString(bw, Caption);
+            WriteVclString(bw, Info);
+            bw.Write(Convert.ToByte(CaptionShow));
+            bw.Write(Convert.ToByte(HotShow));
+            bw.Write(Convert.ToByte(Visible));
+            bw.Write(Convert.ToByte(Lock));
             bw.Write((double)Angle);
-            bw.Write(_Alpha); bw.Write(Convert.ToByte(_BrushShow));
-            bw.Write(ColorTranslator.ToWin32(Pen.Color)); bw.Write((int)Math.Round(Pen.Width)); bw.Write(Convert.ToByte(Pen.DashStyle));
+            bw.Write(_Alpha);
+            bw.Write(Convert.ToByte(_BrushShow));
+            bw.Write(ColorTranslator.ToWin32(Pen.Color));
+            bw.Write((int)Math.Round(Pen.Width));
+            bw.Write(Convert.ToByte(Pen.DashStyle));
             // Only a solid brush has a single colour; any other brush is written as black.
             bw.Write(Brush is SolidBrush ? ColorTranslator.ToWin32(((SolidBrush)Brush).Color) : 0);
-            ws(Font.Name); bw.Write((int)Math.Round(Font.Size)); bw.Write(Convert.ToByte(Font.Style));
+            WriteVclString(bw, Font.Name);
+            bw.Write((int)Math.Round(Font.Size));
+            bw.Write(Convert.ToByte(Font.Style));
             bw.Write(ThePoints.Length);
-            foreach (PointF p in ThePoints) wp(p);
+            for (int i = 0; i < ThePoints.Length; i++) WriteVclPoint(bw, ThePoints[i]);
             bw.Write(LinkPoints.Length);
-            foreach (PointF p in LinkPoints) wp(p);
-            wp(CenterPoint); wp(TextOutPoint);
-            wn(ChildShapesNo); wn(LinkShapesNo);
+            for (int i = 0; i < LinkPoints.Length; i++) WriteVclPoint(bw, LinkPoints[i]);
+            WriteVclPoint(bw, CenterPoint);
+            WriteVclPoint(bw, TextOutPoint);
+            WriteShapesNo(bw, ChildShapesNo);
+            WriteShapesNo(bw, LinkShapesNo);
             bw.Write(UserData.GetCount());
-            for (int i = 0; i < UserData.GetCount(); i++) { ws(UserData.GetKeyByNo(i)); ws(UserData.GetValueByKey(UserData.GetKeyByNo(i))); }
+            for (int i = 0; i < UserData.GetCount(); i++)
+            {
+                WriteVclString(bw, UserData.GetKeyByNo(i));
+                WriteVclString(bw, UserData.GetValueByKey(UserData.GetKeyByNo(i)));
+            }
             bw.Flush();
         }
 
@@ -747,24 +782,42 @@ namespace Pelvivel.UltraGraphics
         public virtual void SaveToStream(Stream fileStream)
         {
             BinaryWriter bw = new BinaryWriter(fileStream);
-            Action<PointF> wp = p => { bw.Write(p.X); bw.Write(p.Y); };
-            Action<int[]> wn = a => { bw.Write(a.Length); foreach (int n in a) bw.Write(n); };
-            bw.Write(ShapeId); bw.Write(ShapeNo); bw.Write(ParentShapeNo); bw.Write(LayerId);
-            bw.Write(Name); bw.Write(Caption); bw.Write(Info);
-            bw.Write(CaptionShow); bw.Write(HotShow); bw.Write(Visible); bw.Write(Lock);
+            bw.Write(ShapeId);
+            bw.Write(ShapeNo);
+            bw.Write(ParentShapeNo);
+            bw.Write(LayerId);
+            bw.Write(Name);
+            bw.Write(Caption);
+            bw.Write(Info);
+            bw.Write(CaptionShow);
+            bw.Write(HotShow);
+            bw.Write(Visible);
+            bw.Write(Lock);
             bw.Write(Angle);
-            bw.Write(_Alpha); bw.Write(_BrushShow);
-            bw.Write(Pen.Color.ToArgb()); bw.Write(Pen.Width); bw.Write(Convert.ToByte(Pen.DashStyle));
-            bw.Write(Brush.ToString()); bw.Write(Brush is SolidBrush ? ((SolidBrush)Brush).Color.ToArgb() : 0);
-            bw.Write(Font.Name); bw.Write(Font.Size); bw.Write(Convert.ToByte(Font.Style));
+            bw.Write(_Alpha);
+            bw.Write(_BrushShow);
+            bw.Write(Pen.Color.ToArgb());
+            bw.Write(Pen.Width);
+            bw.Write(Convert.ToByte(Pen.DashStyle));
+            bw.Write(Brush.ToString());
+            bw.Write(Brush is SolidBrush ? ((SolidBrush)Brush).Color.ToArgb() : 0);
+            bw.Write(Font.Name);
+            bw.Write(Font.Size);
+            bw.Write(Convert.ToByte(Font.Style));
             bw.Write(ThePoints.Length);
-            foreach (PointF p in ThePoints) wp(p);
+            for (int i = 0; i < ThePoints.Length; i++) WritePoint(bw, ThePoints[i]);
             bw.Write(LinkPoints.Length);
-            foreach (PointF p in LinkPoints) wp(p);
-            wp(CenterPoint); wp(TextOutPoint);
-            wn(ChildShapesNo); wn(LinkShapesNo);
+            for (int i = 0; i < LinkPoints.Length; i++) WritePoint(bw, LinkPoints[i]);
+            WritePoint(bw, CenterPoint);
+            WritePoint(bw, TextOutPoint);
+            WriteShapesNo(bw, ChildShapesNo);
+            WriteShapesNo(bw, LinkShapesNo);
             bw.Write(UserData.GetCount());
-            for (int i = 0; i < UserData.GetCount(); i++) { bw.Write(UserData.GetKeyByNo(i)); bw.Write(UserData.GetValueByKey(UserData.GetKeyByNo(i))); }
+            for (int i = 0; i < UserData.GetCount(); i++)
+            {
+                bw.Write(UserData.GetKeyByNo(i));
+                bw.Write(UserData.GetValueByKey(UserData.GetKeyByNo(i)));
+            }
             bw.Flush();
         }
 
@@ -778,49 +831,45 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         public virtual void SaveToDoc(XmlDocument document, XmlElement shape)
         {
-            Func<string, XmlElement, XmlElement> add = (n, parent) => { XmlElement e = document.CreateElement(n); parent.AppendChild(e); return e; };
-            Action<string, string> txt = (n, v) => add(n, shape).InnerText = v;
-            Func<Color, string> col = c => "#" + (c.ToArgb() & 0xFFFFFF).ToString("x6");
-            Action<XmlElement, PointF> pt = (e, p) => { e.SetAttribute("X", p.X.ToString("R")); e.SetAttribute("Y", p.Y.ToString("R")); };
-            txt("ShapeId", ShapeId.ToString());
-            txt("ShapeNo", ShapeNo.ToString());
-            txt("ParentShapeNo", ParentShapeNo.ToString());
-            txt("LayerId", LayerId.ToString());
-            txt("Name", Name);
-            txt("Caption", Caption);
-            txt("CaptionShow", CaptionShow.ToString());
-            txt("Info", Info);
-            txt("HotShow", HotShow.ToString());
-            txt("Visible", Visible.ToString());
-            txt("Lock", Lock.ToString());
-            txt("Angle", Angle.ToString("R"));
-            txt("Alpha", _Alpha.ToString());
-            txt("BrushShow", _BrushShow.ToString());
-            txt("PenColor", col(Pen.Color));
-            txt("PenWidth", Pen.Width.ToString("R"));
-            txt("PenStyle", Convert.ToByte(Pen.DashStyle).ToString());
-            XmlElement brush = add("Brush", shape);
+            AddTextElement(document, shape, "ShapeId", ShapeId.ToString());
+            AddTextElement(document, shape, "ShapeNo", ShapeNo.ToString());
+            AddTextElement(document, shape, "ParentShapeNo", ParentShapeNo.ToString());
+            AddTextElement(document, shape, "LayerId", LayerId.ToString());
+            AddTextElement(document, shape, "Name", Name);
+            AddTextElement(document, shape, "Caption", Caption);
+            AddTextElement(document, shape, "CaptionShow", CaptionShow.ToString());
+            AddTextElement(document, shape, "Info", Info);
+            AddTextElement(document, shape, "HotShow", HotShow.ToString());
+            AddTextElement(document, shape, "Visible", Visible.ToString());
+            AddTextElement(document, shape, "Lock", Lock.ToString());
+            AddTextElement(document, shape, "Angle", Angle.ToString("R"));
+            AddTextElement(document, shape, "Alpha", _Alpha.ToString());
+            AddTextElement(document, shape, "BrushShow", _BrushShow.ToString());
+            AddTextElement(document, shape, "PenColor", ColorToHtml(Pen.Color));
+            AddTextElement(document, shape, "PenWidth", Pen.Width.ToString("R"));
+            AddTextElement(document, shape, "PenStyle", Convert.ToByte(Pen.DashStyle).ToString());
+            XmlElement brush = document.CreateElement("Brush");
             brush.SetAttribute("ClassName", Brush.ToString());
-            if (Brush is SolidBrush) add("Color", brush).InnerText = col(((SolidBrush)Brush).Color);
-            txt("FontName", Font.Name);
-            txt("FontSize", Font.Size.ToString("R"));
-            txt("FontStyle", Convert.ToByte(Font.Style).ToString());
-            XmlElement points = add("Points", shape);
-            foreach (PointF p in ThePoints) pt(add("Point", points), p);
-            XmlElement linkPoints = add("LinkPoints", shape);
-            foreach (PointF p in LinkPoints) pt(add("Point", linkPoints), p);
-            pt(add("CenterPoint", shape), CenterPoint);
-            pt(add("TextOutPoint", shape), TextOutPoint);
-            XmlElement childs = add("ChildShapesNo", shape);
-            foreach (int n in ChildShapesNo) add("ShapeNo", childs).SetAttribute("Value", n.ToString());
-            XmlElement links = add("LinkShapesNo", shape);
-            foreach (int n in LinkShapesNo) add("ShapeNo", links).SetAttribute("Value", n.ToString());
-            XmlElement userData = add("UserData", shape);
+            shape.AppendChild(brush);
+            if (Brush is SolidBrush)
+                AddTextElement(document, brush, "Color", ColorToHtml(((SolidBrush)Brush).Color));
+            AddTextElement(document, shape, "FontName", Font.Name);
+            AddTextElement(document, shape, "FontSize", Font.Size.ToString("R"));
+            AddTextElement(document, shape, "FontStyle", Convert.ToByte(Font.Style).ToString());
+            AddPointsElement(document, shape, "Points", ThePoints);
+            AddPointsElement(document, shape, "LinkPoints", LinkPoints);
+            AddPointElement(document, shape, "CenterPoint", CenterPoint);
+            AddPointElement(document, shape, "TextOutPoint", TextOutPoint);
+            AddShapesNoElement(document, shape, "ChildShapesNo", ChildShapesNo);
+            AddShapesNoElement(document, shape, "LinkShapesNo", LinkShapesNo);
+            XmlElement userData = document.CreateElement("UserData");
+            shape.AppendChild(userData);
             for (int i = 0; i < UserData.GetCount(); i++)
             {
-                XmlElement record = add("Record", userData);
+                XmlElement record = document.CreateElement("Record");
                 record.SetAttribute("Key", UserData.GetKeyByNo(i));
                 record.SetAttribute("Value", UserData.GetValueByKey(UserData.GetKeyByNo(i)));
+                userData.AppendChild(record);
             }
         }
 
@@ -831,13 +880,20 @@ namespace Pelvivel.UltraGraphics
         public virtual void LoadFromStream(Stream fileStream)
         {
             BinaryReader br = new BinaryReader(fileStream);
-            Func<PointF> rp = () => new PointF(br.ReadSingle(), br.ReadSingle());
-            Func<int[]> rn = () => { int[] a = new int[br.ReadInt32()]; for (int i = 0; i < a.Length; i++) a[i] = br.ReadInt32(); return a; };
-            ShapeId = br.ReadInt32(); ShapeNo = br.ReadInt32(); ParentShapeNo = br.ReadInt32(); LayerId = br.ReadInt32();
-            Name = br.ReadString(); Caption = br.ReadString(); Info = br.ReadString();
-            CaptionShow = br.ReadBoolean(); HotShow = br.ReadBoolean(); Visible = br.ReadBoolean(); Lock = br.ReadBoolean();
+            ShapeId = br.ReadInt32();
+            ShapeNo = br.ReadInt32();
+            ParentShapeNo = br.ReadInt32();
+            LayerId = br.ReadInt32();
+            Name = br.ReadString();
+            Caption = br.ReadString();
+            Info = br.ReadString();
+            CaptionShow = br.ReadBoolean();
+            HotShow = br.ReadBoolean();
+            Visible = br.ReadBoolean();
+            Lock = br.ReadBoolean();
             Angle = br.ReadSingle();
-            _Alpha = br.ReadByte(); _BrushShow = br.ReadBoolean();
+            _Alpha = br.ReadByte();
+            _BrushShow = br.ReadBoolean();
             Pen = new Pen(Color.FromArgb(br.ReadInt32()), br.ReadSingle());
             Pen.DashStyle = (DashStyle)br.ReadByte();
             // Only a solid brush is restored; for any other type the current brush is kept.
@@ -846,11 +902,13 @@ namespace Pelvivel.UltraGraphics
             if (brushName == "System.Drawing.SolidBrush") Brush = new SolidBrush(Color.FromArgb(brushColor));
             Font = new Font(br.ReadString(), br.ReadSingle(), (FontStyle)br.ReadByte());
             ThePoints = new PointF[br.ReadInt32()];
-            for (int i = 0; i < ThePoints.Length; i++) ThePoints[i] = rp();
+            for (int i = 0; i < ThePoints.Length; i++) ThePoints[i] = ReadPoint(br);
             LinkPoints = new PointF[br.ReadInt32()];
-            for (int i = 0; i < LinkPoints.Length; i++) LinkPoints[i] = rp();
-            CenterPoint = rp(); TextOutPoint = rp();
-            ChildShapesNo = rn(); LinkShapesNo = rn();
+            for (int i = 0; i < LinkPoints.Length; i++) LinkPoints[i] = ReadPoint(br);
+            CenterPoint = ReadPoint(br);
+            TextOutPoint = ReadPoint(br);
+            ChildShapesNo = ReadShapesNo(br);
+            LinkShapesNo = ReadShapesNo(br);
             UserData.ClearAll();
             int count = br.ReadInt32();
             for (int i = 0; i < count; i++) UserData.AddKeyAndValue(br.ReadString(), br.ReadString());
@@ -864,27 +922,35 @@ namespace Pelvivel.UltraGraphics
         {
             BinaryReader br = new BinaryReader(fileStream);
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding(encoding);
-            Func<string> rs = () => enc.GetString(br.ReadBytes(br.ReadInt32()));
-            Func<PointF> rp = () => new PointF((float)br.ReadDouble(), (float)br.ReadDouble());
-            Func<int[]> rn = () => { int[] a = new int[br.ReadInt32()]; for (int i = 0; i < a.Length; i++) a[i] = br.ReadInt32(); return a; };
-            ShapeId = br.ReadInt32(); ShapeNo = br.ReadInt32(); ParentShapeNo = br.ReadInt32(); LayerId = br.ReadInt32();
-            Name = rs(); Caption = rs(); Info = rs();
-            CaptionShow = br.ReadByte() != 0; HotShow = br.ReadByte() != 0; Visible = br.ReadByte() != 0; Lock = br.ReadByte() != 0;
+            ShapeId = br.ReadInt32();
+            ShapeNo = br.ReadInt32();
+            ParentShapeNo = br.ReadInt32();
+            LayerId = br.ReadInt32();
+            Name = ReadVclString(br, enc);
+            Caption = ReadVclString(br, enc);
+            Info = ReadVclString(br, enc);
+            CaptionShow = br.ReadByte() != 0;
+            HotShow = br.ReadByte() != 0;
+            Visible = br.ReadByte() != 0;
+            Lock = br.ReadByte() != 0;
             Angle = (float)br.ReadDouble();
-            _Alpha = br.ReadByte(); _BrushShow = br.ReadByte() != 0;
+            _Alpha = br.ReadByte();
+            _BrushShow = br.ReadByte() != 0;
             Pen = new Pen(ColorTranslator.FromWin32(br.ReadInt32()), br.ReadInt32());
             Pen.DashStyle = (DashStyle)br.ReadByte();
             Brush = new SolidBrush(ColorTranslator.FromWin32(br.ReadInt32()));
-            Font = new Font(rs(), br.ReadInt32(), (FontStyle)br.ReadByte());
+            Font = new Font(ReadVclString(br, enc), br.ReadInt32(), (FontStyle)br.ReadByte());
             ThePoints = new PointF[br.ReadInt32()];
-            for (int i = 0; i < ThePoints.Length; i++) ThePoints[i] = rp();
+            for (int i = 0; i < ThePoints.Length; i++) ThePoints[i] = ReadVclPoint(br);
             LinkPoints = new PointF[br.ReadInt32()];
-            for (int i = 0; i < LinkPoints.Length; i++) LinkPoints[i] = rp();
-            CenterPoint = rp(); TextOutPoint = rp();
-            ChildShapesNo = rn(); LinkShapesNo = rn();
+            for (int i = 0; i < LinkPoints.Length; i++) LinkPoints[i] = ReadVclPoint(br);
+            CenterPoint = ReadVclPoint(br);
+            TextOutPoint = ReadVclPoint(br);
+            ChildShapesNo = ReadShapesNo(br);
+            LinkShapesNo = ReadShapesNo(br);
             UserData.ClearAll();
             int count = br.ReadInt32();
-            for (int i = 0; i < count; i++) UserData.AddKeyAndValue(rs(), rs());
+            for (int i = 0; i < count; i++) UserData.AddKeyAndValue(ReadVclString(br, enc), ReadVclString(br, enc));
         }
 
         /// <summary>
@@ -893,66 +959,229 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         public virtual void LoadFromDoc(XmlNode shape)
         {
-            Func<XmlNode, PointF> rp = n => new PointF(Convert.ToSingle(n.Attributes["X"].Value), Convert.ToSingle(n.Attributes["Y"].Value));
             string fontName = Font.Name;
             float fontSize = Font.Size;
             FontStyle fontStyle = Font.Style;
             Pen = (Pen)Pen.Clone();
-            foreach (XmlNode node in shape.ChildNodes)
+            XmlNodeList shapeChild = shape.ChildNodes;
+            for (int j = 0; j < shapeChild.Count; j++)
             {
+                XmlNode node = shapeChild.Item(j);
                 string text = node.InnerText;
                 XmlNodeList items = node.ChildNodes;
                 switch (node.Name)
                 {
-                    case "ShapeId": ShapeId = Convert.ToInt32(text); break;
-                    case "ShapeNo": ShapeNo = Convert.ToInt32(text); break;
-                    case "ParentShapeNo": ParentShapeNo = Convert.ToInt32(text); break;
-                    case "LayerId": LayerId = Convert.ToInt32(text); break;
-                    case "Name": Name = text; break;
-                    case "Caption": Caption = text; break;
-                    case "CaptionShow": CaptionShow = Convert.ToBoolean(text); break;
-                    case "Info": Info = text; break;
-                    case "HotShow": HotShow = Convert.ToBoolean(text); break;
-                    case "Visible": Visible = Convert.ToBoolean(text); break;
-                    case "Lock": Lock = Convert.ToBoolean(text); break;
-                    case "Angle": Angle = Convert.ToSingle(text); break;
-                    case "Alpha": _Alpha = Convert.ToByte(text); break;
-                    case "BrushShow": _BrushShow = Convert.ToBoolean(text); break;
-                    case "PenColor": Pen.Color = ColorTranslator.FromHtml(text); break;
-                    case "PenWidth": Pen.Width = Convert.ToSingle(text); break;
-                    case "PenStyle": Pen.DashStyle = (DashStyle)Convert.ToByte(text); break;
+                    case "ShapeId":
+                        ShapeId = Convert.ToInt32(text);
+                        break;
+                    case "ShapeNo":
+                        ShapeNo = Convert.ToInt32(text);
+                        break;
+                    case "ParentShapeNo":
+                        ParentShapeNo = Convert.ToInt32(text);
+                        break;
+                    case "LayerId":
+                        LayerId = Convert.ToInt32(text);
+                        break;
+                    case "Name":
+                        Name = text;
+                        break;
+                    case "Caption":
+                        Caption = text;
+                        break;
+                    case "CaptionShow":
+                        CaptionShow = Convert.ToBoolean(text);
+                        break;
+                    case "Info":
+                        Info = text;
+                        break;
+                    case "HotShow":
+                        HotShow = Convert.ToBoolean(text);
+                        break;
+                    case "Visible":
+                        Visible = Convert.ToBoolean(text);
+                        break;
+                    case "Lock":
+                        Lock = Convert.ToBoolean(text);
+                        break;
+                    case "Angle":
+                        Angle = Convert.ToSingle(text);
+                        break;
+                    case "Alpha":
+                        _Alpha = Convert.ToByte(text);
+                        break;
+                    case "BrushShow":
+                        _BrushShow = Convert.ToBoolean(text);
+                        break;
+                    case "PenColor":
+                        Pen.Color = ColorTranslator.FromHtml(text);
+                        break;
+                    case "PenWidth":
+                        Pen.Width = Convert.ToSingle(text);
+                        break;
+                    case "PenStyle":
+                        Pen.DashStyle = (DashStyle)Convert.ToByte(text);
+                        break;
                     case "Brush":
                         if (node.Attributes["ClassName"].Value == "System.Drawing.SolidBrush" && node["Color"] != null)
                             Brush = new SolidBrush(ColorTranslator.FromHtml(node["Color"].InnerText));
                         break;
-                    case "FontName": fontName = text; break;
-                    case "FontSize": fontSize = Convert.ToSingle(text); break;
-                    case "FontStyle": fontStyle = (FontStyle)Convert.ToByte(text); break;
+                    case "FontName":
+                        fontName = text;
+                        break;
+                    case "FontSize":
+                        fontSize = Convert.ToSingle(text);
+                        break;
+                    case "FontStyle":
+                        fontStyle = (FontStyle)Convert.ToByte(text);
+                        break;
                     case "Points":
-                        ThePoints = new PointF[items.Count];
-                        for (int i = 0; i < items.Count; i++) ThePoints[i] = rp(items[i]);
+                        ThePoints = ReadPoints(items);
                         break;
                     case "LinkPoints":
-                        LinkPoints = new PointF[items.Count];
-                        for (int i = 0; i < items.Count; i++) LinkPoints[i] = rp(items[i]);
+                        LinkPoints = ReadPoints(items);
                         break;
-                    case "CenterPoint": CenterPoint = rp(node); break;
-                    case "TextOutPoint": TextOutPoint = rp(node); break;
+                    case "CenterPoint":
+                        CenterPoint = ReadPoint(node);
+                        break;
+                    case "TextOutPoint":
+                        TextOutPoint = ReadPoint(node);
+                        break;
                     case "ChildShapesNo":
-                        ChildShapesNo = new int[items.Count];
-                        for (int i = 0; i < items.Count; i++) ChildShapesNo[i] = Convert.ToInt32(items[i].Attributes["Value"].Value);
+                        ChildShapesNo = ReadShapesNo(items);
                         break;
                     case "LinkShapesNo":
-                        LinkShapesNo = new int[items.Count];
-                        for (int i = 0; i < items.Count; i++) LinkShapesNo[i] = Convert.ToInt32(items[i].Attributes["Value"].Value);
+                        LinkShapesNo = ReadShapesNo(items);
                         break;
                     case "UserData":
                         UserData.ClearAll();
-                        foreach (XmlNode record in items) UserData.AddKeyAndValue(record.Attributes["Key"].Value, record.Attributes["Value"].Value);
+                        for (int i = 0; i < items.Count; i++) UserData.AddKeyAndValue(items[i].Attributes["Key"].Value, items[i].Attributes["Value"].Value);
                         break;
                 }
             }
             Font = new Font(fontName, fontSize, fontStyle);
+        }
+
+        /// <summary>
+        /// Helpers of the save and load methods. A VCL string is an Int32 byte count and the bytes
+        /// in the system code page; a VCL point is two Doubles, a point of the current format two
+        /// Singles; shape numbers are an Int32 count and the Int32s.
+        /// </summary>
+        private void WriteVclString(BinaryWriter bw, string text)
+        {
+            byte[] bytes = System.Text.Encoding.Default.GetBytes(text);
+            bw.Write(bytes.Length);
+            bw.Write(bytes);
+        }
+
+        private void WriteVclPoint(BinaryWriter bw, PointF aPoint)
+        {
+            bw.Write((double)aPoint.X);
+            bw.Write((double)aPoint.Y);
+        }
+
+        private void WritePoint(BinaryWriter bw, PointF aPoint)
+        {
+            bw.Write(aPoint.X);
+            bw.Write(aPoint.Y);
+        }
+
+        private void WriteShapesNo(BinaryWriter bw, int[] shapesNo)
+        {
+            bw.Write(shapesNo.Length);
+            for (int i = 0; i < shapesNo.Length; i++) bw.Write(shapesNo[i]);
+        }
+
+        private string ReadVclString(BinaryReader br, System.Text.Encoding enc)
+        {
+            int count = br.ReadInt32();
+            return enc.GetString(br.ReadBytes(count));
+        }
+
+        private PointF ReadVclPoint(BinaryReader br)
+        {
+            double x = br.ReadDouble();
+            double y = br.ReadDouble();
+            return new PointF((float)x, (float)y);
+        }
+
+        private PointF ReadPoint(BinaryReader br)
+        {
+            float x = br.ReadSingle();
+            float y = br.ReadSingle();
+            return new PointF(x, y);
+        }
+
+        private int[] ReadShapesNo(BinaryReader br)
+        {
+            int[] shapesNo = new int[br.ReadInt32()];
+            for (int i = 0; i < shapesNo.Length; i++) shapesNo[i] = br.ReadInt32();
+            return shapesNo;
+        }
+
+        /// <summary>
+        /// Helpers of SaveToDoc and LoadFromDoc: a field as the text of its own element, a colour
+        /// as "#rrggbb", a point as X and Y attributes, points as Point children and shape numbers
+        /// as ShapeNo children with a Value attribute.
+        /// </summary>
+        private void AddTextElement(XmlDocument document, XmlElement parent, string name, string text)
+        {
+            XmlElement element = document.CreateElement(name);
+            element.InnerText = text;
+            parent.AppendChild(element);
+        }
+
+        private string ColorToHtml(Color aColor)
+        {
+            return "#" + (aColor.ToArgb() & 0xFFFFFF).ToString("x6");
+        }
+
+        private void AddPointElement(XmlDocument document, XmlElement parent, string name, PointF aPoint)
+        {
+            XmlElement element = document.CreateElement(name);
+            element.SetAttribute("X", aPoint.X.ToString("R"));
+            element.SetAttribute("Y", aPoint.Y.ToString("R"));
+            parent.AppendChild(element);
+        }
+
+        private void AddPointsElement(XmlDocument document, XmlElement parent, string name, PointF[] points)
+        {
+            XmlElement element = document.CreateElement(name);
+            parent.AppendChild(element);
+            for (int i = 0; i < points.Length; i++) AddPointElement(document, element, "Point", points[i]);
+        }
+
+        private void AddShapesNoElement(XmlDocument document, XmlElement parent, string name, int[] shapesNo)
+        {
+            XmlElement element = document.CreateElement(name);
+            parent.AppendChild(element);
+            for (int i = 0; i < shapesNo.Length; i++)
+            {
+                XmlElement shapeNo = document.CreateElement("ShapeNo");
+                shapeNo.SetAttribute("Value", shapesNo[i].ToString());
+                element.AppendChild(shapeNo);
+            }
+        }
+
+        private PointF ReadPoint(XmlNode node)
+        {
+            float x = Convert.ToSingle(node.Attributes["X"].Value);
+            float y = Convert.ToSingle(node.Attributes["Y"].Value);
+            return new PointF(x, y);
+        }
+
+        private PointF[] ReadPoints(XmlNodeList items)
+        {
+            PointF[] points = new PointF[items.Count];
+            for (int i = 0; i < items.Count; i++) points[i] = ReadPoint(items[i]);
+            return points;
+        }
+
+        private int[] ReadShapesNo(XmlNodeList items)
+        {
+            int[] shapesNo = new int[items.Count];
+            for (int i = 0; i < items.Count; i++) shapesNo[i] = Convert.ToInt32(items[i].Attributes["Value"].Value);
+            return shapesNo;
         }
 
         /// <summary>
@@ -973,14 +1202,26 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         public void AssignWithoutRelation(MyShape aShape)
         {
-            ShapeId = aShape.ShapeId; ShapeNo = aShape.ShapeNo; LayerId = aShape.LayerId;
-            Name = aShape.Name; Caption = aShape.Caption; CaptionShow = aShape.CaptionShow; Info = aShape.Info;
-            HotShow = aShape.HotShow; Visible = aShape.Visible; Lock = aShape.Lock; Angle = aShape.Angle;
-            _Alpha = aShape._Alpha; _BrushShow = aShape._BrushShow;
-            Pen = (Pen)aShape.Pen.Clone(); Brush = (Brush)aShape.Brush.Clone(); Font = (Font)aShape.Font.Clone();
+            ShapeId = aShape.ShapeId;
+            ShapeNo = aShape.ShapeNo;
+            LayerId = aShape.LayerId;
+            Name = aShape.Name;
+            Caption = aShape.Caption;
+            CaptionShow = aShape.CaptionShow;
+            Info = aShape.Info;
+            HotShow = aShape.HotShow;
+            Visible = aShape.Visible;
+            Lock = aShape.Lock;
+            Angle = aShape.Angle;
+            _Alpha = aShape._Alpha;
+            _BrushShow = aShape._BrushShow;
+            Pen = (Pen)aShape.Pen.Clone();
+            Brush = (Brush)aShape.Brush.Clone();
+            Font = (Font)aShape.Font.Clone();
             ThePoints = (PointF[])aShape.ThePoints.Clone();
             LinkPoints = (PointF[])aShape.LinkPoints.Clone();
-            CenterPoint = aShape.CenterPoint; TextOutPoint = aShape.TextOutPoint;
+            CenterPoint = aShape.CenterPoint;
+            TextOutPoint = aShape.TextOutPoint;
             UserData.Assign(aShape.UserData);
         }
     }
