@@ -11,22 +11,27 @@ namespace Pelvivel.UltraGraphics.Example
     /// </summary>
     public class ExampleForm : Form
     {
+        private MyCAD cad;
+        private ComboBox drawType;
+
         public ExampleForm()
         {
             Text = "MyCAD example";
             ClientSize = new Size(900, 700);
-            MyCAD cad = new MyCAD();
+            cad = new MyCAD();
             Panel page = new Panel();
             page.Dock = DockStyle.Fill;
             page.AutoScroll = true;
             page.Controls.Add(cad);
-            ComboBox drawType = new ComboBox();
+            drawType = new ComboBox();
             drawType.DropDownStyle = ComboBoxStyle.DropDownList;
-            drawType.Items.AddRange(Array.ConvertAll((MyDrawType[])Enum.GetValues(typeof(MyDrawType)), t => (object)t));
+            MyDrawType[] drawTypes = (MyDrawType[])Enum.GetValues(typeof(MyDrawType));
+            for (int i = 0; i < drawTypes.Length; i++)
+                drawType.Items.Add(drawTypes[i]);
             drawType.SelectedItem = cad.DrawType;
-            drawType.SelectedIndexChanged += delegate { cad.DrawType = (MyDrawType)drawType.SelectedItem; };
+            drawType.SelectedIndexChanged += new EventHandler(drawType_SelectedIndexChanged);
             // raised just before the control goes back to Selecting
-            cad.DrawTypeToSelecting += delegate { drawType.SelectedItem = MyDrawType.Selecting; };
+            cad.DrawTypeToSelecting += new DrawTypeToSelectingEventHandler(cad_DrawTypeToSelecting);
             Label labelXY = new Label();
             labelXY.AutoSize = true;
             Label labelValue = new Label();
@@ -39,6 +44,16 @@ namespace Pelvivel.UltraGraphics.Example
             bar.Controls.AddRange(new Control[] { drawType, labelXY, labelValue });
             Controls.Add(page);
             Controls.Add(bar);
+        }
+
+        private void drawType_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            cad.DrawType = (MyDrawType)drawType.SelectedItem;
+        }
+
+        private void cad_DrawTypeToSelecting(object sender)
+        {
+            drawType.SelectedItem = MyDrawType.Selecting;
         }
 
         [STAThread]
