@@ -91,6 +91,8 @@ public class ComTests
             Assert.True(com.GetPageHeadFontUnderline());
             Assert.False(com.GetPageHeadFontStrikeout());
             Assert.Equal(footBefore, com.GetPageFootFontName() + com.GetPageFootFontSize() + com.GetPageFootFontStyle());
+            com.SetPageHeadFontStyle(2);
+            Assert.Equal(2, com.GetPageHeadFontStyle());
 
             com.PageHead = "head";
             Assert.True(com.SaveFile(name));

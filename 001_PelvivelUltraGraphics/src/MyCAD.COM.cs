@@ -196,14 +196,12 @@ namespace Pelvivel.UltraGraphics
 
 		private static Font SetStyleCode(Font aFont, byte fontStyle)
 		{
-			// As SetFontStyle: codes 0 to 2 add to the current style, 3 replaces it, others do
-			// nothing.
-			FontStyle tmpFS = aFont.Style;
+			// As SetFontStyle: each code replaces the style, others do nothing.
 			switch (fontStyle)
 			{
-				case 0: return new Font(aFont.FontFamily, aFont.Size, tmpFS | FontStyle.Regular);
-				case 1: return new Font(aFont.FontFamily, aFont.Size, tmpFS | FontStyle.Bold);
-				case 2: return new Font(aFont.FontFamily, aFont.Size, tmpFS | FontStyle.Italic);
+				case 0: return new Font(aFont.FontFamily, aFont.Size, FontStyle.Regular);
+				case 1: return new Font(aFont.FontFamily, aFont.Size, FontStyle.Bold);
+				case 2: return new Font(aFont.FontFamily, aFont.Size, FontStyle.Italic);
 				case 3: return new Font(aFont.FontFamily, aFont.Size, FontStyle.Bold | FontStyle.Italic);
 			}
 			return aFont;
