@@ -194,10 +194,16 @@ public class EditTests
             Assert.Equal(line2.ShapeId, cad.IsLinked(p2, q2));
             cad.ShapeMove(p2, 0, 30);
             Assert.Equal(new PointF(444, 454), line2.ThePoints[0]);
+            // p alone, with two links to shapes not copied: the copy lists neither.
+            MyShape r = S(cad, Rect(cad, 400, 600, 40, 40));
+            p.AddLinkPoint(new PointF(420, 440));
+            r.AddLinkPoint(new PointF(420, 600));
+            cad.CreateLink("m", p, 1, r, 0);
+            n = cad.GetShapesCount();
             Select(cad, p.ShapeId);
             cad.Copy();
             cad.Paste();
-            Assert.Empty(cad.GetShapeByNo(n + 3).LinkShapesNo);
+            Assert.Empty(cad.GetShapeByNo(n).LinkShapesNo);
         });
     }
 

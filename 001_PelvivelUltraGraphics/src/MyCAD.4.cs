@@ -38,7 +38,7 @@ namespace Pelvivel.UltraGraphics
 			{
 				if (MemShapes[i].HasLinkShapes())
 				{
-					for(j =0; j< MemShapes[i].LinkShapesNo.Length;j++)
+					for (j = MemShapes[i].LinkShapesNo.Length - 1; j >= 0; j--)
 					{
 						// Entries in a copied shape's link list that point to a shape that was not
 						// copied are removed before cloning.
