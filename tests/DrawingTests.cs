@@ -294,4 +294,18 @@ public class DrawingTests
             Assert.Equal(Pts(400, 300, 500, 400, 400, 400, 400, 300), cad.GetShapeById(q).ThePoints);
         });
     }
+
+    [Fact]
+    public void LongArrowIsDrawnWhenZoomedIn()
+    {
+        Run(cad =>
+        {
+            MyLine line = (MyLine)cad.GetShapeById(cad.AddShapeByCode(cad, "l", MyDrawType.Line, Pts(10, 10, 200, 10), 0, ""));
+            line.ArrowStyle = MyArrowStyle.Double;
+            line.ArrowLength = 100;
+            cad.Zoom = 3; // the zoomed length, 300, does not fit in a byte
+            using (Bitmap bmp = new Bitmap(700, 100))
+            using (Graphics g = Graphics.FromImage(bmp)) line.Draw(g);
+        });
+    }
 }

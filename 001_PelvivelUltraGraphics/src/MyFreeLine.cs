@@ -36,7 +36,7 @@ namespace Pelvivel.UltraGraphics
 
             if (Owner.HotShow)
             {
-                grp.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.Red), bounds);
+                grp.DrawRectangle(System.Drawing.Pens.Red, bounds);
             }
         }
 

@@ -41,7 +41,7 @@ namespace Pelvivel.UltraGraphics
             }
             set
             {
-                if (value < 1 && value > 360)
+                if (value < 1 || value > 360)
                     throw new ArgumentOutOfRangeException("Arrow angle must be greater than or equal to 1 and be smaller than or equal to 359");
                 _ArrowAngle = value;
                 Owner.Invalidate();
@@ -83,7 +83,7 @@ namespace Pelvivel.UltraGraphics
             }
             set
             {
-                if (value < 0 && value > 80)
+                if (value < 0 || value > 80)
                     throw new ArgumentOutOfRangeException("Arrow offset must be greater than or equal to 1 and be smaller than or equal 80");
                 _ArrowOffset = value;
                 Owner.Invalidate();
@@ -521,7 +521,7 @@ namespace Pelvivel.UltraGraphics
         /// from a at u and u + 2g, which is g either side of the line. The X and Y signs come from
         /// which side of a the point b lies on.
         /// </summary>
-        private TwoPoint GetTriangle(PointF a, PointF b, float angle, byte l)
+        private TwoPoint GetTriangle(PointF a, PointF b, float angle, int l)
         {
             TwoPoint Temp;
             PointF Temp1 = new PointF(0, 0);
@@ -634,9 +634,9 @@ namespace Pelvivel.UltraGraphics
             TwoPoint pt;
             // The tip is pulled in by ArrowOffset before the wings are built around it.
             a = SplitLine(a, b, this._ArrowOffset).m;
-            // ArrowAngle goes to radians. Convert.ToByte rounds the zoomed length and throws
-            // OverflowException above 255, for example length 100 at zoom 3.
-            pt = GetTriangle(a, b, Convert.ToSingle(ArrowAngle * Math.PI / 180), Convert.ToByte(_ArrowLength * Owner.Zoom));
+            // ArrowAngle goes to radians. Convert.ToInt32 rounds the zoomed length, so length 100
+            // at zoom 3 gives 300.
+            pt = GetTriangle(a, b, Convert.ToSingle(ArrowAngle * Math.PI / 180), Convert.ToInt32(_ArrowLength * Owner.Zoom));
             tr[0] = a;
             tr[1] = pt.m;
             tr[2] = pt.n;

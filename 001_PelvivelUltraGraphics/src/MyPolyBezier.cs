@@ -171,7 +171,7 @@ public class MyPolyBezier : MyShape
                 var i = 2;
                 while (i < GetPointsCount() - 2)
                 {
-                    grp.DrawLine(new Pen(Color.Gray, 1), GetPointInZoom(i), GetPointInZoom(i + 2));
+                    grp.DrawLine(Pens.Gray, GetPointInZoom(i), GetPointInZoom(i + 2));
                     i += 3;
                 }
             }

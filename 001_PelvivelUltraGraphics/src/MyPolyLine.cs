@@ -379,7 +379,8 @@ namespace Pelvivel.UltraGraphics
 
             if (this != aShape)
             {
-                // The cast assumes aShape is a MyRuleLine; the UserInfo text is not copied here.
+                // The cast assumes aShape is a MyRuleLine.
+                this._UserInfo = (aShape as MyRuleLine).UserInfo;
                 this._ShowUserInfo = (aShape as MyRuleLine).ShowUserInfo;
                 this._TickStyle = (aShape as MyRuleLine).TickStyle;
             }
@@ -487,11 +488,11 @@ namespace Pelvivel.UltraGraphics
 
             this._TickStyle = (MyTickStyle)aStream.ReadByte();
 
-            // The info text must be read through so the stream ends after this shape and the next
-            // shape is read from the right spot.
+            // The info text is read through, so the next shape is read from the right spot.
             int nInfoCount = aStream.ReadInt32();
             char[] chrTemp = new char[nInfoCount];
             for (int i = 0; i < nInfoCount; i++) chrTemp[i] = aStream.ReadChar();
+            this._UserInfo = new string(chrTemp);
         }
         /// <summary>
         /// Draw the shape.
@@ -591,7 +592,7 @@ namespace Pelvivel.UltraGraphics
             ptInfo = RotateAPoint(ptInfo, GetCenterPointInZoom(), fR);
             // The transform is backed up because translate and rotate change the shared Graphics
             // for all shapes drawn after this one.
-            System.Drawing.Drawing2D.Matrix aMatrix = (System.Drawing.Drawing2D.Matrix)grp.Transform.Clone();   //备份矩阵
+            System.Drawing.Drawing2D.Matrix aMatrix = grp.Transform;   //备份矩阵
             grp.TranslateTransform(ptInfo.X, ptInfo.Y);
             grp.RotateTransform(Convert.ToSingle(fR * 180 / Math.PI));
             //文本颜色
@@ -599,6 +600,7 @@ namespace Pelvivel.UltraGraphics
             SolidBrush aBrush = new SolidBrush(Color.Black);
             if (Brush is System.Drawing.SolidBrush)
             {
+                aBrush.Dispose();
                 aBrush = (System.Drawing.SolidBrush)Brush.Clone();
                 aBrush.Color = Color.FromArgb(_Alpha, aBrush.Color);
             }
@@ -611,6 +613,7 @@ namespace Pelvivel.UltraGraphics
             aBrush.Dispose();
             infoFont.Dispose();
             grp.Transform = aMatrix; //还原矩阵
+            aMatrix.Dispose();
             aPen.Dispose();
         }
 

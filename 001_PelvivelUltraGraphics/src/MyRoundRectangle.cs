@@ -74,7 +74,7 @@ namespace Pelvivel.UltraGraphics
 
 			//0,0으로 이동된 좌표를 가지고 원을 구함
 			Rectangle lR = new System.Drawing.Rectangle(PointsInt[0].X, PointsInt[0].Y, PointsInt[1].X - PointsInt[0].X, PointsInt[2].Y - PointsInt[1].Y);
-			System.Drawing.Drawing2D.GraphicsPath lPath = new GraphicsPath();
+			System.Drawing.Drawing2D.GraphicsPath lPath = null;
 
 			// When zoomed out, the radius scales with zoom but never goes below 1. Worked example:
 			// zoom 0.5 gives 8, and zoom 0.05 gives 0.8, which becomes 1. At zoom 1 or more, the
@@ -102,7 +102,7 @@ namespace Pelvivel.UltraGraphics
 			Pen lPen = (Pen)Pen.Clone();
 			lPen.Color = Color.FromArgb((int)_Alpha, lPen.Color);
 
-			System.Drawing.Drawing2D.Matrix lOldPath = grp.Transform.Clone();
+			System.Drawing.Drawing2D.Matrix lOldPath = grp.Transform;
 			grp.TranslateTransform(diffOrigin.X, diffOrigin.Y);
 			// Angle is in radians, while RotateTransform takes degrees.
 			grp.RotateTransform(Convert.ToSingle(Angle * 180.0 / Math.PI));
@@ -135,6 +135,8 @@ namespace Pelvivel.UltraGraphics
 
 			// Restores the matrix so that DrawInfo and later shapes are drawn untransformed.
 			grp.Transform = lOldPath;//Matrix 복원
+			lOldPath.Dispose();
+			lPath.Dispose();
 			lPen.Dispose();
             
 			PointsInt = (Point[])Redim(PointsInt, 0);

@@ -189,7 +189,7 @@ namespace Pelvivel.UltraGraphics
                 // The un-rotated anchor is rotated back, then the text is drawn at the origin of a
                 // translated and rotated transform so the glyphs follow the shape's angle.
                 aPoint = Point.Round(this.RotateAPoint(aPoint, this.GetCenterPointInZoom(), this.Angle));
-                System.Drawing.Drawing2D.Matrix transform = grp.Transform.Clone();
+                System.Drawing.Drawing2D.Matrix transform = grp.Transform;
                 grp.TranslateTransform(aPoint.X, aPoint.Y);
                 grp.RotateTransform(System.Convert.ToSingle((this.Angle * 180 / Math.PI)));
                 // The font is scaled by the zoom, so text grows with the drawing.
@@ -210,6 +210,7 @@ namespace Pelvivel.UltraGraphics
                 
                 aFont.Dispose();
                 grp.Transform = transform;
+                transform.Dispose();
             }
             lines = (string[])MyShape.Redim(lines, 0);
             textLines = (string[])MyShape.Redim(textLines, 0);
