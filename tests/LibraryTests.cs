@@ -89,6 +89,13 @@ public class LibraryTests
             Assert.IsType<MyLinkPoint>(shapes[1]);
             Assert.Empty(links);
             Assert.Null(Get(back, "C", false, out links, out data, out size));
+            // an earlier current-format tag is no old layout, and the check leaves the file closed
+            byte[] bytes = File.ReadAllBytes(file);
+            Encoding.ASCII.GetBytes("TCADLIBXP.NET200704").CopyTo(bytes, 1);
+            File.WriteAllBytes(file, bytes);
+            back.IsOldLibraryFile(file);
+            Assert.Equal(new[] { "A", "B" }, Names(back));
+            Assert.True(back.LoadFromFile(file));
         }
         finally { form.Dispose(); Directory.Delete(dir, true); }
     }

@@ -106,6 +106,8 @@ public class NETConfigTests
             string text = Field<RichTextBox>(form, "richTextBox1").Text;
             Assert.Contains("Name=\"Extended_Zone\"", text);
             Assert.Equal(File.ReadAllText(Policy(windows, "v2.0.50727")), text);
+            // the 1.1 policy's writer is closed: the file opens for sole use
+            File.Open(Policy(windows, "v1.1.4322"), FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
 
             Assert.Equal(new[] { "Finished." }, Click(form, "btnSearch"));
             AssertExtendedOnce(Policy(windows, "v1.1.4322"));

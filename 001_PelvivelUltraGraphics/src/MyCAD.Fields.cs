@@ -490,7 +490,7 @@ namespace Pelvivel.UltraGraphics{
         public byte SnapPixel {
             get { return _SnapPixel; }
             set {
-                if (value < 1 && (value >= _GridWidth && value >= _GridHeight)) throw new ArgumentOutOfRangeException("Snap pixel must be greater than or equal to 1 and smaller than grid width and grid height");
+                if (value < 1 || value >= _GridWidth || value >= _GridHeight) throw new ArgumentOutOfRangeException("Snap pixel must be greater than or equal to 1 and smaller than grid width and grid height");
                 _SnapPixel = value;
             }
         }
@@ -563,7 +563,7 @@ namespace Pelvivel.UltraGraphics{
         public byte Alpha {
             get { return _Alpha; }
             set {
-                if (value < 1 && value > 255) throw new ArgumentOutOfRangeException("Alpha length must be greater than 0 and less than 256");
+                if (value < 1 || value > 255) throw new ArgumentOutOfRangeException("Alpha length must be greater than 0 and less than 256");
                 _Alpha = value;
             }
         }
@@ -587,7 +587,7 @@ namespace Pelvivel.UltraGraphics{
         public int ArrowAngle {
             get { return _ArrowAngle; }
             set {
-                if (value < 1 && value > 360) throw new ArgumentOutOfRangeException("Arrow angle must be greater than or equal to 1 and be smaller than or equal to 359");
+                if (value < 1 || value > 360) throw new ArgumentOutOfRangeException("Arrow angle must be greater than or equal to 1 and be smaller than or equal to 359");
                 _ArrowAngle = value;
             }
         }
@@ -604,7 +604,7 @@ namespace Pelvivel.UltraGraphics{
         public byte ArrowOffset {
             get { return _ArrowOffset; }
             set {
-                if (value < 0 && value > 80) throw new ArgumentOutOfRangeException("Arrow offset must be greater than or equal to 1 and be smaller than or equal 80");
+                if (value < 0 || value > 80) throw new ArgumentOutOfRangeException("Arrow offset must be greater than or equal to 1 and be smaller than or equal 80");
                 _ArrowOffset = value;
             }
         }

@@ -118,10 +118,11 @@ namespace Pelvivel.UltraGraphics
         public bool LoadFromFile(string fileName)
         {
             bool Result = true;
+            FileStream fileStream = null;
 
             try
             {
-                FileStream fileStream = new FileStream(fileName, FileMode.Open);
+                fileStream = new FileStream(fileName, FileMode.Open);
                 byte[] lb = new byte[fileStream.Length];
                 BinaryReader binaryReader = new BinaryReader(fileStream);
 
@@ -149,6 +150,8 @@ namespace Pelvivel.UltraGraphics
 			}
 			catch
 			{
+				if(fileStream != null)
+					fileStream.Close();
 				_FileName = "";
 				Result = false;
 			}
@@ -410,7 +413,9 @@ namespace Pelvivel.UltraGraphics
 				myCAD.Zoom = (square - 2) / h;
 			bitmap = new Bitmap(Convert.ToInt32(square), Convert.ToInt32(square));
 			Graphics graphics = Graphics.FromImage(bitmap);
-			graphics.FillRectangle(new SolidBrush(backColor), 0, 0, bitmap.Width, bitmap.Height);
+			SolidBrush brush = new SolidBrush(backColor);
+			graphics.FillRectangle(brush, 0, 0, bitmap.Width, bitmap.Height);
+			brush.Dispose();
 			int offsetX = Convert.ToInt32((square - w * myCAD.Zoom) / 2);
 			int offsetY = Convert.ToInt32((square - h * myCAD.Zoom) / 2);
 
@@ -464,8 +469,10 @@ namespace Pelvivel.UltraGraphics
 		{
 			FileStream fileStream = new FileStream(fileName, FileMode.Open);
 			BinaryReader binaryReader = new BinaryReader(fileStream);
-			if(binaryReader.ReadString() != TCAD_LIB_TAG)
+			string st = binaryReader.ReadString();
+			if((st != MyLibrary.TCAD_LIB_TAG) && (st != "TCADLIBXP.NET") && (st != "TCADLIBXP.NET200704"))
 				isOldLibrary = true;
+			fileStream.Close();
 		}
 
 		/// <summary>

@@ -216,6 +216,13 @@ namespace Pelvivel.UltraGraphics
 		public bool InsertKeyAndValue (string newKey, string newValue,int index, bool before) 
 		{
 			bool bln_Result = false;
+			for (int i=0;i < _UserDataRecord.Length;i ++)
+			{
+				if (_UserDataRecord[i].Key == newKey)
+				{
+					return bln_Result;
+				}
+			}
 			
 			// The array grows by one first, so the shift loop below has a free last slot to move
 			// into.
@@ -253,6 +260,13 @@ namespace Pelvivel.UltraGraphics
 		public bool RenameKey (string oldKey, string newKey) 
 		{
 			bool bln_Result = false;
+			for (int i=0;i < _UserDataRecord.Length;i ++)
+			{
+				if (_UserDataRecord[i].Key == newKey && newKey != oldKey)
+				{
+					return bln_Result;
+				}
+			}
 			// The loop does not stop at the first match, so every record holding oldKey is
 			// renamed.
 			for (int i=0; i<_UserDataRecord.Length; i++)

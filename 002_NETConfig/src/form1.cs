@@ -240,6 +240,7 @@ public class Form1 : System.Windows.Forms.Form
 					xmlwriter.Formatting = Formatting.None;   
 					//进行保存   
 					myXmlDoc.Save(xmlwriter);
+					xmlwriter.Close();
 
 					MessageBox.Show(".NET 1.1 Configure Success!");
 				}
