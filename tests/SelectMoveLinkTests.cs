@@ -193,11 +193,14 @@ public class SelectMoveLinkTests : IDisposable
         cad.ResizeEnable = true;
 
         r.Lock = true;
+        int resized = 0;
+        cad.ShapeMouseResized += (s, e) => resized++;
         CadHost.Click(cad, 150, 150);
         CadHost.Drag(cad, 150, 150, 190, 190);
-        CadHost.Drag(cad, 220, 200, 260, 260);
+        CadHost.Drag(cad, 220, 200, 260, 260); // a locked shape's handle: no resize, no event
         Assert.Equal(P(120, 100), r.ThePoints[0]);
         Assert.Equal(P(220, 200), r.ThePoints[2]);
+        Assert.Equal(0, resized);
         r.Lock = false;
 
         cad.DrawType = MyDrawType.RotateSelecting;
@@ -218,6 +221,30 @@ public class SelectMoveLinkTests : IDisposable
         CadHost.Drag(cad, 420, 420, 440, 450);
         Assert.Equal(P(420, 430), p.ThePoints[0]);
         Assert.Equal(P(520, 430), q.ThePoints[0]);
+    }
+
+    [Fact]
+    public void ReleaseLandsWhereThePreviewShowed()
+    {
+        MyShape f = cad.GetShapeById(cad.AddShapeByCode(cad, "f", MyDrawType.FreeLine, new[] { P(400, 100), P(450, 120) }, 0, ""));
+        MyShape r = Rect(100, 100, 100, 100);
+        cad.SelectShapeByCode(f.ShapeId, true);
+        cad.SelectShapeByCode(r.ShapeId, false);
+        CadHost.Drag(cad, 200, 200, 240, 260); // a handle of the shape after a free line resizes it
+        Assert.Equal(P(100, 100), r.ThePoints[0]);
+        Assert.Equal(P(240, 260), r.ThePoints[2]);
+
+        cad.Snap = true; // grid 20, snap 4
+        cad.DragMode = MyDragMode.Horizontal;
+        cad.SelectShapeByCode(r.ShapeId, true);
+        CadHost.Drag(cad, 150, 150, 173, 190); // snapped to +20, then kept horizontal
+        Assert.Equal(P(120, 100), r.ThePoints[0]);
+        cad.DragMode = MyDragMode.Both;
+        cad.LinklineDrawStyle = MyLinklineDrawStyle.Free;
+        MyShape l = cad.GetShapeById(cad.AddShapeByCode(cad, "l", MyDrawType.LinkLine, new[] { P(100, 500), P(300, 500) }, 0, ""));
+        cad.SelectShapeByCode(l.ShapeId, true);
+        CadHost.Drag(cad, 300, 500, 322, 541); // a link line end is not grid-snapped
+        Assert.Equal(P(322, 541), l.ThePoints[1]);
     }
 
     [Fact]

@@ -475,6 +475,7 @@ namespace Pelvivel.UltraGraphics
 
 								SnapRect(Sumrect, ref x, ref y);
 								dragPosition = new Point(x, y);
+								GetMousePointbyDragMode(originPosition, ref dragPosition);
 							}
 							// Undo is pushed before the move so it captures the positions from
 							// before the drag.
@@ -515,7 +516,7 @@ namespace Pelvivel.UltraGraphics
 					case MyActionType.Resizing:
 						PointF SourcePt = new PointF(0, 0);
 
-						if (this.WorkingShape is MyFreeLine)
+						if (this.WorkingShape is MyFreeLine || this.WorkingShape.Lock)
 						{
 							actionType = lastAction;
 							break;
@@ -525,7 +526,7 @@ namespace Pelvivel.UltraGraphics
 
 						int yy = dragPosition.Y;
 
-						if (!(_DrawType == MyDrawType.LinkLine))
+						if (!(this.WorkingShape is MyLinkLine))
 							SnapXY(ref xx, ref yy);
 						dragPosition = new Point(xx, yy);
 

@@ -517,11 +517,10 @@ namespace Pelvivel.UltraGraphics
                         lastAction = actionType;
                         for (i = 0; i < GetWorkingShapesCount(); i++)
                         {
-                            // This tests the WorkingShape left from before the loop. When it is a
-                            // free line, hot-point and text checks are skipped for all selected
-                            // shapes.
-                            if (WorkingShape is MyFreeLine)
-                                break;
+                            // A selected free line has its hot-point and text checks skipped;
+                            // the other selected shapes are still tested.
+                            if (WorkingShapes[i] is MyFreeLine)
+                                continue;
 
                             WorkingShape = WorkingShapes[i];
                             for (j = 0; j < WorkingShape.ChildShapesNo.Length; j++)
@@ -703,6 +702,8 @@ namespace Pelvivel.UltraGraphics
                                 if (ModifierKeys == Keys.Shift)//按下Shift時是累加所選到的圖形
                                 {
                                     AddWorkingShapes(WorkingShape);//將所選到的圖形加入至目前所挑選的圖形集合中(按shift時累加所選到的圖形)
+                                    if (ShapeSelected != null && GetWorkingShapesCount() > 1)
+                                        ShapeSelected(this, new ShapeSelectedEventArgs(WorkingShapes[0], WorkingShape));
                                     return;
                                 }
                                 else
@@ -747,6 +748,8 @@ namespace Pelvivel.UltraGraphics
                                 if (ModifierKeys == Keys.Shift)//按下Shift時是累加所選到的圖形
                                 {
                                     AddWorkingShapes(WorkingShape);//將所選到的圖形加入至目前所挑選的圖形集合中(按shift時累加所選到的圖形)
+                                    if (ShapeSelected != null && GetWorkingShapesCount() > 1)
+                                        ShapeSelected(this, new ShapeSelectedEventArgs(WorkingShapes[0], WorkingShape));
                                     return;
                                 }
                                 else

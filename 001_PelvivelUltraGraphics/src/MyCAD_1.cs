@@ -682,8 +682,13 @@ namespace Pelvivel.UltraGraphics
 				refreshedShape = (MyShape[])Redim(refreshedShape, 0);
 				result = WorkingShape.ShapeId;
 				RemoveAllWorkingShapes();
+				AddWorkingShapes(WorkingShape);
 			}
-			AddWorkingShapes(WorkingShape);
+			else
+			{
+				RemoveLinklineShape(srcShape, tmpMyLinkLine.ShapeNo);
+				RemoveLinklineShape(destShape, tmpMyLinkLine.ShapeNo);
+			}
 			Invalidate();
 			WorkingShape = null;
 			return result;
