@@ -269,6 +269,34 @@ public class FileTests
         });
     }
 
+    // Unique handles after a flat arc and a Bezier, text lines downward, '.' numbers under de-DE, and the arc keeps its centre.
+    [Fact]
+    public void DxfHandlesLinesAndNumbers()
+    {
+        Run((cad, dir) =>
+        {
+            string file = Path.Combine(dir, "h.dxf");
+            MyShape arc = cad.GetShapeById(Add(cad, MyDrawType.ElliArc, 300, 100, 340, 60, 380, 100));
+            ((MyElliArc)cad.GetShapeById(Add(cad, MyDrawType.ElliArc, 10, 100, 50, 60, 90, 100))).ArcMode = MyArcMode.Ellipse;
+            Add(cad, MyDrawType.Line, 10, 20, 30, 40);
+            Add(cad, MyDrawType.PolyBezier, 10, 10, 40, 80, 70, 10, 100, 10);
+            Add(cad, MyDrawType.Line, 10.5f, 20, 30, 40);
+            ((MyText)cad.GetShapeById(cad.AddShapeByCode(cad, "t", MyDrawType.Text, P(50, 50, 90, 50, 90, 90, 50, 90), 0, "a"))).Lines = new[] { "a", "b" };
+            PointF c = arc.CenterPoint;
+            var old = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { cad.SaveToDXF(file); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = old; }
+            string[] d = File.ReadAllLines(file);
+            var h = Enumerable.Range(0, d.Length / 2).Where(i => d[2 * i] == "5").Select(i => d[2 * i + 1]).ToList();
+            Assert.Equal(h.Count, h.Distinct().Count());
+            Assert.Contains("|10.5|", string.Join("|", d));
+            Assert.Contains("ARC|5|20|8|Layer0|10|340|20|" + (cad.Height - 100) + "|30|0.0|40|40|50|0|51|180|", string.Join("|", d));
+            Assert.True(double.Parse(d[Array.IndexOf(d, "b") - 8]) < double.Parse(d[Array.IndexOf(d, "a") - 8]));
+            Assert.Equal(c, arc.CenterPoint);
+        });
+    }
+
     [Fact]
     public void DxfWritesAndReads()
     {

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using VCLClasses;
@@ -40,8 +41,8 @@ namespace Pelvivel.UltraGraphics
 			tStringList.Add("ENTITIES");
 			for (i = 0; i < GetShapesCount(); i++)
 			{
-				// Numbers below go through Convert.ToString, so they use the current culture's
-				// number format.
+				// Numbers below go through Convert.ToString with the invariant culture, so they
+				// always use a '.' decimal point.
 				if (MyShapes[i].ToString() == "Pelvivel.UltraGraphics.MyText")
 				{
 					// A text with Info becomes one TEXT entity whose height is the vertical
@@ -61,15 +62,15 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8));
+						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num2 / (double)num8));
+						tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("40");
-						tStringList.Add(Convert.ToString(num7 / (double)num8));
+						tStringList.Add(Convert.ToString(num7 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("50");
-						tStringList.Add(Convert.ToString(MyShapes[i].Angle));
+						tStringList.Add(Convert.ToString(MyShapes[i].Angle, CultureInfo.InvariantCulture));
 						tStringList.Add("1");
 						tStringList.Add((MyShapes[i] as MyText).Info);
 					}
@@ -81,9 +82,9 @@ namespace Pelvivel.UltraGraphics
 						for (j = 0; j < (MyShapes[i] as MyText).Lines.Length; j++)
 						{
 							num = MyShapes[i].ThePoints[3].X;
-							// Each next line sits one measured line height further along the
-							// flipped Y.
-							num2 = (float)Height - MyShapes[i].ThePoints[3].Y + textWidthHeight.Height * (float)j;
+							// Each next line sits one measured line height lower, so the flipped Y
+							// goes down by that height.
+							num2 = (float)Height - MyShapes[i].ThePoints[3].Y - textWidthHeight.Height * (float)j;
 							tStringList.Add("0");
 							tStringList.Add("TEXT");
 							tStringList.Add("5");
@@ -92,17 +93,17 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add("8");
 							tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num / (double)num8));
+							tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(num2 / (double)num8));
+							tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 							tStringList.Add("40");
 							// The text height comes from the absolute font height, not from the
 							// measured line height.
-							tStringList.Add(Convert.ToString((float)Math.Abs(MyShapes[i].Font.Height) / (double)num8));
+							tStringList.Add(Convert.ToString((float)Math.Abs(MyShapes[i].Font.Height) / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("50");
-							tStringList.Add(Convert.ToString(MyShapes[i].Angle));
+							tStringList.Add(Convert.ToString(MyShapes[i].Angle, CultureInfo.InvariantCulture));
 							tStringList.Add("1");
 							tStringList.Add((MyShapes[i] as MyText).Lines[j]);
 						}
@@ -122,15 +123,15 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num / (double)num8));
+					tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(num2 / (double)num8));
+					tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("11");
-					tStringList.Add(Convert.ToString(num3 / (double)num8));
+					tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("21");
-					tStringList.Add(Convert.ToString(num4 / (double)num8));
+					tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("31");
 					tStringList.Add("0.0");
 				}
@@ -152,15 +153,15 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8));
+						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num2 / (double)num8));
+						tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("11");
-						tStringList.Add(Convert.ToString(num3 / (double)num8));
+						tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("21");
-						tStringList.Add(Convert.ToString(num4 / (double)num8));
+						tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("31");
 						tStringList.Add("0.0");
 					}
@@ -200,9 +201,9 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8));
+						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num2 / (double)num8));
+						tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 					}
@@ -221,13 +222,13 @@ namespace Pelvivel.UltraGraphics
 						PointF point = MyShapes[i].ThePoints[0];
 						PointF point2 = MyShapes[i].ThePoints[1];
 						PointF point3 = MyShapes[i].ThePoints[2];
-						// This writes the flipped center into the shape's own CenterPoint before
-						// it is passed on. The shape keeps that value after the export.
-						MyShapes[i].CenterPoint.X = MyShapes[i].GetCenterPoint().X;
-						MyShapes[i].CenterPoint.Y = (float)Height - MyShapes[i].GetCenterPoint().Y;
+						// The flipped center goes into a local copy; the shape's own CenterPoint is
+						// left as it is.
+						PointF point4 = MyShapes[i].GetCenterPoint();
+						point4.Y = (float)Height - point4.Y;
 						// Fills num7 with the radius and num29 and num30 with the start and end
 						// angles, which become groups 40, 50 and 51.
-						GetRA1A2By3Points(point, point2, point3, MyShapes[i].CenterPoint, ref num7, ref num29, ref num30);
+						GetRA1A2By3Points(point, point2, point3, point4, ref num7, ref num29, ref num30);
 						tStringList.Add("0");
 						tStringList.Add("ARC");
 						tStringList.Add("5");
@@ -236,17 +237,17 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(MyShapes[i].CenterPoint.X / (double)num8));
+						tStringList.Add(Convert.ToString(point4.X / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(MyShapes[i].CenterPoint.Y / (double)num8));
+						tStringList.Add(Convert.ToString(point4.Y / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("40");
-						tStringList.Add(Convert.ToString(num7 / (double)num8));
+						tStringList.Add(Convert.ToString(num7 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("50");
-						tStringList.Add(Convert.ToString(num29));
+						tStringList.Add(Convert.ToString(num29, CultureInfo.InvariantCulture));
 						tStringList.Add("51");
-						tStringList.Add(Convert.ToString(num30));
+						tStringList.Add(Convert.ToString(num30, CultureInfo.InvariantCulture));
 					}
 					else
 					{
@@ -282,13 +283,12 @@ namespace Pelvivel.UltraGraphics
 						// Sample count grows with the square root of the curve's bend. For
 						// example, terms 3 and 4 give a magnitude of 5, times 100 is 500, and the
 						// square root rounds to 22.
-						k = Convert.ToInt32(Math.Sqrt(Math.Sqrt(num11 * num11 + num12 * num12) * 100.0));
-						double num15 = 1.0 / (double)k;
-						double num16 = num15;
-						// Vertex handles continue from q, which starts at the sample count just
-						// computed.
+						int num31 = Convert.ToInt32(Math.Sqrt(Math.Sqrt(num11 * num11 + num12 * num12) * 100.0));
+						double num15 = 1.0 / (double)num31;
+						double num16 = 0.0;
+						// Vertex handles continue from q, which starts at the next entity handle.
 						q = k;
-						for (j = 0; j < k + 1; j++)
+						for (j = 0; j < num31 + 1; j++)
 						{
 							// Each vertex coordinate is rounded to a whole unit before the Y flip.
 							double num17 = Math.Round((num11 * num16 * num16 + num13 * num16 + num) / (1.0 + num16 * num16));
@@ -302,9 +302,9 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add("8");
 							tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num17 / (double)num8));
+							tStringList.Add(Convert.ToString(num17 / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(((float)Height - num18) / (double)num8));
+							tStringList.Add(Convert.ToString(((float)Height - num18) / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 						}
@@ -313,6 +313,7 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("5");
 						tStringList.Add(Convert.ToString(q));
 						q++;
+						k = q;
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					}
@@ -332,14 +333,14 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num / (double)num8));
+					tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
 					// The center Y is flipped here at write time, not when it is read.
-					tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8));
+					tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("40");
-					tStringList.Add(Convert.ToString(num5 / (double)num8));
+					tStringList.Add(Convert.ToString(num5 / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("0");
 					tStringList.Add("CIRCLE");
 					tStringList.Add("5");
@@ -348,13 +349,13 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num / (double)num8));
+					tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8));
+					tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("40");
-					tStringList.Add(Convert.ToString(num5 / 2.0 / (double)num8));
+					tStringList.Add(Convert.ToString(num5 / 2.0 / (double)num8, CultureInfo.InvariantCulture));
 				}
 				if (MyShapes[i].ToString() == "Pelvivel.UltraGraphics.MyEllipse")
 				{
@@ -405,13 +406,13 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8));
+						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8));
+						tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("40");
-						tStringList.Add(Convert.ToString(num5 / (double)num8));
+						tStringList.Add(Convert.ToString(num5 / (double)num8, CultureInfo.InvariantCulture));
 					}
 					else
 					{
@@ -427,9 +428,9 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num3 / (double)num8));
+						tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num4 / (double)num8));
+						tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("66");
@@ -446,9 +447,9 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add(Convert.ToString(k));
 						k++;
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num3 / (double)num8));
+						tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num4 / (double)num8));
+						tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("70");
@@ -483,9 +484,9 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add(Convert.ToString(k));
 							k++;
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num3 / (double)num8));
+							tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(num4 / (double)num8));
+							tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 							tStringList.Add("70");
@@ -518,9 +519,9 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add(Convert.ToString(k));
 							k++;
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num3 / (double)num8));
+							tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(num4 / (double)num8));
+							tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 							tStringList.Add("70");
@@ -569,13 +570,12 @@ namespace Pelvivel.UltraGraphics
 				double num24 = -2.0 * num2 + 2.0 * num4;
 				// Uses the same sampling rule as the non-circular arc above: the square root of
 				// 100 times the magnitude of the squared term.
-				k = Convert.ToInt32(Math.Sqrt(Math.Sqrt(num21 * num21 + num22 * num22) * 100.0));
-				double num25 = 1.0 / (double)k;
-				double num26 = num25;
+				int num32 = Convert.ToInt32(Math.Sqrt(Math.Sqrt(num21 * num21 + num22 * num22) * 100.0));
+				double num25 = 1.0 / (double)num32;
+				double num26 = 0.0;
 				q = k;
-				// Writes k+1 vertices, with t starting at one step and advancing one step per
-				// vertex.
-				for (j = 0; j <= k; j++)
+				// Writes num32+1 vertices, with t going from 0 to 1 in steps of one over num32.
+				for (j = 0; j <= num32; j++)
 				{
 					double num27 = Math.Round((num21 * num26 * num26 + num23 * num26 + num) / (1.0 + num26 * num26));
 					double num28 = Math.Round((num22 * num26 * num26 + num24 * num26 + num2) / (1.0 + num26 * num26));
@@ -588,9 +588,9 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num27 / (double)num8));
+					tStringList.Add(Convert.ToString(num27 / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(((float)Height - num28) / (double)num8));
+					tStringList.Add(Convert.ToString(((float)Height - num28) / (double)num8, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 				}
@@ -599,6 +599,7 @@ namespace Pelvivel.UltraGraphics
 				tStringList.Add("5");
 				tStringList.Add(Convert.ToString(q));
 				q++;
+				k = q;
 				tStringList.Add("8");
 				tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 			}
