@@ -328,4 +328,34 @@ public class SelectMoveLinkTests : IDisposable
         Assert.False(u.IsClickedMe(new Point(500, 250)));
         Assert.False(u.IsClickedMe(new Point(650, 200)));
     }
+
+    [Fact]
+    public void LinkLineGoesAroundACombinedShapeOnTheSideNearerItsEndHeadingEitherWay()
+    {
+        MyShape a = Rect(100, 100, 100, 100), b = Rect(500, 100, 100, 100);
+        foreach (float y in new float[] { 110, 190 }) { a.AddLinkPoint(P(200, y)); b.AddLinkPoint(P(500, y)); }
+        MyShape wall = cad.CreateShapeByName("Pelvivel.UltraGraphics.MyCombine");
+        foreach (PointF pt in new[] { P(300, 100), P(400, 100), P(400, 200), P(300, 200) }) wall.AddPoint(pt);
+        wall.ShapeNo = cad.GetShapesCount();
+        cad.AddShape(wall, false, false);
+        Func<int, float> top = id => { float t = float.MaxValue; foreach (PointF pt in cad.GetShapeById(id).ThePoints) t = Math.Min(t, pt.Y); return t; };
+        Func<int, float> bottom = id => { float t = 0; foreach (PointF pt in cad.GetShapeById(id).ThePoints) t = Math.Max(t, pt.Y); return t; };
+        int right = cad.CreateLink("right", a, 0, b, 0), left = cad.CreateLink("left", b, 1, a, 1);
+        Assert.True(top(right) < 100 && bottom(right) <= 200, "rightward, end near the top: above");
+        Assert.True(bottom(left) > 200 && top(left) >= 100, "leftward, end near the bottom: below");
+    }
+
+    [Fact]
+    public void LinkLineKeepsALegDraggedLeftWhenItsEndShapeMoves()
+    {
+        MyShape a = Rect(100, 300, 50, 50), b = Rect(400, 500, 50, 50);
+        a.AddLinkPoint(P(150, 320));
+        b.AddLinkPoint(P(400, 520));
+        MyLinkLine line = (MyLinkLine)cad.GetShapeById(cad.CreateLink("l", a, 0, b, 0));
+        Assert.Equal(P(380, 320), line.ThePoints[2]);
+        line.SelectedHotId = line.GetPointsCount() + 2; // the vertical leg down from (380, 320)
+        line.SizeChangeValue(P(380, 400), P(300, 400));
+        cad.ShapeMove(b, 0, 20);
+        Assert.Equal(P(300, 320), line.ThePoints[2]);
+    }
 }

@@ -496,9 +496,9 @@ namespace Pelvivel.UltraGraphics
 
                 // When moving horizontally, the detour picks the top or bottom side of the box;
                 // when moving vertically, it picks the left or right side.
-                if (lastDirection == MyDirection.None || lastDirection == MyDirection.Right)
+                if (lastDirection == MyDirection.None || lastDirection == MyDirection.Right || lastDirection == MyDirection.Left)
                 {
-                    if (Math.Abs(endPoint.Y - cmbRec.Top) < Math.Abs(endPoint.Y - cmbRec.Bottom))
+                    if (Math.Abs(endPoint.Y - cmbRec.Bottom) < Math.Abs(endPoint.Y - cmbRec.Top))
                     {
                         whDir.APoint.X = sourcePoint.X;
                         whDir.APoint.Y = cmbRec.Bottom;
@@ -858,7 +858,7 @@ namespace Pelvivel.UltraGraphics
             bool ret = false;
             try
             {
-                using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+                using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {
                     // Existing shapes are deleted only once the file has opened. If opening fails,
                     // the exception is caught before this point and the current drawing is kept.

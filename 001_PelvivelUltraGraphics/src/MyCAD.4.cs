@@ -437,6 +437,7 @@ namespace Pelvivel.UltraGraphics
 				}
 
 			}
+			previewGraphic.Dispose();
 			// The preview zoom is used only while drawing; the control's zoom is put back
 			// afterwards.
 			this._Zoom = originalZoom;
@@ -445,13 +446,13 @@ namespace Pelvivel.UltraGraphics
 
 		public void Print(int[] lstLayer, double previewZoom)
 		{
+			double originalZoom = this._Zoom;
 			try
 			{
 				// The print-page handler reads the layers from this field, so it has to be set
 				// before the preview dialog opens.
 				printLayer = lstLayer;
 
-				double originalZoom = this._Zoom;
 				this._Zoom = previewZoom;
 
 
@@ -465,13 +466,16 @@ namespace Pelvivel.UltraGraphics
 				PrintPreviewDialog ppvw = new PrintPreviewDialog();
 				ppvw.Document = pd;
 				ppvw.ShowDialog();
+				ppvw.Dispose();
+				pd.Dispose();
 
 				// The dialog is modal, so the zoom is restored only after printing or preview
-				// ends. An exception here skips the restore.
+				// ends. An exception restores it in the catch below.
 				this._Zoom = originalZoom;
 			}
 			catch (Exception er)
 			{
+				this._Zoom = originalZoom;
 				MessageBox.Show(er.Message);
 			}
 

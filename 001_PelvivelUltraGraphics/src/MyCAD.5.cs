@@ -473,7 +473,7 @@ namespace Pelvivel.UltraGraphics
                     Bitmap image1 = Image.FromStream(stream2) as Bitmap;
                     _BackgroundBitmap = image1;
                     image1 = null;
-                    stream2.Close();
+                    stream2 = null;
                 }
 
                 XmlNode node3 = document.SelectSingleNode("/UltraGraphics/MyCAD/BackgroundBitmapMode");

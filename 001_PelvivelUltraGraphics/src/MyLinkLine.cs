@@ -345,9 +345,9 @@ namespace Pelvivel.UltraGraphics
             }
             else
             {
-                // Moving an inner handle by a positive delta switches off automatic routing, so
-                // the hand-edited bends are kept.
-                if (SelectedId != 0 && SelectedId != GetPointsCount() - 1 && (dPoint.X - oPoint.X > 0 || dPoint.Y - oPoint.Y > 0)) IsAutoMode = false;
+                // Moving an inner handle switches off automatic routing, so the hand-edited bends
+                // are kept.
+                if (SelectedId != 0 && SelectedId != GetPointsCount() - 1 && (dPoint.X - oPoint.X != 0 || dPoint.Y - oPoint.Y != 0)) IsAutoMode = false;
                 // A segment hit is turned back into the index of the segment's first point.
                 // OverNodes means a vertex is being dragged.
                 if (SelectedId > GetPointsCount() - 1)
@@ -610,7 +610,7 @@ namespace Pelvivel.UltraGraphics
                         }
                         if (IsExistPt(SelectedId + 2, p))
                         {
-                            LineTo(hdc, Convert.ToInt32(p[SelectedId + 2].X), Convert.ToInt32(p[SelectedId + 1].Y));
+                            LineTo(hdc, Convert.ToInt32(p[SelectedId + 2].X), Convert.ToInt32(p[SelectedId + 2].Y));
                         }
                         MoveToEx(hdc, Convert.ToInt32(p[SelectedId].X), Convert.ToInt32(p[SelectedId].Y + dy), 0);
                         if (IsExistPt(SelectedId - 1, p))
