@@ -298,7 +298,7 @@ public class FileTests
             Func<string, string> dxf = body => string.Join("\n", ("0 SECTION 2 HEADER 9 $ACADVER 1 " + body + " 0 EOF").Split(' ')) + "\n";
             File.WriteAllText(r12, dxf("AC1009 0 ENDSEC 0 SECTION 2 ENTITIES 0 LINE 8 L2 10 1 20 2 11 3 21 4 0 ARC 8 Layer0 10 50 20 50 40 10 50 0 51 180"
                 + " 0 CIRCLE 8 Layer0 10 100 20 100 40 5 0 TEXT 8 L2 10 7 20 8 1 hi 0 POLYLINE 8 L2 66 1 70 1 0 VERTEX 10 1 20 1 0 VERTEX 10 5 20 1 0 VERTEX 10 5 20 5 0 SEQEND"
-                + " 0 LWPOLYLINE 8 Layer0 90 4 0 VERTEX 10 0 20 0 0 VERTEX 10 1 20 0 0 VERTEX 10 1 20 1 0 VERTEX 10 0 20 1 0 ENDSEC"));
+                + " 0 LWPOLYLINE 8 Layer0 90 4 10 0 20 0 10 1 20 0 10 1 20 1 10 0 20 1 0 ENDSEC"));
             cad.DeleteAllShapes();
             DXF2DImport imp = new DXF2DImport(r12, cad);
             Assert.False(imp.ReadFailed);
@@ -320,6 +320,36 @@ public class FileTests
             imp = new DXF2DImport(r12, cad);
             Assert.True(imp.ReadFailed);
             imp.DXFRead.Dispose();
+        });
+    }
+
+    [Fact]
+    public void DxfReadsArcsDecimalsExtentsAndEnds()
+    {
+        Run((cad, dir) =>
+        {
+            string f = Path.Combine(dir, "in.dxf");
+            Func<string, string> dxf = body => string.Join("\n", ("0 SECTION 2 HEADER 9 $ACADVER 1 AC1009 " + body).Split(' ')) + "\n";
+            // Extents that fit 1:1 keep y up; an arc from 270 to 90 degrees passes 0; '.' decimals read under a ',' culture.
+            File.WriteAllText(f, dxf("9 $EXTMIN 10 0 20 0 9 $EXTMAX 10 " + cad.Width + " 20 " + cad.Height + " 0 ENDSEC 0 SECTION 2 ENTITIES"
+                + " 0 ARC 8 Layer0 10 50 20 50 40 10 50 270 51 90 0 LINE 8 Layer0 10 10.25 20 20.25 11 30.25 21 40.25 0 ENDSEC 0 EOF"));
+            cad.DeleteAllShapes();
+            DXF2DImport imp = new DXF2DImport(f, cad);
+            System.Globalization.CultureInfo c = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { imp.ReadDXF(); } finally { System.Threading.Thread.CurrentThread.CurrentCulture = c; }
+            imp.Dispose();
+            int h = cad.Height;
+            Assert.Equal("50," + (h - 60) + ";60," + (h - 50) + ";50," + (h - 40) + "|10," + (h - 20) + ";30," + (h - 40), Pts(cad.GetShapeByNo(0)) + "|" + Pts(cad.GetShapeByNo(1)));
+            // A file cut off inside the entities ends the read; an importer of a file that is not R12 disposes.
+            File.WriteAllText(f, dxf("0 ENDSEC 0 SECTION 2 ENTITIES 0 LINE 8 Layer0 10 1 20 2 11 3"));
+            imp = new DXF2DImport(f, cad);
+            System.Threading.Thread t = new System.Threading.Thread(() => imp.ReadDXF()) { IsBackground = true };
+            t.Start();
+            Assert.True(t.Join(5000));
+            imp.Dispose();
+            File.WriteAllText(f, dxf("0 ENDSEC 0 EOF").Replace("AC1009", "AC1015"));
+            new DXF2DImport(f, cad).Dispose();
         });
     }
 }

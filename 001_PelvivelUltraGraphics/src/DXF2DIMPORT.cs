@@ -216,6 +216,8 @@ namespace Pelvivel.UltraGraphics
 		public virtual void Dispose()
 		{
 			DXFRead.Dispose();
+			if (FCAD==null)
+				return;
 			_LayerList=(string[])Redim(_LayerList,0);
 			_BlockList=(string[])Redim(_BlockList,0);
 			_DefaultFont.Dispose();
@@ -234,7 +236,7 @@ namespace Pelvivel.UltraGraphics
 				return;
 			MyShape tempShape;
 
-			while (Convert.ToString(DXFRead.GroupValue)!="ENDSEC")
+			while ((DXFRead.GroupValue!=null) && (Convert.ToString(DXFRead.GroupValue)!="ENDSEC"))
 			{
 				tempShape=ReadEntity(false);
 				if (tempShape!=null)
@@ -251,7 +253,7 @@ namespace Pelvivel.UltraGraphics
 				}
 				else
 				{
-					FUnableToReadAll=false;
+					FUnableToReadAll=true;
 				}
 			}
 		}
@@ -261,7 +263,10 @@ namespace Pelvivel.UltraGraphics
 			MyShape tempShape=null;
 			object[] Entry=new object[512];
 			
-				DXFRead.ReadAnEntry((ushort)0,ref Entry);
+				if (Convert.ToString(DXFRead.GroupValue)=="LWPOLYLINE")  //多段线的顶点在它自己的组里，由ReadLWPolyline2D读取
+					Entry[0]=DXFRead.GroupValue;
+				else
+					DXFRead.ReadAnEntry((ushort)0,ref Entry);
 				FCAD.CurrentLayerId=FCAD.GetLayerIdByName(Convert.ToString(Entry[8]));
 
 			if (Convert.ToString(Entry[0])=="LINE")
@@ -335,9 +340,9 @@ namespace Pelvivel.UltraGraphics
 				if ( _DestRegion.Left==0 && _DestRegion.Top==0 && _DestRegion.Right==0 && _DestRegion.Bottom==0 )
 				{
 					_ScaleX=FCAD.Width/(_Extension.Right-_Extension.Left);
-					_ScaleY=FCAD.Height/(_Extension.Bottom-_Extension.Top);
+					_ScaleY=FCAD.Height/(_Extension.Top-_Extension.Bottom);
 					_OffsetX=_Extension.Left*-1;
-					_OffsetY=_Extension.Top*-1;
+					_OffsetY=_Extension.Bottom*-1;
 				}
                 else
 				{
@@ -442,6 +447,8 @@ namespace Pelvivel.UltraGraphics
 			float StartAngle=Convert.ToSingle((Convert.ToSingle(Entry[50]) * Math.PI / 180));
 			float EndAngle=Convert.ToSingle((Convert.ToSingle(Entry[51]) * Math.PI / 180));
 			float MidAngle=(StartAngle + EndAngle) / 2;
+			if (EndAngle<StartAngle)
+				MidAngle+=Convert.ToSingle(Math.PI);
 			float Radius=Convert.ToSingle(Entry[40]);
 			PointF Center=new PointF(Convert.ToSingle(Entry[10]) , Convert.ToSingle(Entry[20]));
 			StartPt.X=Convert.ToSingle(Center.X + Radius *Math.Cos(StartAngle));
@@ -478,14 +485,15 @@ namespace Pelvivel.UltraGraphics
 			object[] Vertices=new object[512];
 
 			tempShape=new MyPolyLine(FCAD);
-			_DXFRead.ReadAnEntry((ushort)0,ref Vertices);  //第一个输入顶点
-			tempShape.AddPoint(ModeChange(mm2pixel(new PointF(Convert.ToSingle(Vertices[10]),Convert.ToSingle(Vertices[20]))),FCAD.Height));
-			_DXFRead.ReadAnEntry((ushort)0,ref Vertices);  //第二个输入顶点
-			tempShape.AddPoint(ModeChange(mm2pixel(new PointF(Convert.ToSingle(Vertices[10]),Convert.ToSingle(Vertices[20]))),FCAD.Height));
-			_DXFRead.ReadAnEntry((ushort)0,ref Vertices);  //第三个输入顶点
-			tempShape.AddPoint(ModeChange(mm2pixel(new PointF(Convert.ToSingle(Vertices[10]),Convert.ToSingle(Vertices[20]))),FCAD.Height));
-			_DXFRead.ReadAnEntry((ushort)0,ref Vertices);  //第四个输入顶点
-			tempShape.AddPoint(ModeChange(mm2pixel(new PointF(Convert.ToSingle(Vertices[10]),Convert.ToSingle(Vertices[20]))),FCAD.Height));
+			while (_DXFRead.ConsumeGroup() && (_DXFRead.GroupCode!=0))  //读取多段线自己的组：图层和各顶点的坐标对
+			{
+				if (_DXFRead.GroupCode==8)
+					FCAD.CurrentLayerId=FCAD.GetLayerIdByName(Convert.ToString(_DXFRead.GroupValue));
+				else if (_DXFRead.GroupCode==10)
+					Vertices[10]=_DXFRead.GroupValue;
+				else if (_DXFRead.GroupCode==20)
+					tempShape.AddPoint(ModeChange(mm2pixel(new PointF(Convert.ToSingle(Vertices[10]),Convert.ToSingle(_DXFRead.GroupValue))),FCAD.Height));
+			}
 			return tempShape;
 		}
 

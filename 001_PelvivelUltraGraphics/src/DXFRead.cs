@@ -57,9 +57,17 @@ namespace Pelvivel.UltraGraphics
 		public DXFRead( string fileName )
 		{
 			streamReader = new StreamReader( fileName, System.Text.Encoding.GetEncoding( "gb2312" ) );
-			ConsumeGroup();
-			NextSection();
-			ConsumeGroup();
+			try
+			{
+				ConsumeGroup();
+				NextSection();
+				ConsumeGroup();
+			}
+			catch
+			{
+				streamReader.Close();
+				throw;
+			}
 			if ( (_GroupCode == 1) && ( Convert.ToString( _GroupValue ) == "AC1009" ) )
 			{
 				_IsR12DXF = true;
@@ -78,31 +86,34 @@ namespace Pelvivel.UltraGraphics
 			{
 				_GroupCode = Convert.ToUInt16( streamReader.ReadLine() );
 				string myString = streamReader.ReadLine();
-				if ( streamReader.Peek() < 0 )
+				if ( myString == null )
 				{
+					_GroupValue = null;
 					myBool = false;
 					return myBool;
 				}
-				if ( ( ( _GroupCode >= 0 ) && ( _GroupCode <= 9 ) ) & ( _GroupCode == 999 ) & ( ( _GroupCode >= 1000 ) && ( _GroupCode <= 1009 ) ) )
+				if ( ( ( _GroupCode >= 0 ) && ( _GroupCode <= 9 ) ) || ( _GroupCode == 999 ) || ( ( _GroupCode >= 1000 ) && ( _GroupCode <= 1009 ) ) )
 				{
 					_GroupValue = myString.Trim();
 				}
-				else if ( ( ( _GroupCode >= 10 ) && ( _GroupCode <= 59 ) ) & ( ( _GroupCode >= 140 ) && ( _GroupCode <= 147 ) ) & ( ( _GroupCode >= 210 ) && ( _GroupCode <= 239 ) ) & ( ( _GroupCode >= 1010 ) && ( _GroupCode <= 1059 ) ) )
+				else if ( ( ( _GroupCode >= 10 ) && ( _GroupCode <= 59 ) ) || ( ( _GroupCode >= 140 ) && ( _GroupCode <= 147 ) ) || ( ( _GroupCode >= 210 ) && ( _GroupCode <= 239 ) ) || ( ( _GroupCode >= 1010 ) && ( _GroupCode <= 1059 ) ) )
 				{
-					if ( myString.IndexOf( '.' ) > 0 )
+					if ( myString.IndexOf( '.' ) >= 0 )
 						myDecimalSeparator = '.';
 					else
 						myDecimalSeparator = ',';
+					System.Globalization.NumberFormatInfo myFormat = new System.Globalization.NumberFormatInfo();
+					myFormat.NumberDecimalSeparator = myDecimalSeparator.ToString();
 					try
 					{
-						_GroupValue = Convert.ToSingle( myString.Trim() );
+						_GroupValue = Convert.ToSingle( myString.Trim(), myFormat );
 					}
 					catch
 					{
 						_GroupValue = null;
 					}
 				}
-				else if ( ( ( _GroupCode >= 60 ) && ( _GroupCode <= 79 ) ) & ( ( _GroupCode >= 170 ) && ( _GroupCode <= 175 ) ) & ( ( _GroupCode >= 1060 ) && ( _GroupCode <= 1079 ) ) )
+				else if ( ( ( _GroupCode >= 60 ) && ( _GroupCode <= 79 ) ) || ( ( _GroupCode >= 170 ) && ( _GroupCode <= 175 ) ) || ( ( _GroupCode >= 1060 ) && ( _GroupCode <= 1079 ) ) )
 				{
 					if ( myString.IndexOf( '.' ) > 0 )
 					{
