@@ -294,4 +294,36 @@ public class DrawingTests
             Assert.Equal(Pts(400, 300, 500, 400, 400, 400, 400, 300), cad.GetShapeById(q).ThePoints);
         });
     }
+
+    [Fact]
+    public void ShapeAreasWaveLinesOffAxisAndImageFramesWithoutBitmap()
+    {
+        Run(cad =>
+        {
+            cad.Snap = false;
+            cad.UnitType = MyUnitType.Pixel;
+            cad.DrawType = MyDrawType.Rectangle;
+            Clicks(cad, 100, 100, 196, 196);
+            cad.DrawType = MyDrawType.Ellipse;
+            Clicks(cad, 300, 100, 396, 196);
+            cad.DrawType = MyDrawType.Image;
+            Clicks(cad, 500, 100, 600, 160);
+            Bitmap bmp = new Bitmap(10, 10);
+            Graphics g = Graphics.FromImage(bmp);
+            cad.Zoom = 2;
+            Assert.EndsWith("9216Pixel(s)2", cad.GetShapeByNo(0).GetInfo(g));
+            cad.GetShapeByNo(0).RotateChangeValueByAngle(new PointF(148, 148), 0.5f);
+            Assert.EndsWith("9216Pixel(s)2", cad.GetShapeByNo(0).GetInfo(g));
+            Assert.EndsWith("7238.23Pixel(s)2", cad.GetShapeByNo(1).GetInfo(g));
+            MyImage img = (MyImage)cad.GetShapeByNo(2);
+            PointF[] before = (PointF[])img.ThePoints.Clone();
+            img.OriginSize = true;                 // no bitmap yet: the frame keeps its corners
+            Assert.Equal(before, img.ThePoints);
+            // A wave line whose ends share neither X nor Y, or no length at all, is drawn as a plain line.
+            cad.GetShapeById(cad.AddShapeByCode(cad, "d", MyDrawType.WaveLine, Pts(100, 300, 200, 340), 0, "")).Draw(g);
+            cad.GetShapeById(cad.AddShapeByCode(cad, "z", MyDrawType.WaveLine, Pts(100, 400, 100, 400), 0, "")).Draw(g);
+            g.Dispose();
+            bmp.Dispose();
+        });
+    }
 }

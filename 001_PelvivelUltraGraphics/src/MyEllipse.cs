@@ -135,17 +135,17 @@ namespace Pelvivel.UltraGraphics
         }//public override void Dragging(IntPtr hdc, Point fromPt, Point toPt) end
 
         /// <summary>
-        /// Takes half of the zoomed edge lengths 0-1 and 1-2, so the sides are measured even when
-        /// the shape is rotated.
+        /// Takes half of the unzoomed edge lengths 0-1 and 1-2 as the semi-axes, so they are
+        /// measured even when the shape is rotated. The area is PI times their product.
         /// </summary>
         public override string GetInfo(Graphics grp)
 		{
 			//##Area
 			string ResultString = "Area=";
-			double WidthValue = GetLengthInPixel(GetPointInZoom(0), GetPointInZoom(1)) / 2.0f;
-			double HeightValue = GetLengthInPixel(GetPointInZoom(1), GetPointInZoom(2)) / 2.0f;
+			double WidthValue = GetLengthInPixel(this.ThePoints[0], this.ThePoints[1]) / 2.0f;
+			double HeightValue = GetLengthInPixel(this.ThePoints[1], this.ThePoints[2]) / 2.0f;
 
-			double Rs = Owner.Ratio * Owner.Ratio;
+			double Rs = Math.PI * Owner.Ratio * Owner.Ratio;
 			double Dpx = grp.DpiX * grp.DpiX;
 			double AreaValue;
 
@@ -154,32 +154,32 @@ namespace Pelvivel.UltraGraphics
 			{
 				case MyUnitType.Pixel:
 					AreaValue = System.Math.Round(Rs * WidthValue * HeightValue, 2);
-					ResultString = AreaValue.ToString() + "Pixel(s)2";
+					ResultString += AreaValue.ToString() + "Pixel(s)2";
 					break;
 
 				case MyUnitType.Millimeter:
 					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4, 2);
-					ResultString = AreaValue.ToString() + "MM2";
+					ResultString += AreaValue.ToString() + "MM2";
 					break;
 
 				case MyUnitType.Centimeter:
 					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 100.0, 2);
-					ResultString = AreaValue.ToString() + "CM2";
+					ResultString += AreaValue.ToString() + "CM2";
 					break;
 
 				case MyUnitType.Decimeter:
 					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 10000.0, 2);
-					ResultString = AreaValue.ToString() + "DM2";
+					ResultString += AreaValue.ToString() + "DM2";
 					break;
 
 				case MyUnitType.Meter:
 					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 1000000.0, 2);
-					ResultString = AreaValue.ToString() + "M2";
+					ResultString += AreaValue.ToString() + "M2";
 					break;
 
 				case MyUnitType.Inch:
 					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue, 2);
-					ResultString = AreaValue.ToString() + "Inch2";
+					ResultString += AreaValue.ToString() + "Inch2";
 					break;
 			}//switch (Owner.UnitType) end
 

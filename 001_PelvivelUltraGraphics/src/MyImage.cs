@@ -64,11 +64,11 @@ namespace Pelvivel.UltraGraphics
         {
             get { return _OriginSize; }
             set { _OriginSize = value;
-            if (_OriginSize)
+            if (_OriginSize && _Bitmap != null)
             {
                 // The corners are un-rotated about the centre so the bitmap's pixel size can be
                 // applied along the axes. Corner 0 stays fixed, then the shape is rotated back by
-                // Angle. This needs a bitmap; with _Bitmap null the assignments below throw.
+                // Angle. With no bitmap the corners are left as they are.
                 for (int i = 0; i < GetPointsCount(); i++) ThePoints[i] = RotateAPoint(ThePoints[i], GetCenterPoint(), -1f * this.Angle);
                 ThePoints[1].X = ThePoints[0].X + _Bitmap.Width; ThePoints[1].Y = ThePoints[0].Y;
                 ThePoints[2].X = ThePoints[0].X + _Bitmap.Width; ThePoints[2].Y = ThePoints[0].Y + _Bitmap.Height;
@@ -135,6 +135,7 @@ namespace Pelvivel.UltraGraphics
                 grp.DrawLine(pen, points[3], points[0]);
                 grp.DrawLine(pen, points[0], points[2]);
                 grp.DrawLine(pen, points[1], points[3]);
+                pen.Dispose();
             }
             else
             {
@@ -222,6 +223,7 @@ namespace Pelvivel.UltraGraphics
                 aImage = new Bitmap(this.Bitmap);
             }
             this.Owner.WriteBitmap(fileStream, aImage);
+            if (aImage != null) aImage.Dispose();
 
             // Field order must match LoadFromStream: Border, Brightness, Contrast, GrayScale,
             // Transparent.
@@ -253,6 +255,7 @@ namespace Pelvivel.UltraGraphics
             if (this.Bitmap != null)
                 aImage = new Bitmap(this.Bitmap);
             this.Owner.WriteBitmapVcl(fileStream, aImage);
+            if (aImage != null) aImage.Dispose();
             byte Transparent = System.Convert.ToByte(this.Transparent);
             bw.Write(Transparent);
             byte Border = System.Convert.ToByte(this.Border);

@@ -241,7 +241,7 @@ namespace Pelvivel.UltraGraphics
 
 
         /// <summary>
-        /// Width and height are measured along the unrotated sides between points 0 and 1. Worked
+        /// Width and height are the sides 0-1 and 1-2, so they hold when the shape is rotated. Worked
         /// example at 96 dpi with Ratio 1: a 96 by 96 px box gives 9216 Pixel(s)2, 1 Inch2, 645.16
         /// MM2 and 6.45 CM2.
         /// </summary>
@@ -252,10 +252,10 @@ namespace Pelvivel.UltraGraphics
 			PointF Np = new PointF(0, 0);
 			
 			Np.X = this.ThePoints[1].X;
-			Np.Y = this.ThePoints[0].Y;
+			Np.Y = this.ThePoints[1].Y;
 
         	double WidthValue = GetLengthInPixel(this.ThePoints[0], Np);
-			double HeightValue = GetLengthInPixel(Np, this.ThePoints[1]);
+			double HeightValue = GetLengthInPixel(Np, this.ThePoints[2]);
 
 			// Ratio and dpi are both squared because the value is an area. Dividing by dpi squared
 			// gives square inches, and multiplying by 25.4 squared gives square millimetres.
@@ -267,32 +267,32 @@ namespace Pelvivel.UltraGraphics
 			{
 				case MyUnitType.Pixel:
 					AreaValue = System.Math.Round(Rs * WidthValue * HeightValue, 2);
-					ResultString = AreaValue.ToString() + "Pixel(s)2";
+					ResultString += AreaValue.ToString() + "Pixel(s)2";
 					break;
 
 				case MyUnitType.Millimeter:
 					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4, 2);
-					ResultString = AreaValue.ToString() + "MM2";
+					ResultString += AreaValue.ToString() + "MM2";
 					break;
 
 				case MyUnitType.Centimeter:
 					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 100.0, 2);
-					ResultString = AreaValue.ToString() + "CM2";
+					ResultString += AreaValue.ToString() + "CM2";
 					break;
 
 				case MyUnitType.Decimeter:
 					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 10000.0, 2);
-					ResultString = AreaValue.ToString() + "DM2";
+					ResultString += AreaValue.ToString() + "DM2";
 					break;
 
 				case MyUnitType.Meter:
 					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 1000000.0, 2);
-					ResultString = AreaValue.ToString() + "M2";
+					ResultString += AreaValue.ToString() + "M2";
 					break;
 
 				case MyUnitType.Inch:
 					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue, 2);
-					ResultString = AreaValue.ToString() + "Inch2";
+					ResultString += AreaValue.ToString() + "Inch2";
 					break;
 			}//switch (Owner.UnitType) end
 			return ResultString;

@@ -140,7 +140,11 @@ namespace Pelvivel.UltraGraphics
                 points[points.Length - 1] = p2;
             };
             grp.SmoothingMode = SmoothingMode.AntiAlias;
-            grp.DrawCurve(myPen, points);
+            // DrawCurve needs two points; with no length or ends off both axes a plain line is drawn.
+            if (points.Length > 1)
+                grp.DrawCurve(myPen, points);
+            else
+                grp.DrawLine(myPen, p1, p2);
             DrawInfo(grp);
             myPen.Dispose();
         }
