@@ -97,11 +97,16 @@ namespace Pelvivel.UltraGraphics
             this.FillBackground(g, new Rectangle(0, 0, this.Width, this.Height));
             this.DrawBackgroundBitmap(g, 0, 0);
             this.DrawAllShape(g, new Rectangle(0, 0, this.Width, this.Height));
-            // The bitmap is saved before the Graphics is disposed; if Save throws, neither the
-            // Graphics nor the bitmap is disposed.
-            bitmap.Save(fileName, imageFormat);
+            // The Graphics is done once the scene is drawn; the bitmap is disposed even if Save throws.
             g.Dispose();
-            bitmap.Dispose();
+            try
+            {
+                bitmap.Save(fileName, imageFormat);
+            }
+            finally
+            {
+                bitmap.Dispose();
+            }
         }
         #endregion
 
