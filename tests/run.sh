@@ -2,7 +2,7 @@
 # Builds both parts, the example and the tests, then runs every test under Mono on a virtual display.
 set -o pipefail
 cd "$(dirname "$0")/.."
-dotnet build -nologo -v q 001_PelvivelUltraGraphics/example/Example.csproj || exit 1
+dotnet build -nologo -v q Pelvivel.UltraGraphics/example/Example.csproj || exit 1
 dotnet build -nologo -v q tests/Tests.csproj || exit 1
 cd tests/bin/Debug/net48 || exit 1
 export MONO_IOMAP=all

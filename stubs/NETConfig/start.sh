@@ -4,9 +4,9 @@
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"
 cd "$here/../.."
-dotnet build -nologo -v q 002_NETConfig/NETConfig.csproj
+dotnet build -nologo -v q NETConfig/NETConfig.csproj
 machine="$(mktemp -d /tmp/netconfig-machine.XXXXXX)"
 cp -r "$here/registry" "$here/Windows" "$machine/"
 echo "Stand-in machine copied to $machine"
 export MONO_REGISTRY_PATH="$machine/registry" SystemRoot="$machine/Windows" MONO_IOMAP=all
-exec mono 002_NETConfig/bin/Debug/net48/NETConfig.exe
+exec mono NETConfig/bin/Debug/net48/NETConfig.exe

@@ -1,4 +1,4 @@
-// Stand-in for the Delphi VCL TStringList that SaveToDXF (MyCAD.6.cs) writes its lines into.
+// Stand-in for the Delphi VCL TStringList that SaveToDXF (MyCAD.DxfAndFiles.cs) writes its lines into.
 // No package serves it; only the members the library calls are here.
 using System.Collections.Generic;
 using System.IO;
