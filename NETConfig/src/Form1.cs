@@ -138,10 +138,10 @@ public class Form1 : System.Windows.Forms.Form
 		string config_file,config_file2;
 
 		string reg1,reg2,reg3,reg3_5;
-		string RuningInstallFolderName;
+		string systemRoot;
 		// For a SystemRoot of C:\Windows, the 1.1 file is
 		// C:\Windows\Microsoft.NET\Framework\v1.1.4322\config\security.config.
-		RuningInstallFolderName = Environment.GetEnvironmentVariable("SystemRoot").ToString();
+		systemRoot = Environment.GetEnvironmentVariable("SystemRoot").ToString();
 		
 		reg1 = "Software\\Microsoft\\NET Framework Setup\\NDP\\v1.1.4322";
 		reg2 = "Software\\Microsoft\\NET Framework Setup\\NDP\\v2.0.50727";
@@ -161,12 +161,12 @@ public class Form1 : System.Windows.Forms.Form
 				// file.
 				myXmlDoc.XmlResolver = null;
 
-				config_file = RuningInstallFolderName + "\\Microsoft.NET\\Framework\\v1.1.4322\\config\\security.config";
+				config_file = systemRoot + "\\Microsoft.NET\\Framework\\v1.1.4322\\config\\security.config";
 				myXmlDoc.Load(config_file);
 
 				// This flag keeps repeated clicks from adding a second permission set. Only the
 				// set's name is checked, not the code group.
-				bool has_m_n = false;
+				bool hasExtendedPermissions = false;
 
 				XmlNodeList entity=myXmlDoc.SelectNodes("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets/PermissionSet");
 				for(int i=0;i<entity.Count;i++)
@@ -177,62 +177,62 @@ public class Form1 : System.Windows.Forms.Form
 
 					if(str_name == "Extended Permissions")
 					{
-						has_m_n = true;
+						hasExtendedPermissions = true;
 					}
 				}
-				if(!has_m_n)
+				if(!hasExtendedPermissions)
 				{
 					// .NET 1.1
-					XmlNode node1 = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets");
+					XmlNode namedPermissionSets = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets");
 
 					//先创建结点   
-					XmlElement x11=myXmlDoc.CreateElement("PermissionSet");    
+					XmlElement permissionSet=myXmlDoc.CreateElement("PermissionSet");    
 					//再创建结点的属性并添加属性值   
-					x11.SetAttribute("class","NamedPermissionSet");    
-					x11.SetAttribute("version","1");    
-					x11.SetAttribute("Name","Extended Permissions");
+					permissionSet.SetAttribute("class","NamedPermissionSet");    
+					permissionSet.SetAttribute("version","1");    
+					permissionSet.SetAttribute("Name","Extended Permissions");
 					
-					//构造二级结点Director
-					XmlElement Director=myXmlDoc.CreateElement("IPermission");
-					Director.SetAttribute("class","FileIOPermission");
-					Director.SetAttribute("version","1");
-					Director.SetAttribute("Unrestricted","true");
-					x11.AppendChild(Director); 
+					//构造二级结点fileIOPermission
+					XmlElement fileIOPermission=myXmlDoc.CreateElement("IPermission");
+					fileIOPermission.SetAttribute("class","FileIOPermission");
+					fileIOPermission.SetAttribute("version","1");
+					fileIOPermission.SetAttribute("Unrestricted","true");
+					permissionSet.AppendChild(fileIOPermission); 
 
-					//构造二级结点Director
-					XmlElement Director2=myXmlDoc.CreateElement("IPermission");
-					Director2.SetAttribute("class","SecurityPermission");
-					Director2.SetAttribute("version","1");
-					Director2.SetAttribute("Unrestricted","true");
-					x11.AppendChild(Director2); 
+					//构造二级结点securityPermission
+					XmlElement securityPermission=myXmlDoc.CreateElement("IPermission");
+					securityPermission.SetAttribute("class","SecurityPermission");
+					securityPermission.SetAttribute("version","1");
+					securityPermission.SetAttribute("Unrestricted","true");
+					permissionSet.AppendChild(securityPermission); 
 
-					node1.AppendChild(x11);
+					namedPermissionSets.AppendChild(permissionSet);
 
-					XmlNode node2 = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/CodeGroup");
+					XmlNode rootCodeGroup = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/CodeGroup");
 
 					//先创建结点   
-					XmlElement x21=myXmlDoc.CreateElement("CodeGroup");    
+					XmlElement codeGroup=myXmlDoc.CreateElement("CodeGroup");    
 					//再创建结点的属性并添加属性值   
-					x21.SetAttribute("class","UnionCodeGroup");    
-					x21.SetAttribute("version","1");    
+					codeGroup.SetAttribute("class","UnionCodeGroup");    
+					codeGroup.SetAttribute("version","1");    
 					// This must match the Name given to the permission set exactly, or the code
 					// group points to a set that does not exist.
-					x21.SetAttribute("PermissionSetName","Extended Permissions");    
-					x21.SetAttribute("Name","Extended_Zone");
-					x21.SetAttribute("Description","");
+					codeGroup.SetAttribute("PermissionSetName","Extended Permissions");    
+					codeGroup.SetAttribute("Name","Extended_Zone");
+					codeGroup.SetAttribute("Description","");
 
-					//构造二级结点director
-					XmlElement director=myXmlDoc.CreateElement("IMembershipCondition");
-					director.SetAttribute("class","ZoneMembershipCondition");
-					director.SetAttribute("version","1");
+					//构造二级结点zoneCondition
+					XmlElement zoneCondition=myXmlDoc.CreateElement("IMembershipCondition");
+					zoneCondition.SetAttribute("class","ZoneMembershipCondition");
+					zoneCondition.SetAttribute("version","1");
 					// Membership is granted to code whose zone is Trusted, the Trusted Sites zone.
-					director.SetAttribute("Zone","Trusted");
+					zoneCondition.SetAttribute("Zone","Trusted");
 
-					x21.AppendChild(director);
+					codeGroup.AppendChild(zoneCondition);
 
 					// SelectSingleNode returns the first top-level CodeGroup, so the new group
 					// becomes its child.
-					node2.AppendChild(x21);
+					rootCodeGroup.AppendChild(codeGroup);
 
 					//构造xml编码格式   
 					XmlTextWriter xmlwriter=new XmlTextWriter(config_file, null);   
@@ -259,10 +259,10 @@ public class Form1 : System.Windows.Forms.Form
 				XmlDocument myXmlDoc=new XmlDocument();   
 				myXmlDoc.XmlResolver = null;
 				
-				config_file2 = RuningInstallFolderName + "\\Microsoft.NET\\Framework\\v2.0.50727\\config\\security.config";
+				config_file2 = systemRoot + "\\Microsoft.NET\\Framework\\v2.0.50727\\config\\security.config";
 				myXmlDoc.Load(config_file2);
 				
-				bool has_m_n = false;
+				bool hasExtendedPermissions = false;
 				
 				XmlNodeList entity=myXmlDoc.SelectNodes("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets/PermissionSet");
 				for(int i=0;i<entity.Count;i++)
@@ -271,57 +271,57 @@ public class Form1 : System.Windows.Forms.Form
 					
 					if(str_name == "Extended Permissions")
 					{
-						has_m_n = true;
+						hasExtendedPermissions = true;
 					}
 				}
-				if(!has_m_n)
+				if(!hasExtendedPermissions)
 				{
 					// .NET 2.0
-					XmlNode node1 = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets");
+					XmlNode namedPermissionSets = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets");
 
 					//先创建结点   
-					XmlElement x11=myXmlDoc.CreateElement("PermissionSet");    
+					XmlElement permissionSet=myXmlDoc.CreateElement("PermissionSet");    
 					//再创建结点的属性并添加属性值   
-					x11.SetAttribute("class","NamedPermissionSet");    
-					x11.SetAttribute("version","1");    
-					x11.SetAttribute("Name","Extended Permissions");
+					permissionSet.SetAttribute("class","NamedPermissionSet");    
+					permissionSet.SetAttribute("version","1");    
+					permissionSet.SetAttribute("Name","Extended Permissions");
 					
-					//构造二级结点Director
-					XmlElement Director=myXmlDoc.CreateElement("IPermission");
-					Director.SetAttribute("class","FileIOPermission");
-					Director.SetAttribute("version","1");
-					Director.SetAttribute("Unrestricted","true");
-					x11.AppendChild(Director); 
+					//构造二级结点fileIOPermission
+					XmlElement fileIOPermission=myXmlDoc.CreateElement("IPermission");
+					fileIOPermission.SetAttribute("class","FileIOPermission");
+					fileIOPermission.SetAttribute("version","1");
+					fileIOPermission.SetAttribute("Unrestricted","true");
+					permissionSet.AppendChild(fileIOPermission); 
 
-					//构造二级结点Director
-					XmlElement Director2=myXmlDoc.CreateElement("IPermission");
-					Director2.SetAttribute("class","SecurityPermission");
-					Director2.SetAttribute("version","1");
-					Director2.SetAttribute("Unrestricted","true");
-					x11.AppendChild(Director2); 
+					//构造二级结点securityPermission
+					XmlElement securityPermission=myXmlDoc.CreateElement("IPermission");
+					securityPermission.SetAttribute("class","SecurityPermission");
+					securityPermission.SetAttribute("version","1");
+					securityPermission.SetAttribute("Unrestricted","true");
+					permissionSet.AppendChild(securityPermission); 
 
-					node1.AppendChild(x11);
+					namedPermissionSets.AppendChild(permissionSet);
 
-					XmlNode node2 = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/CodeGroup");
+					XmlNode rootCodeGroup = myXmlDoc.SelectSingleNode("/configuration/mscorlib/security/policy/PolicyLevel/CodeGroup");
 
 					//先创建结点   
-					XmlElement x21=myXmlDoc.CreateElement("CodeGroup");    
+					XmlElement codeGroup=myXmlDoc.CreateElement("CodeGroup");    
 					//再创建结点的属性并添加属性值   
-					x21.SetAttribute("class","UnionCodeGroup");    
-					x21.SetAttribute("version","1");    
-					x21.SetAttribute("PermissionSetName","Extended Permissions");    
-					x21.SetAttribute("Name","Extended_Zone");
-					x21.SetAttribute("Description","");
+					codeGroup.SetAttribute("class","UnionCodeGroup");    
+					codeGroup.SetAttribute("version","1");    
+					codeGroup.SetAttribute("PermissionSetName","Extended Permissions");    
+					codeGroup.SetAttribute("Name","Extended_Zone");
+					codeGroup.SetAttribute("Description","");
 
-					//构造二级结点director
-					XmlElement director=myXmlDoc.CreateElement("IMembershipCondition");
-					director.SetAttribute("class","ZoneMembershipCondition");
-					director.SetAttribute("version","1");
-					director.SetAttribute("Zone","Trusted");
+					//构造二级结点zoneCondition
+					XmlElement zoneCondition=myXmlDoc.CreateElement("IMembershipCondition");
+					zoneCondition.SetAttribute("class","ZoneMembershipCondition");
+					zoneCondition.SetAttribute("version","1");
+					zoneCondition.SetAttribute("Zone","Trusted");
 
-					x21.AppendChild(director);
+					codeGroup.AppendChild(zoneCondition);
 
-					node2.AppendChild(x21);
+					rootCodeGroup.AppendChild(codeGroup);
 
 					 myXmlDoc.Save(config_file2);
 
@@ -401,7 +401,7 @@ public class Form1 : System.Windows.Forms.Form
 	private void button1_Click(object sender, System.EventArgs e)
 	{
 		// Shows both the system directory and SystemRoot, the base for the config paths.
-		MessageBox.Show(Environment.SystemDirectory.ToString());
+		MessageBox.Show(Environment.SystemDirectory);
 		MessageBox.Show(Environment.GetEnvironmentVariable("SystemRoot").ToString());
 	}
 }
