@@ -21,65 +21,65 @@ namespace Pelvivel.UltraGraphics
             // SaveToDoc reports failure by returning false after showing the exception message, so
             // a caller only sees the bool; on failure the document may already hold a partial
             // tree.
-            bool flag = false;
+            bool isSuccess = false;
 
             try
             {
                 // The declaration and root are appended straight to the document, so it must be
                 // empty; a document that already has a root element makes the second AppendChild
                 // throw, which lands in the catch and returns false.
-                XmlDeclaration newChild = document.CreateXmlDeclaration("1.0", "GB2312", null);
-                document.AppendChild(newChild);
+                XmlDeclaration declaration = document.CreateXmlDeclaration("1.0", "GB2312", null);
+                document.AppendChild(declaration);
 
                 // Settings go under UltraGraphics/MyCAD and shapes under UltraGraphics/Shapes;
                 // LoadFromDoc reads exactly these absolute paths, so renaming any element here
                 // breaks loading of both old and new files.
-                XmlElement element1 = document.CreateElement("UltraGraphics");
-                document.AppendChild(element1);
+                XmlElement rootElement = document.CreateElement("UltraGraphics");
+                document.AppendChild(rootElement);
 
                 // Name, Version and Date are fixed text written on every save; LoadFromDoc never
                 // reads them back.
-                XmlElement element2 = document.CreateElement("Name");
-                element2.InnerText = "TCAD for Web";
-                element1.AppendChild(element2);
+                XmlElement nameElement = document.CreateElement("Name");
+                nameElement.InnerText = "TCAD for Web";
+                rootElement.AppendChild(nameElement);
 
-                XmlElement element3 = document.CreateElement("Version");
-                element3.InnerText = "1.0";
-                element1.AppendChild(element3);
+                XmlElement versionElement = document.CreateElement("Version");
+                versionElement.InnerText = "1.0";
+                rootElement.AppendChild(versionElement);
 
-                XmlElement element4 = document.CreateElement("Date");
-                element4.InnerText = "2009-01-01";
-                element1.AppendChild(element4);
+                XmlElement dateElement = document.CreateElement("Date");
+                dateElement.InnerText = "2009-01-01";
+                rootElement.AppendChild(dateElement);
 
-                XmlElement element5 = document.CreateElement("MyCAD");
-                element1.AppendChild(element5);
+                XmlElement myCadElement = document.CreateElement("MyCAD");
+                rootElement.AppendChild(myCadElement);
 
-                XmlElement element6 = document.CreateElement("Alpha");
-                element6.InnerText = Alpha.ToString();
-                element5.AppendChild(element6);
+                XmlElement alphaElement = document.CreateElement("Alpha");
+                alphaElement.InnerText = Alpha.ToString();
+                myCadElement.AppendChild(alphaElement);
 
                 // ArrowAngle is read back with Convert.ToInt32, while ArrowLength and ArrowOffset
                 // are read with Convert.ToByte, so those two must stay within 0 to 255 or loading
                 // throws.
-                XmlElement element6a = document.CreateElement("ArrowAngle");
-                element6a.InnerText = ArrowAngle.ToString();
-                element5.AppendChild(element6a);
+                XmlElement arrowAngleElement = document.CreateElement("ArrowAngle");
+                arrowAngleElement.InnerText = ArrowAngle.ToString();
+                myCadElement.AppendChild(arrowAngleElement);
 
-                XmlElement element6b = document.CreateElement("ArrowLength");
-                element6b.InnerText = ArrowLength.ToString();
-                element5.AppendChild(element6b);
+                XmlElement arrowLengthElement = document.CreateElement("ArrowLength");
+                arrowLengthElement.InnerText = ArrowLength.ToString();
+                myCadElement.AppendChild(arrowLengthElement);
 
-                XmlElement element6c = document.CreateElement("ArrowOffset");
-                element6c.InnerText = ArrowOffset.ToString();
-                element5.AppendChild(element6c);
+                XmlElement arrowOffsetElement = document.CreateElement("ArrowOffset");
+                arrowOffsetElement.InnerText = ArrowOffset.ToString();
+                myCadElement.AppendChild(arrowOffsetElement);
 
                 // Enums are stored as their byte value and cast back on load, so every enum
                 // written this way must have underlying values in 0 to 255; Convert.ToByte throws
                 // for a larger value, and reordering enum members changes the meaning of saved
                 // files.
-                XmlElement element6d = document.CreateElement("ArrowStyle");
-                element6d.InnerText = Convert.ToByte(ArrowStyle).ToString();
-                element5.AppendChild(element6d);
+                XmlElement arrowStyleElement = document.CreateElement("ArrowStyle");
+                arrowStyleElement.InnerText = Convert.ToByte(ArrowStyle).ToString();
+                myCadElement.AppendChild(arrowStyleElement);
 
                 // The element is written only when a background bitmap exists; on load a missing
                 // element leaves the current bitmap in place rather than clearing it.
@@ -89,299 +89,299 @@ namespace Pelvivel.UltraGraphics
                     // The bitmap is redrawn onto a new Bitmap of the same size before saving, so
                     // the stored image is a plain BMP regardless of the source format, then
                     // Base64-encoded into the element text.
-                    Bitmap image1 = new Bitmap(BackgroundBitmap.Width, BackgroundBitmap.Height);
-                    Graphics graphics1 = Graphics.FromImage(image1);
-                    graphics1.DrawImage(BackgroundBitmap, new Rectangle(0, 0, BackgroundBitmap.Width, BackgroundBitmap.Height), new Rectangle(0, 0, image1.Width, image1.Height), GraphicsUnit.Pixel);
-                    image1.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
-                    graphics1.Dispose();
-                    image1.Dispose();
-                    string string1 = Convert.ToBase64String(memoryStream.ToArray());
+                    Bitmap bitmapCopy = new Bitmap(BackgroundBitmap.Width, BackgroundBitmap.Height);
+                    Graphics bitmapGraphics = Graphics.FromImage(bitmapCopy);
+                    bitmapGraphics.DrawImage(BackgroundBitmap, new Rectangle(0, 0, BackgroundBitmap.Width, BackgroundBitmap.Height), new Rectangle(0, 0, bitmapCopy.Width, bitmapCopy.Height), GraphicsUnit.Pixel);
+                    bitmapCopy.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                    bitmapGraphics.Dispose();
+                    bitmapCopy.Dispose();
+                    string bitmapBase64 = Convert.ToBase64String(memoryStream.ToArray());
                     memoryStream.Close();
-                    XmlElement element7 = document.CreateElement("BackgroundBitmap");
-                    element7.InnerText = string1;
-                    element5.AppendChild(element7);
+                    XmlElement backgroundBitmapElement = document.CreateElement("BackgroundBitmap");
+                    backgroundBitmapElement.InnerText = bitmapBase64;
+                    myCadElement.AppendChild(backgroundBitmapElement);
                 }
 
-                XmlElement element11 = document.CreateElement("BackgroundBitmapMode");
-                element11.InnerText = Convert.ToByte(BackgroundBitmapMode).ToString();
-                element5.AppendChild(element11);
+                XmlElement backgroundBitmapModeElement = document.CreateElement("BackgroundBitmapMode");
+                backgroundBitmapModeElement.InnerText = Convert.ToByte(BackgroundBitmapMode).ToString();
+                myCadElement.AppendChild(backgroundBitmapModeElement);
 
-                XmlElement element12 = document.CreateElement("BackgroundColor");
-                element12.InnerText = GetBackgroundColor();
-                element5.AppendChild(element12);
+                XmlElement backgroundColorElement = document.CreateElement("BackgroundColor");
+                backgroundColorElement.InnerText = GetBackgroundColor();
+                myCadElement.AppendChild(backgroundColorElement);
 
                 // For the brush, ClassName holds the brush's type name and the colour sits in a
                 // child Color element; LoadFromDoc restores the colour only when ClassName is
                 // exactly System.Drawing.SolidBrush.
-                XmlElement element13 = document.CreateElement("Brush");
-                element13.SetAttribute("ClassName", Brush.ToString());
-                element5.AppendChild(element13);
+                XmlElement brushElement = document.CreateElement("Brush");
+                brushElement.SetAttribute("ClassName", Brush.ToString());
+                myCadElement.AppendChild(brushElement);
 
-                XmlElement element14 = document.CreateElement("Color");
-                element14.InnerText = GetBrushColor();
-                element13.AppendChild(element14);
+                XmlElement brushColorElement = document.CreateElement("Color");
+                brushColorElement.InnerText = GetBrushColor();
+                brushElement.AppendChild(brushColorElement);
 
-                XmlElement element16 = document.CreateElement("BrushShow");
-                element16.InnerText = BrushShow.ToString();
-                element5.AppendChild(element16);
+                XmlElement brushShowElement = document.CreateElement("BrushShow");
+                brushShowElement.InnerText = BrushShow.ToString();
+                myCadElement.AppendChild(brushShowElement);
 
-                XmlElement element17 = document.CreateElement("CrossLine");
-                element17.InnerText = CrossLine.ToString();
-                element5.AppendChild(element17);
+                XmlElement crossLineElement = document.CreateElement("CrossLine");
+                crossLineElement.InnerText = CrossLine.ToString();
+                myCadElement.AppendChild(crossLineElement);
 
-                XmlElement element18 = document.CreateElement("CurrentLayerId");
-                element18.InnerText = CurrentLayerId.ToString();
-                element5.AppendChild(element18);
+                XmlElement currentLayerIdElement = document.CreateElement("CurrentLayerId");
+                currentLayerIdElement.InnerText = CurrentLayerId.ToString();
+                myCadElement.AppendChild(currentLayerIdElement);
 
-                XmlElement element19 = document.CreateElement("DragMode");
-                element19.InnerText = Convert.ToByte(DragMode).ToString();
-                element5.AppendChild(element19);
+                XmlElement dragModeElement = document.CreateElement("DragMode");
+                dragModeElement.InnerText = Convert.ToByte(DragMode).ToString();
+                myCadElement.AppendChild(dragModeElement);
 
-                XmlElement element20 = document.CreateElement("DrawType");
-                element20.InnerText = Convert.ToByte(DrawType).ToString();
-                element5.AppendChild(element20);
+                XmlElement drawTypeElement = document.CreateElement("DrawType");
+                drawTypeElement.InnerText = Convert.ToByte(DrawType).ToString();
+                myCadElement.AppendChild(drawTypeElement);
 
-                XmlElement element24 = document.CreateElement("FontName");
-                element24.InnerText = GetFontName();
-                element5.AppendChild(element24);
+                XmlElement fontNameElement = document.CreateElement("FontName");
+                fontNameElement.InnerText = GetFontName();
+                myCadElement.AppendChild(fontNameElement);
 
                 // Numbers are written with the current culture's ToString and read back with the
                 // current culture's Convert, so a file saved where the decimal separator is a
                 // comma (for example "1,5") may fail or misread on a machine that uses a point.
-                XmlElement element25 = document.CreateElement("FontSize");
-                element25.InnerText = GetFontSize().ToString();
-                element5.AppendChild(element25);
+                XmlElement fontSizeElement = document.CreateElement("FontSize");
+                fontSizeElement.InnerText = GetFontSize().ToString();
+                myCadElement.AppendChild(fontSizeElement);
 
                 // FontStyle is written from GetFontStyle and read back with Convert.ToByte, so its
                 // value must fit in a byte.
-                XmlElement element26 = document.CreateElement("FontStyle");
-                element26.InnerText = GetFontStyle().ToString();
-                element5.AppendChild(element26);
+                XmlElement fontStyleElement = document.CreateElement("FontStyle");
+                fontStyleElement.InnerText = GetFontStyle().ToString();
+                myCadElement.AppendChild(fontStyleElement);
 
-                XmlElement element27 = document.CreateElement("FontStrikeout");
-                element27.InnerText = GetFontStrikeout().ToString();
-                element5.AppendChild(element27);
+                XmlElement fontStrikeoutElement = document.CreateElement("FontStrikeout");
+                fontStrikeoutElement.InnerText = GetFontStrikeout().ToString();
+                myCadElement.AppendChild(fontStrikeoutElement);
 
-                XmlElement element28 = document.CreateElement("FontUnderline");
-                element28.InnerText = GetFontUnderline().ToString();
-                element5.AppendChild(element28);
+                XmlElement fontUnderlineElement = document.CreateElement("FontUnderline");
+                fontUnderlineElement.InnerText = GetFontUnderline().ToString();
+                myCadElement.AppendChild(fontUnderlineElement);
 
-                XmlElement element32 = document.CreateElement("GridColor");
-                element32.InnerText = GetGridColor();
-                element5.AppendChild(element32);
+                XmlElement gridColorElement = document.CreateElement("GridColor");
+                gridColorElement.InnerText = GetGridColor();
+                myCadElement.AppendChild(gridColorElement);
 
-                XmlElement element33 = document.CreateElement("GridHeight");
-                element33.InnerText = GridHeight.ToString();
-                element5.AppendChild(element33);
+                XmlElement gridHeightElement = document.CreateElement("GridHeight");
+                gridHeightElement.InnerText = GridHeight.ToString();
+                myCadElement.AppendChild(gridHeightElement);
 
                 // The element name starts with a lowercase g, and LoadFromDoc asks for the same
                 // spelling; both sides must change together.
-                XmlElement element34 = document.CreateElement("gridPenSize");
-                element34.InnerText = GridPenSize.ToString();
-                element5.AppendChild(element34);
+                XmlElement gridPenSizeElement = document.CreateElement("gridPenSize");
+                gridPenSizeElement.InnerText = GridPenSize.ToString();
+                myCadElement.AppendChild(gridPenSizeElement);
 
-                XmlElement element35 = document.CreateElement("GridShow");
-                element35.InnerText = GridShow.ToString();
-                element5.AppendChild(element35);
+                XmlElement gridShowElement = document.CreateElement("GridShow");
+                gridShowElement.InnerText = GridShow.ToString();
+                myCadElement.AppendChild(gridShowElement);
 
-                XmlElement element36 = document.CreateElement("GridType");
-                element36.InnerText = Convert.ToByte(GridType).ToString();
-                element5.AppendChild(element36);
+                XmlElement gridTypeElement = document.CreateElement("GridType");
+                gridTypeElement.InnerText = Convert.ToByte(GridType).ToString();
+                myCadElement.AppendChild(gridTypeElement);
 
-                XmlElement element37 = document.CreateElement("GridWidth");
-                element37.InnerText = GridWidth.ToString();
-                element5.AppendChild(element37);
+                XmlElement gridWidthElement = document.CreateElement("GridWidth");
+                gridWidthElement.InnerText = GridWidth.ToString();
+                myCadElement.AppendChild(gridWidthElement);
 
-                XmlElement element57 = document.CreateElement("HotColor");
-                element57.InnerText = GetHotColor();
-                element5.AppendChild(element57);
+                XmlElement hotColorElement = document.CreateElement("HotColor");
+                hotColorElement.InnerText = GetHotColor();
+                myCadElement.AppendChild(hotColorElement);
 
-                XmlElement element58 = document.CreateElement("HotShow");
-                element58.InnerText = HotShow.ToString();
-                element5.AppendChild(element58);
+                XmlElement hotShowElement = document.CreateElement("HotShow");
+                hotShowElement.InnerText = HotShow.ToString();
+                myCadElement.AppendChild(hotShowElement);
 
-                XmlElement element59 = document.CreateElement("HotSize");
-                element59.InnerText = HotSize.ToString();
-                element5.AppendChild(element59);
+                XmlElement hotSizeElement = document.CreateElement("HotSize");
+                hotSizeElement.InnerText = HotSize.ToString();
+                myCadElement.AppendChild(hotSizeElement);
 
-                XmlElement element60 = document.CreateElement("LinklineAroundShape");
-                element60.InnerText = LinklineAroundShape.ToString();
-                element5.AppendChild(element60);
+                XmlElement linklineAroundShapeElement = document.CreateElement("LinklineAroundShape");
+                linklineAroundShapeElement.InnerText = LinklineAroundShape.ToString();
+                myCadElement.AppendChild(linklineAroundShapeElement);
 
-                XmlElement element61 = document.CreateElement("LinklineDrawStyle");
-                element61.InnerText = Convert.ToByte(LinklineDrawStyle).ToString();
-                element5.AppendChild(element61);
+                XmlElement linklineDrawStyleElement = document.CreateElement("LinklineDrawStyle");
+                linklineDrawStyleElement.InnerText = Convert.ToByte(LinklineDrawStyle).ToString();
+                myCadElement.AppendChild(linklineDrawStyleElement);
 
-                XmlElement element62 = document.CreateElement("OperateAllLayer");
-                element62.InnerText = OperateAllLayer.ToString();
-                element5.AppendChild(element62);
+                XmlElement operateAllLayerElement = document.CreateElement("OperateAllLayer");
+                operateAllLayerElement.InnerText = OperateAllLayer.ToString();
+                myCadElement.AppendChild(operateAllLayerElement);
 
                 // An empty footer leaves the element with no text; on load an empty element reads
                 // back as an empty string.
-                XmlElement element63 = document.CreateElement("PageFoot");
+                XmlElement pageFootElement = document.CreateElement("PageFoot");
                 if (PageFoot.Length > 0)
-                    element63.InnerText = PageFoot;
-                element5.AppendChild(element63);
+                    pageFootElement.InnerText = PageFoot;
+                myCadElement.AppendChild(pageFootElement);
 
-                XmlElement element64 = document.CreateElement("PageFootAlignment");
-                element64.InnerText = Convert.ToByte(PageFootAlignment).ToString();
-                element5.AppendChild(element64);
+                XmlElement pageFootAlignmentElement = document.CreateElement("PageFootAlignment");
+                pageFootAlignmentElement.InnerText = Convert.ToByte(PageFootAlignment).ToString();
+                myCadElement.AppendChild(pageFootAlignmentElement);
 
-                XmlElement element65 = document.CreateElement("PageFootToBottom");
-                element65.InnerText = PageFootToBottom.ToString();
-                element5.AppendChild(element65);
+                XmlElement pageFootToBottomElement = document.CreateElement("PageFootToBottom");
+                pageFootToBottomElement.InnerText = PageFootToBottom.ToString();
+                myCadElement.AppendChild(pageFootToBottomElement);
 
-                XmlElement element66 = document.CreateElement("PageHead");
+                XmlElement pageHeadElement = document.CreateElement("PageHead");
                 if (PageHead.Length > 0)
-                    element66.InnerText = PageHead;
-                element5.AppendChild(element66);
+                    pageHeadElement.InnerText = PageHead;
+                myCadElement.AppendChild(pageHeadElement);
 
-                XmlElement element67 = document.CreateElement("PageHeadAlignment");
-                element67.InnerText = Convert.ToByte(PageHeadAlignment).ToString();
-                element5.AppendChild(element67);
+                XmlElement pageHeadAlignmentElement = document.CreateElement("PageHeadAlignment");
+                pageHeadAlignmentElement.InnerText = Convert.ToByte(PageHeadAlignment).ToString();
+                myCadElement.AppendChild(pageHeadAlignmentElement);
 
                 // The element is named PageHeadToBottom but holds PageHeadToTop; LoadFromDoc reads
                 // the same element name into _PageHeadToTop, so the name must stay paired with the
                 // loader.
-                XmlElement element68 = document.CreateElement("PageHeadToBottom");
-                element68.InnerText = PageHeadToTop.ToString();
-                element5.AppendChild(element68);
+                XmlElement pageHeadToBottomElement = document.CreateElement("PageHeadToBottom");
+                pageHeadToBottomElement.InnerText = PageHeadToTop.ToString();
+                myCadElement.AppendChild(pageHeadToBottomElement);
 
-                XmlElement element69 = document.CreateElement("PageHeight");
-                element69.InnerText = PageHeight.ToString();
-                element5.AppendChild(element69);
+                XmlElement pageHeightElement = document.CreateElement("PageHeight");
+                pageHeightElement.InnerText = PageHeight.ToString();
+                myCadElement.AppendChild(pageHeightElement);
 
-                XmlElement element70 = document.CreateElement("PageOrientation");
-                element70.InnerText = Convert.ToByte(PageOrientation).ToString();
-                element5.AppendChild(element70);
+                XmlElement pageOrientationElement = document.CreateElement("PageOrientation");
+                pageOrientationElement.InnerText = Convert.ToByte(PageOrientation).ToString();
+                myCadElement.AppendChild(pageOrientationElement);
 
-                XmlElement element71 = document.CreateElement("PageStyle");
-                element71.InnerText = Convert.ToByte(PageStyle).ToString();
-                element5.AppendChild(element71);
+                XmlElement pageStyleElement = document.CreateElement("PageStyle");
+                pageStyleElement.InnerText = Convert.ToByte(PageStyle).ToString();
+                myCadElement.AppendChild(pageStyleElement);
 
-                XmlElement element72 = document.CreateElement("PageWidth");
-                element72.InnerText = PageWidth.ToString();
-                element5.AppendChild(element72);
+                XmlElement pageWidthElement = document.CreateElement("PageWidth");
+                pageWidthElement.InnerText = PageWidth.ToString();
+                myCadElement.AppendChild(pageWidthElement);
 
-                XmlElement element73 = document.CreateElement("PenColor");
-                element73.InnerText = GetPenColor();
-                element5.AppendChild(element73);
+                XmlElement penColorElement = document.CreateElement("PenColor");
+                penColorElement.InnerText = GetPenColor();
+                myCadElement.AppendChild(penColorElement);
 
-                XmlElement element74 = document.CreateElement("PenStyle");
-                element74.InnerText = GetPenStyle().ToString();
-                element5.AppendChild(element74);
+                XmlElement penStyleElement = document.CreateElement("PenStyle");
+                penStyleElement.InnerText = GetPenStyle().ToString();
+                myCadElement.AppendChild(penStyleElement);
 
-                XmlElement element75 = document.CreateElement("PenWidth");
-                element75.InnerText = GetPenWidth().ToString();
-                element5.AppendChild(element75);
+                XmlElement penWidthElement = document.CreateElement("PenWidth");
+                penWidthElement.InnerText = GetPenWidth().ToString();
+                myCadElement.AppendChild(penWidthElement);
 
-                XmlElement element76 = document.CreateElement("PrintBackground");
-                element76.InnerText = PrintBackground.ToString();
-                element5.AppendChild(element76);
+                XmlElement printBackgroundElement = document.CreateElement("PrintBackground");
+                printBackgroundElement.InnerText = PrintBackground.ToString();
+                myCadElement.AppendChild(printBackgroundElement);
 
-                XmlElement element77 = document.CreateElement("PrintBorder");
-                element77.InnerText = PrintBorder.ToString();
-                element5.AppendChild(element77);
+                XmlElement printBorderElement = document.CreateElement("PrintBorder");
+                printBorderElement.InnerText = PrintBorder.ToString();
+                myCadElement.AppendChild(printBorderElement);
 
-                XmlElement element78 = document.CreateElement("PrintBorderToBottom");
-                element78.InnerText = PrintBorderToBottom.ToString();
-                element5.AppendChild(element78);
+                XmlElement printBorderToBottomElement = document.CreateElement("PrintBorderToBottom");
+                printBorderToBottomElement.InnerText = PrintBorderToBottom.ToString();
+                myCadElement.AppendChild(printBorderToBottomElement);
 
-                XmlElement element79 = document.CreateElement("PrintBorderToLeft");
-                element79.InnerText = PrintBorderToLeft.ToString();
-                element5.AppendChild(element79);
+                XmlElement printBorderToLeftElement = document.CreateElement("PrintBorderToLeft");
+                printBorderToLeftElement.InnerText = PrintBorderToLeft.ToString();
+                myCadElement.AppendChild(printBorderToLeftElement);
 
-                XmlElement element80 = document.CreateElement("PrintBorderToRight");
-                element80.InnerText = PrintBorderToRight.ToString();
-                element5.AppendChild(element80);
+                XmlElement printBorderToRightElement = document.CreateElement("PrintBorderToRight");
+                printBorderToRightElement.InnerText = PrintBorderToRight.ToString();
+                myCadElement.AppendChild(printBorderToRightElement);
 
-                XmlElement element81 = document.CreateElement("PrintBorderToTop");
-                element81.InnerText = PrintBorderToTop.ToString();
-                element5.AppendChild(element81);
+                XmlElement printBorderToTopElement = document.CreateElement("PrintBorderToTop");
+                printBorderToTopElement.InnerText = PrintBorderToTop.ToString();
+                myCadElement.AppendChild(printBorderToTopElement);
 
-                XmlElement element82 = document.CreateElement("PreZoom");
-                element82.InnerText = PreZoom.ToString();
-                element5.AppendChild(element82);
+                XmlElement preZoomElement = document.CreateElement("PreZoom");
+                preZoomElement.InnerText = PreZoom.ToString();
+                myCadElement.AppendChild(preZoomElement);
 
-                XmlElement element83 = document.CreateElement("Ratio");
-                element83.InnerText = Ratio.ToString();
-                element5.AppendChild(element83);
+                XmlElement ratioElement = document.CreateElement("Ratio");
+                ratioElement.InnerText = Ratio.ToString();
+                myCadElement.AppendChild(ratioElement);
 
-                XmlElement element84 = document.CreateElement("ResizeEnable");
-                element84.InnerText = ResizeEnable.ToString();
-                element5.AppendChild(element84);
+                XmlElement resizeEnableElement = document.CreateElement("ResizeEnable");
+                resizeEnableElement.InnerText = ResizeEnable.ToString();
+                myCadElement.AppendChild(resizeEnableElement);
 
-                XmlElement element85 = document.CreateElement("ReturnToSelecting");
-                element85.InnerText = ReturnToSelecting.ToString();
-                element5.AppendChild(element85);
+                XmlElement returnToSelectingElement = document.CreateElement("ReturnToSelecting");
+                returnToSelectingElement.InnerText = ReturnToSelecting.ToString();
+                myCadElement.AppendChild(returnToSelectingElement);
 
-                XmlElement element86 = document.CreateElement("RotateConstraintDegree");
-                element86.InnerText = RotateConstraintDegree.ToString();
-                element5.AppendChild(element86);
+                XmlElement rotateConstraintDegreeElement = document.CreateElement("RotateConstraintDegree");
+                rotateConstraintDegreeElement.InnerText = RotateConstraintDegree.ToString();
+                myCadElement.AppendChild(rotateConstraintDegreeElement);
 
-                XmlElement element87 = document.CreateElement("RotateEnable");
-                element87.InnerText = RotateEnable.ToString();
-                element5.AppendChild(element87);
+                XmlElement rotateEnableElement = document.CreateElement("RotateEnable");
+                rotateEnableElement.InnerText = RotateEnable.ToString();
+                myCadElement.AppendChild(rotateEnableElement);
 
-                XmlElement element88 = document.CreateElement("ShowHotLink");
-                element88.InnerText = ShowHotLink.ToString();
-                element5.AppendChild(element88);
+                XmlElement showHotLinkElement = document.CreateElement("ShowHotLink");
+                showHotLinkElement.InnerText = ShowHotLink.ToString();
+                myCadElement.AppendChild(showHotLinkElement);
 
-                XmlElement element89 = document.CreateElement("Snap");
-                element89.InnerText = Snap.ToString();
-                element5.AppendChild(element89);
+                XmlElement snapElement = document.CreateElement("Snap");
+                snapElement.InnerText = Snap.ToString();
+                myCadElement.AppendChild(snapElement);
 
-                XmlElement element90 = document.CreateElement("SnapPixel");
-                element90.InnerText = SnapPixel.ToString();
-                element5.AppendChild(element90);
+                XmlElement snapPixelElement = document.CreateElement("SnapPixel");
+                snapPixelElement.InnerText = SnapPixel.ToString();
+                myCadElement.AppendChild(snapPixelElement);
 
-                XmlElement element91 = document.CreateElement("SnapShape");
-                element91.InnerText = SnapShape.ToString();
-                element5.AppendChild(element91);
+                XmlElement snapShapeElement = document.CreateElement("SnapShape");
+                snapShapeElement.InnerText = SnapShape.ToString();
+                myCadElement.AppendChild(snapShapeElement);
 
-                XmlElement element92 = document.CreateElement("UndoRedoSize");
-                element92.InnerText = UndoRedoSize.ToString();
-                element5.AppendChild(element92);
+                XmlElement undoRedoSizeElement = document.CreateElement("UndoRedoSize");
+                undoRedoSizeElement.InnerText = UndoRedoSize.ToString();
+                myCadElement.AppendChild(undoRedoSizeElement);
 
-                XmlElement element93 = document.CreateElement("UnitType");
-                element93.InnerText = Convert.ToByte(UnitType).ToString();
-                element5.AppendChild(element93);
+                XmlElement unitTypeElement = document.CreateElement("UnitType");
+                unitTypeElement.InnerText = Convert.ToByte(UnitType).ToString();
+                myCadElement.AppendChild(unitTypeElement);
 
                 // DiskFileVersion is loaded back as a raw string without conversion.
-                XmlElement element94 = document.CreateElement("DiskFileVersion");
-                element94.InnerText = DiskFileVersion.ToString();
-                element5.AppendChild(element94);
+                XmlElement diskFileVersionElement = document.CreateElement("DiskFileVersion");
+                diskFileVersionElement.InnerText = DiskFileVersion.ToString();
+                myCadElement.AppendChild(diskFileVersionElement);
 
-                XmlElement element95 = document.CreateElement("XYMode");
-                element95.InnerText = Convert.ToByte(XYMode).ToString();
-                element5.AppendChild(element95);
+                XmlElement xyModeElement = document.CreateElement("XYMode");
+                xyModeElement.InnerText = Convert.ToByte(XYMode).ToString();
+                myCadElement.AppendChild(xyModeElement);
 
-                XmlElement element96 = document.CreateElement("Zoom");
-                element96.InnerText = Zoom.ToString();
-                element5.AppendChild(element96);
+                XmlElement zoomElement = document.CreateElement("Zoom");
+                zoomElement.InnerText = Zoom.ToString();
+                myCadElement.AppendChild(zoomElement);
 
-                XmlElement element97 = document.CreateElement("Shapes");
-                element1.AppendChild(element97);
+                XmlElement shapesElement = document.CreateElement("Shapes");
+                rootElement.AppendChild(shapesElement);
 
                 // Each shape gets its own Shape element whose ClassName is the shape's ToString
                 // result; LoadFromDoc passes that name to CreateShapeByName, so it must be a name
                 // that method accepts. The shape then writes its own content under that element.
                 for (int i = 0; i < GetShapesCount(); i++)
                 {
-                    XmlElement element98 = document.CreateElement("Shape");
-                    element98.SetAttribute("ClassName", MyShapes[i].ToString());
-                    element97.AppendChild(element98);
-                    MyShapes[i].SaveToDoc(document, element98);
+                    XmlElement shapeElement = document.CreateElement("Shape");
+                    shapeElement.SetAttribute("ClassName", MyShapes[i].ToString());
+                    shapesElement.AppendChild(shapeElement);
+                    MyShapes[i].SaveToDoc(document, shapeElement);
                 }
 
-                flag = true;
+                isSuccess = true;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                MessageBox.Show(exception1.Message);
+                MessageBox.Show(ex.Message);
             }
 
-            return flag;
+            return isSuccess;
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace Pelvivel.UltraGraphics
         {
             // Files are always read from this fixed folder; fileName is appended as is, so it is
             // expected to be a bare file name or a path relative to the folder.
-            bool flag = false;
+            bool isSuccess = false;
             string path = @"C:\UltraGraphics\";
 
             // The folder is created if absent, so a first run fails in Load with a file-not-found
@@ -408,17 +408,17 @@ namespace Pelvivel.UltraGraphics
                 // fetched while loading.
                 document.XmlResolver = null;
                 document.Load(path + fileName);
-                flag = LoadFromDoc(document);
+                isSuccess = LoadFromDoc(document);
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
                 // A failure shows two message boxes, the exception text and then a fixed notice,
                 // and returns false.
-                MessageBox.Show(exception1.Message);
+                MessageBox.Show(ex.Message);
                 MessageBox.Show("Load from file failed!");
             }
 
-            return flag;
+            return isSuccess;
         }
 
         /// <summary>
@@ -432,376 +432,374 @@ namespace Pelvivel.UltraGraphics
             // loading a file written with fewer settings keeps the control's present values for
             // the rest. An element whose text does not convert throws, stopping the load midway
             // with the values read so far already applied.
-            bool flag = false;
+            bool isSuccess = false;
 
             try
             {
-                XmlNode node1 = document.SelectSingleNode("/UltraGraphics/MyCAD/Alpha");
+                XmlNode alphaNode = document.SelectSingleNode("/UltraGraphics/MyCAD/Alpha");
 
                 // Most settings are written to the backing fields directly, skipping any property
                 // setter logic; BrushShow is the exception and goes through its property.
-                if (node1 != null)
-                    _Alpha = Convert.ToByte(node1.InnerText);
+                if (alphaNode != null)
+                    _Alpha = Convert.ToByte(alphaNode.InnerText);
 
-                XmlNode node1a = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowAngle");
+                XmlNode arrowAngleNode = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowAngle");
 
-                if (node1a != null)
-                    _ArrowAngle = Convert.ToInt32(node1a.InnerText);
+                if (arrowAngleNode != null)
+                    _ArrowAngle = Convert.ToInt32(arrowAngleNode.InnerText);
 
-                XmlNode node1b = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowLength");
+                XmlNode arrowLengthNode = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowLength");
 
-                if (node1b != null)
-                    _ArrowLength = Convert.ToByte(node1b.InnerText);
+                if (arrowLengthNode != null)
+                    _ArrowLength = Convert.ToByte(arrowLengthNode.InnerText);
 
-                XmlNode node1c = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowOffset");
+                XmlNode arrowOffsetNode = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowOffset");
 
-                if (node1c != null)
-                    _ArrowOffset = Convert.ToByte(node1c.InnerText);
+                if (arrowOffsetNode != null)
+                    _ArrowOffset = Convert.ToByte(arrowOffsetNode.InnerText);
 
-                XmlNode node1d = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowStyle");
+                XmlNode arrowStyleNode = document.SelectSingleNode("/UltraGraphics/MyCAD/ArrowStyle");
 
-                if (node1d != null)
-                    _ArrowStyle = (MyArrowStyle)Convert.ToByte(node1d.InnerText);
+                if (arrowStyleNode != null)
+                    _ArrowStyle = (MyArrowStyle)Convert.ToByte(arrowStyleNode.InnerText);
 
-                XmlNode node2 = document.SelectSingleNode("/UltraGraphics/MyCAD/BackgroundBitmap");
+                XmlNode backgroundBitmapNode = document.SelectSingleNode("/UltraGraphics/MyCAD/BackgroundBitmap");
 
-                if (node2 != null)
+                if (backgroundBitmapNode != null)
                 {
                     // The stored Base64 BMP is decoded into a new image; if the data is not a
                     // Bitmap the as-cast gives null and the background is cleared.
-                    Stream stream2 = new MemoryStream(Convert.FromBase64String(node2.InnerText));
-                    Bitmap image1 = Image.FromStream(stream2) as Bitmap;
-                    _BackgroundBitmap = image1;
-                    image1 = null;
-                    stream2 = null;
+                    Stream bitmapStream = new MemoryStream(Convert.FromBase64String(backgroundBitmapNode.InnerText));
+                    _BackgroundBitmap = Image.FromStream(bitmapStream) as Bitmap;
+                    bitmapStream = null;
                 }
 
-                XmlNode node3 = document.SelectSingleNode("/UltraGraphics/MyCAD/BackgroundBitmapMode");
+                XmlNode backgroundBitmapModeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/BackgroundBitmapMode");
 
-                if (node3 != null)
-                    _BackgroundBitmapMode = (MyBackgroundBitmapMode)Convert.ToByte(node3.InnerText);
+                if (backgroundBitmapModeNode != null)
+                    _BackgroundBitmapMode = (MyBackgroundBitmapMode)Convert.ToByte(backgroundBitmapModeNode.InnerText);
 
-                XmlNode node4 = document.SelectSingleNode("/UltraGraphics/MyCAD/BackgroundColor");
+                XmlNode backgroundColorNode = document.SelectSingleNode("/UltraGraphics/MyCAD/BackgroundColor");
 
-                if (node4 != null)
-                    SetBackgroundColor(node4.InnerText);
+                if (backgroundColorNode != null)
+                    SetBackgroundColor(backgroundColorNode.InnerText);
 
-                XmlNode node5 = document.SelectSingleNode("/UltraGraphics/MyCAD/Brush");
-                if (node5 != null)
+                XmlNode brushNode = document.SelectSingleNode("/UltraGraphics/MyCAD/Brush");
+                if (brushNode != null)
                 {
                     // GetNamedItem returns null when the Brush element lacks a ClassName
                     // attribute, and reading Value then throws, ending the load.
-                    string text1 = node5.Attributes.GetNamedItem("ClassName").Value;
-                    if (text1 == "System.Drawing.SolidBrush")
+                    string brushClassName = brushNode.Attributes.GetNamedItem("ClassName").Value;
+                    if (brushClassName == "System.Drawing.SolidBrush")
                     {
-                        XmlNode node2_ = document.SelectSingleNode("/UltraGraphics/MyCAD/Brush/Color");
-                        if (node2_ != null)
-                            SetBrushColor(node2_.InnerText);
+                        XmlNode brushColorNode = document.SelectSingleNode("/UltraGraphics/MyCAD/Brush/Color");
+                        if (brushColorNode != null)
+                            SetBrushColor(brushColorNode.InnerText);
                     }
                 }
 
-                XmlNode node7 = document.SelectSingleNode("/UltraGraphics/MyCAD/BrushShow");
+                XmlNode brushShowNode = document.SelectSingleNode("/UltraGraphics/MyCAD/BrushShow");
 
                 // This one goes through the BrushShow property rather than its field, so whatever
                 // that setter does also runs during loading.
-                if (node7 != null)
-                    BrushShow = Convert.ToBoolean(node7.InnerText);
+                if (brushShowNode != null)
+                    BrushShow = Convert.ToBoolean(brushShowNode.InnerText);
 
-                XmlNode node8 = document.SelectSingleNode("/UltraGraphics/MyCAD/CrossLine");
+                XmlNode crossLineNode = document.SelectSingleNode("/UltraGraphics/MyCAD/CrossLine");
 
-                if (node8 != null)
-                    _CrossLine = Convert.ToBoolean(node8.InnerText);
+                if (crossLineNode != null)
+                    _CrossLine = Convert.ToBoolean(crossLineNode.InnerText);
 
-                XmlNode node9 = document.SelectSingleNode("/UltraGraphics/MyCAD/CurrentLayerId");
+                XmlNode currentLayerIdNode = document.SelectSingleNode("/UltraGraphics/MyCAD/CurrentLayerId");
 
-                if (node9 != null)
-                    _CurrentLayerId =Convert.ToInt32(node9.InnerText);
+                if (currentLayerIdNode != null)
+                    _CurrentLayerId =Convert.ToInt32(currentLayerIdNode.InnerText);
 
-                XmlNode node10 = document.SelectSingleNode("/UltraGraphics/MyCAD/DragMode");
+                XmlNode dragModeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/DragMode");
 
-                if (node10 != null)
-                    _DragMode = (MyDragMode)Convert.ToByte(node10.InnerText);
+                if (dragModeNode != null)
+                    _DragMode = (MyDragMode)Convert.ToByte(dragModeNode.InnerText);
 
-                XmlNode node11 = document.SelectSingleNode("/UltraGraphics/MyCAD/DrawType");
+                XmlNode drawTypeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/DrawType");
 
-                if (node11 != null)
-                    _DrawType = (MyDrawType)Convert.ToByte(node11.InnerText);
+                if (drawTypeNode != null)
+                    _DrawType = (MyDrawType)Convert.ToByte(drawTypeNode.InnerText);
 
-                XmlNode node15 = document.SelectSingleNode("/UltraGraphics/MyCAD/FontName");
+                XmlNode fontNameNode = document.SelectSingleNode("/UltraGraphics/MyCAD/FontName");
 
-                if (node15 != null)
-                    SetFontName(node15.InnerText);
+                if (fontNameNode != null)
+                    SetFontName(fontNameNode.InnerText);
 
-                XmlNode node16 = document.SelectSingleNode("/UltraGraphics/MyCAD/FontSize");
+                XmlNode fontSizeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/FontSize");
 
-                if (node16 != null)
-                    SetFontSize(Convert.ToSingle(node16.InnerText));
+                if (fontSizeNode != null)
+                    SetFontSize(Convert.ToSingle(fontSizeNode.InnerText));
 
-                XmlNode node17 = document.SelectSingleNode("/UltraGraphics/MyCAD/FontStyle");
+                XmlNode fontStyleNode = document.SelectSingleNode("/UltraGraphics/MyCAD/FontStyle");
 
-                if (node17 != null)
-                    SetFontStyle(Convert.ToByte(node17.InnerText));
+                if (fontStyleNode != null)
+                    SetFontStyle(Convert.ToByte(fontStyleNode.InnerText));
 
-                XmlNode node18 = document.SelectSingleNode("/UltraGraphics/MyCAD/FontStrikeout");
+                XmlNode fontStrikeoutNode = document.SelectSingleNode("/UltraGraphics/MyCAD/FontStrikeout");
 
-                if (node18 != null)
-                    SetFontStrikeout(Convert.ToBoolean(node18.InnerText));
+                if (fontStrikeoutNode != null)
+                    SetFontStrikeout(Convert.ToBoolean(fontStrikeoutNode.InnerText));
 
-                XmlNode node19 = document.SelectSingleNode("/UltraGraphics/MyCAD/FontUnderline");
+                XmlNode fontUnderlineNode = document.SelectSingleNode("/UltraGraphics/MyCAD/FontUnderline");
 
-                if (node19 != null)
-                    SetFontUnderline(Convert.ToBoolean(node19.InnerText));
+                if (fontUnderlineNode != null)
+                    SetFontUnderline(Convert.ToBoolean(fontUnderlineNode.InnerText));
 
-                XmlNode node23 = document.SelectSingleNode("/UltraGraphics/MyCAD/GridColor");
+                XmlNode gridColorNode = document.SelectSingleNode("/UltraGraphics/MyCAD/GridColor");
 
-                if (node23 != null)
-                    SetGridColor(node23.InnerText);
+                if (gridColorNode != null)
+                    SetGridColor(gridColorNode.InnerText);
 
-                XmlNode node24 = document.SelectSingleNode("/UltraGraphics/MyCAD/GridHeight");
+                XmlNode gridHeightNode = document.SelectSingleNode("/UltraGraphics/MyCAD/GridHeight");
 
-                if (node24 != null)
-                    _GridHeight = Convert.ToSingle(node24.InnerText);
+                if (gridHeightNode != null)
+                    _GridHeight = Convert.ToSingle(gridHeightNode.InnerText);
 
-                XmlNode node25 = document.SelectSingleNode("/UltraGraphics/MyCAD/gridPenSize");
+                XmlNode gridPenSizeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/gridPenSize");
 
-                if (node25 != null)
-                    _GridPenSize = Convert.ToInt32(node25.InnerText);
+                if (gridPenSizeNode != null)
+                    _GridPenSize = Convert.ToInt32(gridPenSizeNode.InnerText);
 
-                XmlNode node26 = document.SelectSingleNode("/UltraGraphics/MyCAD/GridShow");
+                XmlNode gridShowNode = document.SelectSingleNode("/UltraGraphics/MyCAD/GridShow");
 
-                if (node26 != null)
-                    _GridShow = Convert.ToBoolean(node26.InnerText);
+                if (gridShowNode != null)
+                    _GridShow = Convert.ToBoolean(gridShowNode.InnerText);
 
-                XmlNode node27 = document.SelectSingleNode("/UltraGraphics/MyCAD/GridType");
+                XmlNode gridTypeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/GridType");
 
-                if (node27 != null)
-                    _GridType = (MyGridType)Convert.ToByte(node27.InnerText);
+                if (gridTypeNode != null)
+                    _GridType = (MyGridType)Convert.ToByte(gridTypeNode.InnerText);
 
-                XmlNode node28 = document.SelectSingleNode("/UltraGraphics/MyCAD/GridWidth");
+                XmlNode gridWidthNode = document.SelectSingleNode("/UltraGraphics/MyCAD/GridWidth");
 
-                if (node28 != null)
-                    _GridWidth = Convert.ToSingle(node28.InnerText);
+                if (gridWidthNode != null)
+                    _GridWidth = Convert.ToSingle(gridWidthNode.InnerText);
 
-                XmlNode node40 = document.SelectSingleNode("/UltraGraphics/MyCAD/HotColor");
+                XmlNode hotColorNode = document.SelectSingleNode("/UltraGraphics/MyCAD/HotColor");
 
-                if (node40 != null)
-                    SetHotColor(node40.InnerText);
+                if (hotColorNode != null)
+                    SetHotColor(hotColorNode.InnerText);
 
-                XmlNode node41 = document.SelectSingleNode("/UltraGraphics/MyCAD/HotShow");
+                XmlNode hotShowNode = document.SelectSingleNode("/UltraGraphics/MyCAD/HotShow");
 
-                if (node41 != null)
-                    _HotShow = Convert.ToBoolean(node41.InnerText);
+                if (hotShowNode != null)
+                    _HotShow = Convert.ToBoolean(hotShowNode.InnerText);
 
-                XmlNode node42 = document.SelectSingleNode("/UltraGraphics/MyCAD/HotSize");
+                XmlNode hotSizeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/HotSize");
 
-                if (node42 != null)
-                    _HotSize = Convert.ToByte(node42.InnerText);
+                if (hotSizeNode != null)
+                    _HotSize = Convert.ToByte(hotSizeNode.InnerText);
 
-                XmlNode node43 = document.SelectSingleNode("/UltraGraphics/MyCAD/LinklineAroundShape");
+                XmlNode linklineAroundShapeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/LinklineAroundShape");
 
-                if (node43 != null)
-                    _LinklineAroundShape = Convert.ToBoolean(node43.InnerText);
+                if (linklineAroundShapeNode != null)
+                    _LinklineAroundShape = Convert.ToBoolean(linklineAroundShapeNode.InnerText);
 
-                XmlNode node44 = document.SelectSingleNode("/UltraGraphics/MyCAD/LinklineDrawStyle");
+                XmlNode linklineDrawStyleNode = document.SelectSingleNode("/UltraGraphics/MyCAD/LinklineDrawStyle");
 
-                if (node44 != null)
-                    _LinklineDrawStyle = (MyLinklineDrawStyle)Convert.ToByte(node44.InnerText);
+                if (linklineDrawStyleNode != null)
+                    _LinklineDrawStyle = (MyLinklineDrawStyle)Convert.ToByte(linklineDrawStyleNode.InnerText);
 
-                XmlNode node45 = document.SelectSingleNode("/UltraGraphics/MyCAD/OperateAllLayer");
+                XmlNode operateAllLayerNode = document.SelectSingleNode("/UltraGraphics/MyCAD/OperateAllLayer");
 
-                if (node45 != null)
-                    _OperateAllLayer = Convert.ToBoolean(node45.InnerText);
+                if (operateAllLayerNode != null)
+                    _OperateAllLayer = Convert.ToBoolean(operateAllLayerNode.InnerText);
 
-                XmlNode node46 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageFoot");
+                XmlNode pageFootNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageFoot");
 
                 // InnerText of an empty element is an empty string, so an empty header or footer
                 // saved earlier loads back as empty.
-                if (node46 != null)
-                    _PageFoot = node46.InnerText;
+                if (pageFootNode != null)
+                    _PageFoot = pageFootNode.InnerText;
 
-                XmlNode node47 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageFootAlignment");
+                XmlNode pageFootAlignmentNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageFootAlignment");
 
-                if (node47 != null)
-                    _PageFootAlignment = (MyAlignment)Convert.ToByte(node47.InnerText);
+                if (pageFootAlignmentNode != null)
+                    _PageFootAlignment = (MyAlignment)Convert.ToByte(pageFootAlignmentNode.InnerText);
 
-                XmlNode node48 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageFootToBottom");
+                XmlNode pageFootToBottomNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageFootToBottom");
 
-                if (node48 != null)
-                    _PageFootToBottom = Convert.ToByte(node48.InnerText);
+                if (pageFootToBottomNode != null)
+                    _PageFootToBottom = Convert.ToByte(pageFootToBottomNode.InnerText);
 
-                XmlNode node49 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHead");
+                XmlNode pageHeadNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHead");
 
-                if (node49 != null)
-                    _PageHead = node49.InnerText;
+                if (pageHeadNode != null)
+                    _PageHead = pageHeadNode.InnerText;
 
-                XmlNode node50 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHeadAlignment");
+                XmlNode pageHeadAlignmentNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHeadAlignment");
 
-                if (node50 != null)
-                    _PageHeadAlignment = (MyAlignment)Convert.ToByte(node50.InnerText);
+                if (pageHeadAlignmentNode != null)
+                    _PageHeadAlignment = (MyAlignment)Convert.ToByte(pageHeadAlignmentNode.InnerText);
 
-                XmlNode node51 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHeadToBottom");
+                XmlNode pageHeadToBottomNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHeadToBottom");
 
-                if (node51 != null)
-                    _PageHeadToTop = Convert.ToByte(node51.InnerText);
+                if (pageHeadToBottomNode != null)
+                    _PageHeadToTop = Convert.ToByte(pageHeadToBottomNode.InnerText);
 
-                XmlNode node52 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHeight");
+                XmlNode pageHeightNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageHeight");
 
-                if (node52 != null)
-                    _PageHeight = Convert.ToInt32(node52.InnerText);
+                if (pageHeightNode != null)
+                    _PageHeight = Convert.ToInt32(pageHeightNode.InnerText);
 
-                XmlNode node53 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageOrientation");
+                XmlNode pageOrientationNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageOrientation");
 
-                if (node53 != null)
-                    _PageOrientation = (MyPageOrientation)Convert.ToByte(node53.InnerText);
+                if (pageOrientationNode != null)
+                    _PageOrientation = (MyPageOrientation)Convert.ToByte(pageOrientationNode.InnerText);
 
-                XmlNode node54 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageStyle");
+                XmlNode pageStyleNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageStyle");
 
-                if (node54 != null)
-                    _PageStyle = (MyPageStyle)Convert.ToByte(node54.InnerText);
+                if (pageStyleNode != null)
+                    _PageStyle = (MyPageStyle)Convert.ToByte(pageStyleNode.InnerText);
 
-                XmlNode node55 = document.SelectSingleNode("/UltraGraphics/MyCAD/PageWidth");
+                XmlNode pageWidthNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PageWidth");
 
-                if (node55 != null)
-                    _PageWidth = Convert.ToInt32(node55.InnerText);
+                if (pageWidthNode != null)
+                    _PageWidth = Convert.ToInt32(pageWidthNode.InnerText);
 
-                XmlNode node56 = document.SelectSingleNode("/UltraGraphics/MyCAD/PenColor");
+                XmlNode penColorNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PenColor");
 
-                if (node56 != null)
-                    SetPenColor(node56.InnerText);
+                if (penColorNode != null)
+                    SetPenColor(penColorNode.InnerText);
 
-                XmlNode node57 = document.SelectSingleNode("/UltraGraphics/MyCAD/PenStyle");
+                XmlNode penStyleNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PenStyle");
 
-                if (node57 != null)
-                    SetPenStyle(Convert.ToByte(node57.InnerText));
+                if (penStyleNode != null)
+                    SetPenStyle(Convert.ToByte(penStyleNode.InnerText));
 
-                XmlNode node58 = document.SelectSingleNode("/UltraGraphics/MyCAD/PenWidth");
+                XmlNode penWidthNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PenWidth");
 
-                if (node58 != null)
-                    SetPenWidth(Convert.ToSingle(node58.InnerText));
+                if (penWidthNode != null)
+                    SetPenWidth(Convert.ToSingle(penWidthNode.InnerText));
 
-                XmlNode node59 = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBackground");
+                XmlNode printBackgroundNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBackground");
 
-                if (node59 != null)
-                    _PrintBackground = Convert.ToBoolean(node59.InnerText);
+                if (printBackgroundNode != null)
+                    _PrintBackground = Convert.ToBoolean(printBackgroundNode.InnerText);
 
-                XmlNode node60 = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorder");
+                XmlNode printBorderNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorder");
 
-                if (node60 != null)
-                    _PrintBorder = Convert.ToBoolean(node60.InnerText);
+                if (printBorderNode != null)
+                    _PrintBorder = Convert.ToBoolean(printBorderNode.InnerText);
 
-                XmlNode node61 = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToBottom");
+                XmlNode printBorderToBottomNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToBottom");
 
-                if (node61 != null)
-                    _PrintBorderToBottom = Convert.ToByte(node61.InnerText);
+                if (printBorderToBottomNode != null)
+                    _PrintBorderToBottom = Convert.ToByte(printBorderToBottomNode.InnerText);
 
-                XmlNode node62 = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToLeft");
+                XmlNode printBorderToLeftNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToLeft");
 
-                if (node62 != null)
-                    _PrintBorderToLeft = Convert.ToByte(node62.InnerText);
+                if (printBorderToLeftNode != null)
+                    _PrintBorderToLeft = Convert.ToByte(printBorderToLeftNode.InnerText);
 
-                XmlNode node63 = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToRight");
+                XmlNode printBorderToRightNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToRight");
 
-                if (node63 != null)
-                    _PrintBorderToRight = Convert.ToByte(node63.InnerText);
+                if (printBorderToRightNode != null)
+                    _PrintBorderToRight = Convert.ToByte(printBorderToRightNode.InnerText);
 
-                XmlNode node64 = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToTop");
+                XmlNode printBorderToTopNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PrintBorderToTop");
 
-                if (node64 != null)
-                    _PrintBorderToTop = Convert.ToByte(node64.InnerText);
+                if (printBorderToTopNode != null)
+                    _PrintBorderToTop = Convert.ToByte(printBorderToTopNode.InnerText);
 
-                XmlNode node65 = document.SelectSingleNode("/UltraGraphics/MyCAD/PreZoom");
+                XmlNode preZoomNode = document.SelectSingleNode("/UltraGraphics/MyCAD/PreZoom");
 
-                if (node65 != null)
-                    _PreZoom = Convert.ToDouble(node65.InnerText);
+                if (preZoomNode != null)
+                    _PreZoom = Convert.ToDouble(preZoomNode.InnerText);
 
-                XmlNode node66 = document.SelectSingleNode("/UltraGraphics/MyCAD/Ratio");
+                XmlNode ratioNode = document.SelectSingleNode("/UltraGraphics/MyCAD/Ratio");
 
-                if (node66 != null)
-                    _Ratio = Convert.ToDouble(node66.InnerText);
+                if (ratioNode != null)
+                    _Ratio = Convert.ToDouble(ratioNode.InnerText);
 
-                XmlNode node67 = document.SelectSingleNode("/UltraGraphics/MyCAD/ResizeEnable");
+                XmlNode resizeEnableNode = document.SelectSingleNode("/UltraGraphics/MyCAD/ResizeEnable");
 
-                if (node67 != null)
-                    _ResizeEnable = Convert.ToBoolean(node67.InnerText);
+                if (resizeEnableNode != null)
+                    _ResizeEnable = Convert.ToBoolean(resizeEnableNode.InnerText);
 
-                XmlNode node68 = document.SelectSingleNode("/UltraGraphics/MyCAD/ReturnToSelecting");
+                XmlNode returnToSelectingNode = document.SelectSingleNode("/UltraGraphics/MyCAD/ReturnToSelecting");
 
-                if (node68 != null)
-                    _ReturnToSelecting = Convert.ToBoolean(node68.InnerText);
+                if (returnToSelectingNode != null)
+                    _ReturnToSelecting = Convert.ToBoolean(returnToSelectingNode.InnerText);
 
-                XmlNode node69 = document.SelectSingleNode("/UltraGraphics/MyCAD/RotateConstraintDegree");
+                XmlNode rotateConstraintDegreeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/RotateConstraintDegree");
 
-                if (node69 != null)
-                    _RotateConstraintDegree = Convert.ToInt32(node69.InnerText);
+                if (rotateConstraintDegreeNode != null)
+                    _RotateConstraintDegree = Convert.ToInt32(rotateConstraintDegreeNode.InnerText);
 
-                XmlNode node70 = document.SelectSingleNode("/UltraGraphics/MyCAD/RotateEnable");
+                XmlNode rotateEnableNode = document.SelectSingleNode("/UltraGraphics/MyCAD/RotateEnable");
 
-                if (node70 != null)
-                    _RotateEnable = Convert.ToBoolean(node70.InnerText);
+                if (rotateEnableNode != null)
+                    _RotateEnable = Convert.ToBoolean(rotateEnableNode.InnerText);
 
-                XmlNode node71 = document.SelectSingleNode("/UltraGraphics/MyCAD/ShowHotLink");
+                XmlNode showHotLinkNode = document.SelectSingleNode("/UltraGraphics/MyCAD/ShowHotLink");
 
-                if (node71 != null)
-                    _ShowHotLink = Convert.ToBoolean(node71.InnerText);
+                if (showHotLinkNode != null)
+                    _ShowHotLink = Convert.ToBoolean(showHotLinkNode.InnerText);
 
-                XmlNode node72 = document.SelectSingleNode("/UltraGraphics/MyCAD/Snap");
+                XmlNode snapNode = document.SelectSingleNode("/UltraGraphics/MyCAD/Snap");
 
-                if (node72 != null)
-                    _Snap = Convert.ToBoolean(node72.InnerText);
+                if (snapNode != null)
+                    _Snap = Convert.ToBoolean(snapNode.InnerText);
 
-                XmlNode node73 = document.SelectSingleNode("/UltraGraphics/MyCAD/SnapPixel");
+                XmlNode snapPixelNode = document.SelectSingleNode("/UltraGraphics/MyCAD/SnapPixel");
 
-                if (node73 != null)
-                    _SnapPixel = Convert.ToByte(node73.InnerText);
+                if (snapPixelNode != null)
+                    _SnapPixel = Convert.ToByte(snapPixelNode.InnerText);
 
-                XmlNode node74 = document.SelectSingleNode("/UltraGraphics/MyCAD/SnapShape");
+                XmlNode snapShapeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/SnapShape");
 
-                if (node74 != null)
-                    _SnapShape =Convert.ToBoolean(node74.InnerText);
+                if (snapShapeNode != null)
+                    _SnapShape =Convert.ToBoolean(snapShapeNode.InnerText);
 
-                XmlNode node75 = document.SelectSingleNode("/UltraGraphics/MyCAD/UndoRedoSize");
+                XmlNode undoRedoSizeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/UndoRedoSize");
 
-                if (node75 != null)
-                    _UndoRedoSize = Convert.ToByte(node75.InnerText);
+                if (undoRedoSizeNode != null)
+                    _UndoRedoSize = Convert.ToByte(undoRedoSizeNode.InnerText);
 
-                XmlNode node76 = document.SelectSingleNode("/UltraGraphics/MyCAD/UnitType");
+                XmlNode unitTypeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/UnitType");
 
-                if (node76 != null)
-                    _UnitType = (MyUnitType)Convert.ToByte(node76.InnerText);
+                if (unitTypeNode != null)
+                    _UnitType = (MyUnitType)Convert.ToByte(unitTypeNode.InnerText);
 
-                XmlNode node77 = document.SelectSingleNode("/UltraGraphics/MyCAD/DiskFileVersion");
+                XmlNode diskFileVersionNode = document.SelectSingleNode("/UltraGraphics/MyCAD/DiskFileVersion");
 
-                if (node77 != null)
-                    _DiskFileVersion = node77.InnerText;
+                if (diskFileVersionNode != null)
+                    _DiskFileVersion = diskFileVersionNode.InnerText;
 
-                XmlNode node78 = document.SelectSingleNode("/UltraGraphics/MyCAD/XYMode");
+                XmlNode xyModeNode = document.SelectSingleNode("/UltraGraphics/MyCAD/XYMode");
 
-                if (node78 != null)
-                    _XYMode = (MyXYMode)Convert.ToByte(node78.InnerText);
+                if (xyModeNode != null)
+                    _XYMode = (MyXYMode)Convert.ToByte(xyModeNode.InnerText);
 
-                XmlNode node79 = document.SelectSingleNode("/UltraGraphics/MyCAD/Zoom");
+                XmlNode zoomNode = document.SelectSingleNode("/UltraGraphics/MyCAD/Zoom");
 
-                if (node79 != null)
-                    _Zoom = Convert.ToDouble(node79.InnerText);
+                if (zoomNode != null)
+                    _Zoom = Convert.ToDouble(zoomNode.InnerText);
 
                 // The shape array is resized to the number of Shape elements before filling, so
                 // index i in the loop matches the slot passed to AddShapeforLoadFromStream.
-                XmlNodeList node80 = document.SelectNodes("/UltraGraphics/Shapes/Shape");
-                MyShapes = (MyShape[])Redim(MyShapes, node80.Count);
+                XmlNodeList shapeNodes = document.SelectNodes("/UltraGraphics/Shapes/Shape");
+                MyShapes = (MyShape[])Redim(MyShapes, shapeNodes.Count);
                 int maxShapeId = -1;
 
-                for (int i = 0; i < node80.Count; i++)
+                for (int i = 0; i < shapeNodes.Count; i++)
                 {
                     // A Shape element without a ClassName attribute throws here and stops the load
                     // with only earlier shapes added.
-                    string text1b = node80.Item(i).Attributes.GetNamedItem("ClassName").Value;
+                    string shapeClassName = shapeNodes.Item(i).Attributes.GetNamedItem("ClassName").Value;
                     // The shape's own LoadFromDoc reads from its element after the instance is
                     // created from the class name.
-                    MyShape shape1 = CreateShapeByName(text1b);
-                    shape1.LoadFromDoc(node80.Item(i));
-                    if (maxShapeId < shape1.ShapeId)
-                        maxShapeId = shape1.ShapeId;
-                    AddShapeforLoadFromStream(i, shape1, true);
+                    MyShape shape = CreateShapeByName(shapeClassName);
+                    shape.LoadFromDoc(shapeNodes.Item(i));
+                    if (maxShapeId < shape.ShapeId)
+                        maxShapeId = shape.ShapeId;
+                    AddShapeforLoadFromStream(i, shape, true);
                 }
 
                 // The next ids continue one past the largest id read, as LoadFromFile sets them.
@@ -810,14 +808,14 @@ namespace Pelvivel.UltraGraphics
                 // Invalidate is called once after all settings and shapes are in place, so the
                 // control redraws only after the whole load succeeds.
                 Invalidate();
-                flag = true;
+                isSuccess = true;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                MessageBox.Show(exception1.Message);
+                MessageBox.Show(ex.Message);
             }
 
-            return flag;
+            return isSuccess;
         }
 #endregion
     }
