@@ -18,23 +18,23 @@ namespace Pelvivel.UltraGraphics
 		{
 			int i, j, k, q;
 			TStringList tStringList = new TStringList();
-			double num;
-			double num2;
-			double num3;
-			double num4;
-			double num5 = 0;
-			double num6 = 0;
-			double num7 = 0;
-			double num29 = 0;
-			double num30 = 0;
-			double num8;
-			byte reflayer = 0;
+			double x1;
+			double y1;
+			double x2;
+			double y2;
+			double radiusX = 0;
+			double radiusY = 0;
+			double heightOrRadius = 0;
+			double startAngle = 0;
+			double endAngle = 0;
+			double unitDivisor;
+			byte orientationCase = 0;
 			// Entity handles (group 5) start at 20 and go up by one for each entity, vertex and
 			// sequence end written.
 			k = 20;
 			// Divisor for every exported length and coordinate. At 1 the drawing units pass
 			// through unchanged.
-			num8 = 1;
+			unitDivisor = 1;
 			tStringList.Add("0");
 			tStringList.Add("SECTION");
 			tStringList.Add("2");
@@ -51,9 +51,9 @@ namespace Pelvivel.UltraGraphics
 					{
 						// Y is flipped as Height - Y because the control's Y axis points down and
 						// DXF's points up. For example, Height 400 and Y 100 give 300.
-						num = MyShapes[i].ThePoints[3].X;
-						num2 = (float)Height - MyShapes[i].ThePoints[3].Y;
-						num7 = Math.Abs(MyShapes[i].ThePoints[3].Y - MyShapes[i].ThePoints[0].Y);
+						x1 = MyShapes[i].ThePoints[3].X;
+						y1 = (float)Height - MyShapes[i].ThePoints[3].Y;
+						heightOrRadius = Math.Abs(MyShapes[i].ThePoints[3].Y - MyShapes[i].ThePoints[0].Y);
 						tStringList.Add("0");
 						tStringList.Add("TEXT");
 						tStringList.Add("5");
@@ -62,13 +62,13 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(y1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("40");
-						tStringList.Add(Convert.ToString(num7 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(heightOrRadius / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("50");
 						tStringList.Add(Convert.ToString(MyShapes[i].Angle, CultureInfo.InvariantCulture));
 						tStringList.Add("1");
@@ -81,10 +81,10 @@ namespace Pelvivel.UltraGraphics
 						SizeF textWidthHeight = GetTextWidthHeight(g, (MyShapes[i] as MyText).Lines[0]);
 						for (j = 0; j < (MyShapes[i] as MyText).Lines.Length; j++)
 						{
-							num = MyShapes[i].ThePoints[3].X;
+							x1 = MyShapes[i].ThePoints[3].X;
 							// Each next line sits one measured line height lower, so the flipped Y
 							// goes down by that height.
-							num2 = (float)Height - MyShapes[i].ThePoints[3].Y - textWidthHeight.Height * (float)j;
+							y1 = (float)Height - MyShapes[i].ThePoints[3].Y - textWidthHeight.Height * (float)j;
 							tStringList.Add("0");
 							tStringList.Add("TEXT");
 							tStringList.Add("5");
@@ -93,15 +93,15 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add("8");
 							tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(y1 / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 							tStringList.Add("40");
 							// The text height comes from the absolute font height, not from the
 							// measured line height.
-							tStringList.Add(Convert.ToString((float)Math.Abs(MyShapes[i].Font.Height) / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString((float)Math.Abs(MyShapes[i].Font.Height) / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("50");
 							tStringList.Add(Convert.ToString(MyShapes[i].Angle, CultureInfo.InvariantCulture));
 							tStringList.Add("1");
@@ -111,10 +111,10 @@ namespace Pelvivel.UltraGraphics
 				}
 				if (MyShapes[i].ToString() == "Pelvivel.UltraGraphics.MyLine")
 				{
-					num = (MyShapes[i] as MyLine).ThePoints[0].X;
-					num2 = (float)Height - (MyShapes[i] as MyLine).ThePoints[0].Y;
-					num3 = (MyShapes[i] as MyLine).ThePoints[1].X;
-					num4 = (float)Height - (MyShapes[i] as MyLine).ThePoints[1].Y;
+					x1 = (MyShapes[i] as MyLine).ThePoints[0].X;
+					y1 = (float)Height - (MyShapes[i] as MyLine).ThePoints[0].Y;
+					x2 = (MyShapes[i] as MyLine).ThePoints[1].X;
+					y2 = (float)Height - (MyShapes[i] as MyLine).ThePoints[1].Y;
 					tStringList.Add("0");
 					tStringList.Add("LINE");
 					tStringList.Add("5");
@@ -123,15 +123,15 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(y1 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("11");
-					tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(x2 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("21");
-					tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(y2 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("31");
 					tStringList.Add("0.0");
 				}
@@ -141,10 +141,10 @@ namespace Pelvivel.UltraGraphics
 				{
 					for (j = 0; j < MyShapes[i].GetPointsCount() - 1; j++)
 					{
-						num = MyShapes[i].ThePoints[j].X;
-						num2 = (float)Height - MyShapes[i].ThePoints[j].Y;
-						num3 = MyShapes[i].ThePoints[j + 1].X;
-						num4 = (float)Height - MyShapes[i].ThePoints[j + 1].Y;
+						x1 = MyShapes[i].ThePoints[j].X;
+						y1 = (float)Height - MyShapes[i].ThePoints[j].Y;
+						x2 = MyShapes[i].ThePoints[j + 1].X;
+						y2 = (float)Height - MyShapes[i].ThePoints[j + 1].Y;
 						tStringList.Add("0");
 						tStringList.Add("LINE");
 						tStringList.Add("5");
@@ -153,15 +153,15 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(y1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("11");
-						tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(x2 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("21");
-						tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(y2 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("31");
 						tStringList.Add("0.0");
 					}
@@ -191,8 +191,8 @@ namespace Pelvivel.UltraGraphics
 					// VERTEX.
 					for (j = 1; j < MyShapes[i].GetPointsCount() + 1; j++)
 					{
-						num = MyShapes[i].ThePoints[j - 1].X;
-						num2 = (float)Height - MyShapes[i].ThePoints[j - 1].Y;
+						x1 = MyShapes[i].ThePoints[j - 1].X;
+						y1 = (float)Height - MyShapes[i].ThePoints[j - 1].Y;
 						tStringList.Add("0");
 						tStringList.Add("VERTEX");
 						tStringList.Add("5");
@@ -201,9 +201,9 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num2 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(y1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 					}
@@ -219,16 +219,16 @@ namespace Pelvivel.UltraGraphics
 				{
 					if ((MyShapes[i] as MyElliArc).ArcMode == MyArcMode.Circle)
 					{
-						PointF point = MyShapes[i].ThePoints[0];
-						PointF point2 = MyShapes[i].ThePoints[1];
-						PointF point3 = MyShapes[i].ThePoints[2];
+						PointF p1 = MyShapes[i].ThePoints[0];
+						PointF p2 = MyShapes[i].ThePoints[1];
+						PointF p3 = MyShapes[i].ThePoints[2];
 						// The flipped center goes into a local copy; the shape's own CenterPoint is
 						// left as it is.
-						PointF point4 = MyShapes[i].GetCenterPoint();
-						point4.Y = (float)Height - point4.Y;
-						// Fills num7 with the radius and num29 and num30 with the start and end
+						PointF center = MyShapes[i].GetCenterPoint();
+						center.Y = (float)Height - center.Y;
+						// Fills heightOrRadius with the radius and startAngle and endAngle with the start and end
 						// angles, which become groups 40, 50 and 51.
-						GetRA1A2By3Points(point, point2, point3, point4, ref num7, ref num29, ref num30);
+						GetRA1A2By3Points(p1, p2, p3, center, ref heightOrRadius, ref startAngle, ref endAngle);
 						tStringList.Add("0");
 						tStringList.Add("ARC");
 						tStringList.Add("5");
@@ -237,17 +237,17 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(point4.X / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(center.X / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(point4.Y / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(center.Y / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("40");
-						tStringList.Add(Convert.ToString(num7 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(heightOrRadius / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("50");
-						tStringList.Add(Convert.ToString(num29, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(startAngle, CultureInfo.InvariantCulture));
 						tStringList.Add("51");
-						tStringList.Add(Convert.ToString(num30, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(endAngle, CultureInfo.InvariantCulture));
 					}
 					else
 					{
@@ -268,32 +268,32 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("0.0");
 						tStringList.Add("70");
 						tStringList.Add("1");
-						num = MyShapes[i].ThePoints[0].X;
-						num2 = MyShapes[i].ThePoints[0].Y;
-						num3 = MyShapes[i].ThePoints[1].X;
-						num4 = MyShapes[i].ThePoints[1].Y;
-						double num9 = MyShapes[i].ThePoints[2].X;
-						double num10 = MyShapes[i].ThePoints[2].Y;
+						x1 = MyShapes[i].ThePoints[0].X;
+						y1 = MyShapes[i].ThePoints[0].Y;
+						x2 = MyShapes[i].ThePoints[1].X;
+						y2 = MyShapes[i].ThePoints[1].Y;
+						double arcX3 = MyShapes[i].ThePoints[2].X;
+						double arcY3 = MyShapes[i].ThePoints[2].Y;
 						// Quadratic coefficients from the three control points. The vertex count
 						// is derived from the magnitude of the squared term.
-						double num11 = num - 2.0 * num3 + 2.0 * num9;
-						double num12 = num2 - 2.0 * num4 + 2.0 * num10;
-						double num13 = -2.0 * num + 2.0 * num3;
-						double num14 = -2.0 * num2 + 2.0 * num4;
+						double arcAX = x1 - 2.0 * x2 + 2.0 * arcX3;
+						double arcAY = y1 - 2.0 * y2 + 2.0 * arcY3;
+						double arcBX = -2.0 * x1 + 2.0 * x2;
+						double arcBY = -2.0 * y1 + 2.0 * y2;
 						// Sample count grows with the square root of the curve's bend. For
 						// example, terms 3 and 4 give a magnitude of 5, times 100 is 500, and the
 						// square root rounds to 22.
-						int num31 = Convert.ToInt32(Math.Sqrt(Math.Sqrt(num11 * num11 + num12 * num12) * 100.0));
-						double num15 = 1.0 / (double)num31;
-						double num16 = 0.0;
+						int arcSteps = Convert.ToInt32(Math.Sqrt(Math.Sqrt(arcAX * arcAX + arcAY * arcAY) * 100.0));
+						double arcStep = 1.0 / (double)arcSteps;
+						double arcT = 0.0;
 						// Vertex handles continue from q, which starts at the next entity handle.
 						q = k;
-						for (j = 0; j < num31 + 1; j++)
+						for (j = 0; j < arcSteps + 1; j++)
 						{
 							// Each vertex coordinate is rounded to a whole unit before the Y flip.
-							double num17 = Math.Round((num11 * num16 * num16 + num13 * num16 + num) / (1.0 + num16 * num16));
-							double num18 = Math.Round((num12 * num16 * num16 + num14 * num16 + num2) / (1.0 + num16 * num16));
-							num16 += num15;
+							double arcVertexX = Math.Round((arcAX * arcT * arcT + arcBX * arcT + x1) / (1.0 + arcT * arcT));
+							double arcVertexY = Math.Round((arcAY * arcT * arcT + arcBY * arcT + y1) / (1.0 + arcT * arcT));
+							arcT += arcStep;
 							tStringList.Add("0");
 							tStringList.Add("VERTEX");
 							tStringList.Add("5");
@@ -302,9 +302,9 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add("8");
 							tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num17 / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(arcVertexX / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(((float)Height - num18) / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(((float)Height - arcVertexY) / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 						}
@@ -322,9 +322,9 @@ namespace Pelvivel.UltraGraphics
 				// one. For example, X values 10 and 50 give radii 20 and 10.
 				if (MyShapes[i].ToString() == "Pelvivel.UltraGraphics.MyLineLinkLine")
 				{
-					num = MyShapes[i].GetCenterPoint().X;
-					num2 = MyShapes[i].GetCenterPoint().Y;
-					num5 = Math.Abs((MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 2f);
+					x1 = MyShapes[i].GetCenterPoint().X;
+					y1 = MyShapes[i].GetCenterPoint().Y;
+					radiusX = Math.Abs((MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 2f);
 					tStringList.Add("0");
 					tStringList.Add("CIRCLE");
 					tStringList.Add("5");
@@ -333,14 +333,14 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
 					// The center Y is flipped here at write time, not when it is read.
-					tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(((float)Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("40");
-					tStringList.Add(Convert.ToString(num5 / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(radiusX / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("0");
 					tStringList.Add("CIRCLE");
 					tStringList.Add("5");
@@ -349,54 +349,54 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(((float)Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("40");
-					tStringList.Add(Convert.ToString(num5 / 2.0 / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(radiusX / 2.0 / unitDivisor, CultureInfo.InvariantCulture));
 				}
 				if (MyShapes[i].ToString() == "Pelvivel.UltraGraphics.MyEllipse")
 				{
-					num = MyShapes[i].GetCenterPoint().X;
-					num2 = MyShapes[i].GetCenterPoint().Y;
+					x1 = MyShapes[i].GetCenterPoint().X;
+					y1 = MyShapes[i].GetCenterPoint().Y;
 					// The orientation case comes from how point 1 lies relative to point 0. Cases
 					// 1 and 3 have a horizontal first edge, and cases 2 and 4 do not. When no test
-					// matches, reflayer keeps the value from the previous ellipse.
+					// matches, orientationCase keeps the value from the previous ellipse.
 					if (MyShapes[i].ThePoints[0].Y == MyShapes[i].ThePoints[1].Y && MyShapes[i].ThePoints[0].X < MyShapes[i].ThePoints[1].X)
 					{
-						reflayer = 1;
+						orientationCase = 1;
 					}
 					if (MyShapes[i].ThePoints[0].Y == MyShapes[i].ThePoints[1].Y && MyShapes[i].ThePoints[0].X > MyShapes[i].ThePoints[1].X)
 					{
-						reflayer = 3;
+						orientationCase = 3;
 					}
 					if (MyShapes[i].ThePoints[0].Y != MyShapes[i].ThePoints[1].Y && MyShapes[i].ThePoints[0].Y > MyShapes[i].ThePoints[1].Y)
 					{
-						reflayer = 2;
+						orientationCase = 2;
 					}
 					if (MyShapes[i].ThePoints[0].Y != MyShapes[i].ThePoints[1].Y && MyShapes[i].ThePoints[0].Y < MyShapes[i].ThePoints[1].Y)
 					{
-						reflayer = 4;
+						orientationCase = 4;
 					}
 					// Cases 1 and 3 take the half-width from points 0 and 1, and cases 2 and 4
 					// take it from points 0 and 3.
-					switch (reflayer)
+					switch (orientationCase)
 					{
 						case 1:
 						case 3:
-							num5 = Math.Abs((MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 2f);
-							num6 = Math.Abs((MyShapes[i].ThePoints[3].Y - MyShapes[i].ThePoints[0].Y) / 2f);
+							radiusX = Math.Abs((MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 2f);
+							radiusY = Math.Abs((MyShapes[i].ThePoints[3].Y - MyShapes[i].ThePoints[0].Y) / 2f);
 							break;
 						case 2:
 						case 4:
-							num5 = Math.Abs((MyShapes[i].ThePoints[3].X - MyShapes[i].ThePoints[0].X) / 2f);
-							num6 = Math.Abs((MyShapes[i].ThePoints[1].Y - MyShapes[i].ThePoints[0].Y) / 2f);
+							radiusX = Math.Abs((MyShapes[i].ThePoints[3].X - MyShapes[i].ThePoints[0].X) / 2f);
+							radiusY = Math.Abs((MyShapes[i].ThePoints[1].Y - MyShapes[i].ThePoints[0].Y) / 2f);
 							break;
 					}
 					// Radii that differ by less than half a unit are written as a single CIRCLE.
-					if (Math.Abs(num5 - num6) < 0.5)
+					if (Math.Abs(radiusX - radiusY) < 0.5)
 					{
 						tStringList.Add("0");
 						tStringList.Add("CIRCLE");
@@ -406,20 +406,20 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(((float)Height - num2) / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(((float)Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("40");
-						tStringList.Add(Convert.ToString(num5 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(radiusX / unitDivisor, CultureInfo.InvariantCulture));
 					}
 					else
 					{
 						// Tracing starts at the left end of the horizontal axis, at center X minus
 						// the X radius.
-						num3 = num - num5;
-						num4 = (float)Height - num2;
+						x2 = x1 - radiusX;
+						y2 = (float)Height - y1;
 						tStringList.Add("0");
 						tStringList.Add("POLYLINE");
 						tStringList.Add("5");
@@ -428,9 +428,9 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("8");
 						tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(x2 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(y2 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("66");
@@ -447,9 +447,9 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add(Convert.ToString(k));
 						k++;
 						tStringList.Add("10");
-						tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(x2 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString(y2 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("70");
@@ -458,24 +458,24 @@ namespace Pelvivel.UltraGraphics
 						// equation above the center.
 						for (j = 1; j < 91; j++)
 						{
-							switch (reflayer)
+							switch (orientationCase)
 							{
 								case 1:
-									num3 += (MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 90f;
+									x2 += (MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 90f;
 									break;
 								case 2:
-									num3 += (MyShapes[i].ThePoints[2].X - MyShapes[i].ThePoints[1].X) / 90f;
+									x2 += (MyShapes[i].ThePoints[2].X - MyShapes[i].ThePoints[1].X) / 90f;
 									break;
 								case 3:
-									num3 += (MyShapes[i].ThePoints[3].X - MyShapes[i].ThePoints[2].X) / 90f;
+									x2 += (MyShapes[i].ThePoints[3].X - MyShapes[i].ThePoints[2].X) / 90f;
 									break;
 								case 4:
-									num3 += (MyShapes[i].ThePoints[0].X - MyShapes[i].ThePoints[3].X) / 90f;
+									x2 += (MyShapes[i].ThePoints[0].X - MyShapes[i].ThePoints[3].X) / 90f;
 									break;
 							}
 							// The absolute value keeps the square root defined when float steps
 							// carry X a little past the radius.
-							num4 = (float)Height - (num2 + Math.Sqrt(Math.Abs(num6 * num6 * (1.0 - (num3 - num) * (num3 - num) / num5 / num5))));
+							y2 = (float)Height - (y1 + Math.Sqrt(Math.Abs(radiusY * radiusY * (1.0 - (x2 - x1) * (x2 - x1) / radiusX / radiusX))));
 							tStringList.Add("0");
 							tStringList.Add("VERTEX");
 							tStringList.Add("8");
@@ -484,9 +484,9 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add(Convert.ToString(k));
 							k++;
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(x2 / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(y2 / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 							tStringList.Add("70");
@@ -495,22 +495,22 @@ namespace Pelvivel.UltraGraphics
 						// Lower half: 90 steps back across the width, mirrored below the center.
 						for (j = 90; j >= 1; j--)
 						{
-							switch (reflayer)
+							switch (orientationCase)
 							{
 								case 1:
-									num3 -= (MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 90f;
+									x2 -= (MyShapes[i].ThePoints[1].X - MyShapes[i].ThePoints[0].X) / 90f;
 									break;
 								case 2:
-									num3 -= (MyShapes[i].ThePoints[2].X - MyShapes[i].ThePoints[1].X) / 90f;
+									x2 -= (MyShapes[i].ThePoints[2].X - MyShapes[i].ThePoints[1].X) / 90f;
 									break;
 								case 3:
-									num3 -= (MyShapes[i].ThePoints[3].X - MyShapes[i].ThePoints[2].X) / 90f;
+									x2 -= (MyShapes[i].ThePoints[3].X - MyShapes[i].ThePoints[2].X) / 90f;
 									break;
 								case 4:
-									num3 -= (MyShapes[i].ThePoints[0].X - MyShapes[i].ThePoints[3].X) / 90f;
+									x2 -= (MyShapes[i].ThePoints[0].X - MyShapes[i].ThePoints[3].X) / 90f;
 									break;
 							}
-							num4 = (float)Height - (num2 - Math.Sqrt(Math.Abs(num6 * num6 * (1.0 - (num3 - num) * (num3 - num) / num5 / num5))));
+							y2 = (float)Height - (y1 - Math.Sqrt(Math.Abs(radiusY * radiusY * (1.0 - (x2 - x1) * (x2 - x1) / radiusX / radiusX))));
 							tStringList.Add("0");
 							tStringList.Add("VERTEX");
 							tStringList.Add("8");
@@ -519,9 +519,9 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add(Convert.ToString(k));
 							k++;
 							tStringList.Add("10");
-							tStringList.Add(Convert.ToString(num3 / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(x2 / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(num4 / (double)num8, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(y2 / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 							tStringList.Add("70");
@@ -558,28 +558,28 @@ namespace Pelvivel.UltraGraphics
 				tStringList.Add("0.0");
 				tStringList.Add("70");
 				tStringList.Add("1");
-				num = MyShapes[i].ThePoints[0].X;
-				num2 = MyShapes[i].ThePoints[0].Y;
-				num3 = MyShapes[i].ThePoints[1].X;
-				num4 = MyShapes[i].ThePoints[1].Y;
-				double num19 = MyShapes[i].ThePoints[2].X;
-				double num20 = MyShapes[i].ThePoints[2].Y;
-				double num21 = num - 2.0 * num3 + 2.0 * num19;
-				double num22 = num2 - 2.0 * num4 + 2.0 * num20;
-				double num23 = -2.0 * num + 2.0 * num3;
-				double num24 = -2.0 * num2 + 2.0 * num4;
+				x1 = MyShapes[i].ThePoints[0].X;
+				y1 = MyShapes[i].ThePoints[0].Y;
+				x2 = MyShapes[i].ThePoints[1].X;
+				y2 = MyShapes[i].ThePoints[1].Y;
+				double bezierX3 = MyShapes[i].ThePoints[2].X;
+				double bezierY3 = MyShapes[i].ThePoints[2].Y;
+				double bezierAX = x1 - 2.0 * x2 + 2.0 * bezierX3;
+				double bezierAY = y1 - 2.0 * y2 + 2.0 * bezierY3;
+				double bezierBX = -2.0 * x1 + 2.0 * x2;
+				double bezierBY = -2.0 * y1 + 2.0 * y2;
 				// Uses the same sampling rule as the non-circular arc above: the square root of
 				// 100 times the magnitude of the squared term.
-				int num32 = Convert.ToInt32(Math.Sqrt(Math.Sqrt(num21 * num21 + num22 * num22) * 100.0));
-				double num25 = 1.0 / (double)num32;
-				double num26 = 0.0;
+				int bezierSteps = Convert.ToInt32(Math.Sqrt(Math.Sqrt(bezierAX * bezierAX + bezierAY * bezierAY) * 100.0));
+				double bezierStep = 1.0 / (double)bezierSteps;
+				double bezierT = 0.0;
 				q = k;
-				// Writes num32+1 vertices, with t going from 0 to 1 in steps of one over num32.
-				for (j = 0; j <= num32; j++)
+				// Writes bezierSteps+1 vertices, with t going from 0 to 1 in steps of one over bezierSteps.
+				for (j = 0; j <= bezierSteps; j++)
 				{
-					double num27 = Math.Round((num21 * num26 * num26 + num23 * num26 + num) / (1.0 + num26 * num26));
-					double num28 = Math.Round((num22 * num26 * num26 + num24 * num26 + num2) / (1.0 + num26 * num26));
-					num26 += num25;
+					double bezierVertexX = Math.Round((bezierAX * bezierT * bezierT + bezierBX * bezierT + x1) / (1.0 + bezierT * bezierT));
+					double bezierVertexY = Math.Round((bezierAY * bezierT * bezierT + bezierBY * bezierT + y1) / (1.0 + bezierT * bezierT));
+					bezierT += bezierStep;
 					tStringList.Add("0");
 					tStringList.Add("VERTEX");
 					tStringList.Add("5");
@@ -588,9 +588,9 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("8");
 					tStringList.Add(GetLayerNameById(MyShapes[i].LayerId));
 					tStringList.Add("10");
-					tStringList.Add(Convert.ToString(num27 / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(bezierVertexX / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(((float)Height - num28) / (double)num8, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString(((float)Height - bezierVertexY) / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 				}
