@@ -50,7 +50,7 @@ namespace Pelvivel.UltraGraphics
         {
             if (this._HotShow && aShape.HotShow)
             {
-                Rectangle SqPoint;
+                Rectangle handleRect;
                 Brush myBrush;
                 if (aShape.Lock == false)
                     myBrush = new SolidBrush(this._HotColor);
@@ -60,21 +60,21 @@ namespace Pelvivel.UltraGraphics
                 // Handles of top-level shapes are drawn at twice the size of handles for child
                 // shapes.
                 if (aShape.ParentShapeNo == -1) // no parent
-                    SqPoint = new Rectangle(Convert.ToInt32(fPoint.X - this._HotSize), Convert.ToInt32(fPoint.Y - this._HotSize), this._HotSize * 2, this._HotSize * 2);
+                    handleRect = new Rectangle(Convert.ToInt32(fPoint.X - this._HotSize), Convert.ToInt32(fPoint.Y - this._HotSize), this._HotSize * 2, this._HotSize * 2);
                 else
-                    SqPoint = new Rectangle(Convert.ToInt32(fPoint.X - this._HotSize / 2), Convert.ToInt32(fPoint.Y - this._HotSize / 2), (int)this._HotSize, (int)this._HotSize);
+                    handleRect = new Rectangle(Convert.ToInt32(fPoint.X - this._HotSize / 2), Convert.ToInt32(fPoint.Y - this._HotSize / 2), this._HotSize, this._HotSize);
 
                 // Round handles are drawn only for top-level shapes while rotate selection is
                 // active and rotation is enabled.
                 if (this.actionType == MyActionType.RotateSelecting && this._RotateEnable && (aShape.ParentShapeNo == -1))
                 {
-                    grp.FillEllipse(myBrush, SqPoint);
-                    grp.DrawEllipse(Pens.Black, SqPoint);
+                    grp.FillEllipse(myBrush, handleRect);
+                    grp.DrawEllipse(Pens.Black, handleRect);
                 }
                 else
                 {
-                    grp.FillRectangle(myBrush, SqPoint);
-                    grp.DrawRectangle(Pens.Black, SqPoint);
+                    grp.FillRectangle(myBrush, handleRect);
+                    grp.DrawRectangle(Pens.Black, handleRect);
                 }
                 myBrush.Dispose();
             }
@@ -156,22 +156,22 @@ namespace Pelvivel.UltraGraphics
         public void GetMainShape(ref MyLinkLine ALinkLine, MyLinklineEndPoint endPoint, ref PointF aPoint)
         {
             int SpNoBefore;   //未连接前的对象号码
-            int swsNo = -1;   //swsada号码
+            int hitShapeNo = -1;   //swsada号码
             int aHotLinkId = -1; //热点的ID
             if (endPoint == MyLinklineEndPoint.Start)
             {
                 SpNoBefore = ALinkLine.StartSpNo;
                 // The endpoint's old shape number is saved first so the line can be unregistered
                 // from that shape before it is attached to the newly hit one.
-                this.InWhichShapeWhichHotLinkId(g, ref swsNo, ref aHotLinkId, aPoint);
-                ALinkLine.StartSpNo = swsNo;
+                this.InWhichShapeWhichHotLinkId(g, ref hitShapeNo, ref aHotLinkId, aPoint);
+                ALinkLine.StartSpNo = hitShapeNo;
                 ALinkLine.StartSpPtId = aHotLinkId;
 
                 if (SpNoBefore > -1)
                 {
                     this.RemoveLinklineShape(this.MyShapes[SpNoBefore], ALinkLine.ShapeNo);
                 }
-                if (swsNo > -1)
+                if (hitShapeNo > -1)
                 {
                     this.AddLinklineShape(this.MyShapes[ALinkLine.StartSpNo], ALinkLine.ShapeNo);
                     // A connected endpoint snaps to the hot link point of the shape it attaches
@@ -182,15 +182,15 @@ namespace Pelvivel.UltraGraphics
             if (endPoint == MyLinklineEndPoint.End)
             {
                 SpNoBefore = ALinkLine.EndSpNo;
-                this.InWhichShapeWhichHotLinkId(g, ref swsNo, ref aHotLinkId, aPoint);
-                ALinkLine.EndSpNo = swsNo;
+                this.InWhichShapeWhichHotLinkId(g, ref hitShapeNo, ref aHotLinkId, aPoint);
+                ALinkLine.EndSpNo = hitShapeNo;
                 ALinkLine.EndSpPtId = aHotLinkId;
 
                 if (SpNoBefore > -1)
                 {
                     this.RemoveLinklineShape(this.MyShapes[SpNoBefore], ALinkLine.ShapeNo);
                 }
-                if (swsNo > -1)
+                if (hitShapeNo > -1)
                 {
                     this.AddLinklineShape(this.MyShapes[ALinkLine.EndSpNo], ALinkLine.ShapeNo);
                     aPoint = MyShapes[ALinkLine.EndSpNo].GetPointInZoom(ALinkLine.EndSpPtId);
@@ -215,29 +215,29 @@ namespace Pelvivel.UltraGraphics
         {
             int i;
 
-            MyDirAndPoint[] whiAll = new MyDirAndPoint[0];
+            MyDirAndPoint[] pendingDirs = new MyDirAndPoint[0];
             MyXY[] vDirection = new MyXY[5];
 
             byte saStep;     //桥头堡连线长度
 
             PointF[] pts = new PointF[0];     //路过点
 
-            PointF pla;
-            MyDirAndPoint[] whos = new MyDirAndPoint[0];
-            MyDirAndPoint whNown;      //现在的方向和点;
+            PointF targetPoint;
+            MyDirAndPoint[] referDirs = new MyDirAndPoint[0];
+            MyDirAndPoint currentDir;      //现在的方向和点;
 
-            whNown.APoint = new PointF(0, 0);
-            whNown.Dir = MyDirection.None;
+            currentDir.APoint = new PointF(0, 0);
+            currentDir.Dir = MyDirection.None;
 
             int theLastNo = -1;
 
-            int ii;
+            int stepCount;
             PointF jPoint;
             float px, py, x, y;
-            MyShape s1, s2;
-            MyDirAndPoint whUp;
-            whUp.APoint = new PointF(0, 0);
-            whUp.Dir = MyDirection.None;
+            MyShape nextShape, targetShape;
+            MyDirAndPoint detour;
+            detour.APoint = new PointF(0, 0);
+            detour.Dir = MyDirection.None;
 
             if (LinkLineShape.LinklineDrawStyle == MyLinklineDrawStyle.Free)
             {
@@ -256,7 +256,7 @@ namespace Pelvivel.UltraGraphics
                     }
                 }
 
-                whiAll = (MyDirAndPoint[])Redim(whiAll, 0);
+                pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, 0);
                 //180 right,90 top,0 left,270bottom
                 saStep = 15; //连线长度
 
@@ -299,29 +299,29 @@ namespace Pelvivel.UltraGraphics
                     InsertAPointBeforeId(endPoint, pts.Length - 1, ref pts);
                 }
 
-                this.GetReferDir(startPoint, endPoint, ref whos, GuideDirection);//获取参考方向
+                this.GetReferDir(startPoint, endPoint, ref referDirs, GuideDirection);//获取参考方向
                 // Reference directions are pushed in reverse order, so taking elements from the
-                // end of whiAll visits them in their original order.
-                for (i = whos.Length - 1; !(i < 0); i--)      //返向加入
+                // end of pendingDirs visits them in their original order.
+                for (i = referDirs.Length - 1; !(i < 0); i--)      //返向加入
                 {
-                    whiAll = (MyDirAndPoint[])Redim(whiAll, whiAll.Length + 1);
-                    whiAll[whiAll.Length - 1] = whos[i];
+                    pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length + 1);
+                    pendingDirs[pendingDirs.Length - 1] = referDirs[i];
                 }
 
                 theLastNo = -1;
-                if (whiAll.Length > 0)
+                if (pendingDirs.Length > 0)
                 {
-                    whNown = whiAll[whiAll.Length - 1];
-                    whiAll = (MyDirAndPoint[])Redim(whiAll, whiAll.Length - 1);
+                    currentDir = pendingDirs[pendingDirs.Length - 1];
+                    pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length - 1);
                     // theLastNo holds the number of directions still queued after the pop, or -1
                     // when the queue was already empty. The outer loop ends when it becomes -1.
-                    theLastNo = whiAll.Length;         //目前的数量为0为-1
+                    theLastNo = pendingDirs.Length;         //目前的数量为0为-1
                 }
 
-                ii = 0;
+                stepCount = 0;
                 while (!(theLastNo < 0))
                 {
-                    pla = whNown.APoint;
+                    targetPoint = currentDir.APoint;
 
                     x = startPoint.X;
                     y = startPoint.Y;    //基准点
@@ -331,45 +331,45 @@ namespace Pelvivel.UltraGraphics
 
                     // The walk advances in 15-unit steps (saStep) until the current point is
                     // within 20 units of the target on both axes.
-                    while (Math.Abs(px - pla.X) > 20 || Math.Abs(py - pla.Y) > 20)  //直到两点接近为止
+                    while (Math.Abs(px - targetPoint.X) > 20 || Math.Abs(py - targetPoint.Y) > 20)  //直到两点接近为止
                     {
                         //左方
-                        if (whNown.Dir == MyDirection.Left)
+                        if (currentDir.Dir == MyDirection.Left)
                         {
                             px = x + vDirection[0].Dx;
                             py = y + vDirection[0].Dy;
                         }
-                        else if (whNown.Dir == MyDirection.Bottom)  //下方
+                        else if (currentDir.Dir == MyDirection.Bottom)  //下方
                         {
                             px = x + vDirection[1].Dx;
                             py = y + vDirection[1].Dy;
                         }
-                        else if (whNown.Dir == MyDirection.Right)   //方向
+                        else if (currentDir.Dir == MyDirection.Right)   //方向
                         {
                             px = x + vDirection[2].Dx;
                             py = y + vDirection[2].Dy;
                         }
-                        else if (whNown.Dir == MyDirection.Top)     //to upper
+                        else if (currentDir.Dir == MyDirection.Top)     //to upper
                         {
                             px = x + vDirection[3].Dx;
                             py = y + vDirection[3].Dy;
                         }
 
-                        ii++;
-                        // The step counter ii is shared across all targets and never reset, so at
+                        stepCount++;
+                        // The step counter stepCount is shared across all targets and never reset, so at
                         // most 10 steps are taken in total. This stops the walk from looping
                         // forever when a direction never approaches its target.
-                        if (ii > 10)
+                        if (stepCount > 10)
                         {
                             break;
                         }
 
-                        s1 = this.InWhichShape(Point.Round(new PointF(px, py)), 10);
-                        s2 = this.InWhichShape(Point.Round(pla), 10);
+                        nextShape = this.InWhichShape(Point.Round(new PointF(px, py)), 10);
+                        targetShape = this.InWhichShape(Point.Round(targetPoint), 10);
 
                         // An obstacle counts only when the next step lands in a shape other than
                         // the one containing the target point.
-                        if (s1 != null && s1 != s2) //前面有东西
+                        if (nextShape != null && nextShape != targetShape) //前面有东西
                         {
                             if (endShape == null)
                             {
@@ -381,37 +381,37 @@ namespace Pelvivel.UltraGraphics
                             {
                                 this.InsertAPointBeforeId(new PointF(x, y), pts.Length - 2, ref pts);
                             }
-                            whUp = this.AroundAShape(s1, new PointF(x, y), pla, whNown.Dir);
+                            detour = this.AroundAShape(nextShape, new PointF(x, y), targetPoint, currentDir.Dir);
 
                             theLastNo = -1;
-                            if (whiAll.Length > 0)
+                            if (pendingDirs.Length > 0)
                             {
-                                whNown = whiAll[whiAll.Length - 1];
-                                whiAll = (MyDirAndPoint[])Redim(whiAll, whiAll.Length - 1);
-                                theLastNo = whiAll.Length;         //目前的数量为0为-1
+                                currentDir = pendingDirs[pendingDirs.Length - 1];
+                                pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length - 1);
+                                theLastNo = pendingDirs.Length;         //目前的数量为0为-1
                             }
 
-                            this.GetReferDir(whUp.APoint, endPoint, ref whos, whUp.Dir);//获取参考方向
-                            for (i = whos.Length - 1; !(i < 0); i--)      //返向加入
+                            this.GetReferDir(detour.APoint, endPoint, ref referDirs, detour.Dir);//获取参考方向
+                            for (i = referDirs.Length - 1; !(i < 0); i--)      //返向加入
                             {
-                                whiAll = (MyDirAndPoint[])Redim(whiAll, whiAll.Length + 1);
-                                whiAll[whiAll.Length - 1] = whos[i];
+                                pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length + 1);
+                                pendingDirs[pendingDirs.Length - 1] = referDirs[i];
                             }
 
                             // The detour point is pushed last so it is popped first, ahead of the
                             // new reference directions computed from it.
-                            whiAll = (MyDirAndPoint[])Redim(whiAll, whiAll.Length + 1);
-                            whiAll[whiAll.Length - 1] = whUp;
+                            pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length + 1);
+                            pendingDirs[pendingDirs.Length - 1] = detour;
 
                             theLastNo = -1;
-                            if (whiAll.Length > 0)
+                            if (pendingDirs.Length > 0)
                             {
-                                whNown = whiAll[whiAll.Length - 1];
-                                whiAll = (MyDirAndPoint[])Redim(whiAll, whiAll.Length - 1);
-                                theLastNo = whiAll.Length;         //目前的数量为0为-1
+                                currentDir = pendingDirs[pendingDirs.Length - 1];
+                                pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length - 1);
+                                theLastNo = pendingDirs.Length;         //目前的数量为0为-1
                             }
                             if (!(theLastNo < 0))
-                                pla = whNown.APoint;
+                                targetPoint = currentDir.APoint;
                         }
                         else
                         {
@@ -424,25 +424,25 @@ namespace Pelvivel.UltraGraphics
 
                     if (endShape == null)
                     {
-                        this.InsertAPointBeforeId(pla, pts.Length - 1, ref pts);
+                        this.InsertAPointBeforeId(targetPoint, pts.Length - 1, ref pts);
                     }
                     else
                     {
-                        this.InsertAPointBeforeId(pla, pts.Length - 2, ref pts);
+                        this.InsertAPointBeforeId(targetPoint, pts.Length - 2, ref pts);
                     }
 
                     theLastNo = -1;
-                    if (whiAll.Length > 0)
+                    if (pendingDirs.Length > 0)
                     {
-                        whNown = whiAll[whiAll.Length - 1];
-                        whiAll = (MyDirAndPoint[])Redim(whiAll, whiAll.Length - 1);
-                        theLastNo = whiAll.Length;
+                        currentDir = pendingDirs[pendingDirs.Length - 1];
+                        pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length - 1);
+                        theLastNo = pendingDirs.Length;
                     }
                     if (theLastNo == -1)
                     {
                         break;              //退出点
                     }
-                    startPoint = pla;         //start point
+                    startPoint = targetPoint;         //start point
                 }             //while
 
                 // Existing points are replaced only when the computed path has at least two
@@ -465,17 +465,17 @@ namespace Pelvivel.UltraGraphics
 
         private MyDirAndPoint AroundAShape(MyShape shape, PointF sourcePoint, PointF endPoint, MyDirection lastDirection)
         {
-            MyDirAndPoint whDir;
-            whDir.APoint = new PointF(0, 0);
-            whDir.Dir = MyDirection.None;
+            MyDirAndPoint detour;
+            detour.APoint = new PointF(0, 0);
+            detour.Dir = MyDirection.None;
 
             // When routing around shapes is switched off, the source point and direction are
             // returned unchanged, so routing continues on the same heading.
             if (!(this._LinklineAroundShape))
             {
-                whDir.APoint = sourcePoint;             //没有绕
-                whDir.Dir = lastDirection;
-                return whDir;
+                detour.APoint = sourcePoint;             //没有绕
+                detour.Dir = lastDirection;
+                return detour;
             }
 
             // Only combined shapes produce a detour; any other shape returns a zero point with
@@ -500,34 +500,34 @@ namespace Pelvivel.UltraGraphics
                 {
                     if (Math.Abs(endPoint.Y - cmbRec.Bottom) < Math.Abs(endPoint.Y - cmbRec.Top))
                     {
-                        whDir.APoint.X = sourcePoint.X;
-                        whDir.APoint.Y = cmbRec.Bottom;
-                        whDir.Dir = MyDirection.Bottom;
+                        detour.APoint.X = sourcePoint.X;
+                        detour.APoint.Y = cmbRec.Bottom;
+                        detour.Dir = MyDirection.Bottom;
                     }
                     else
                     {
-                        whDir.APoint.X = sourcePoint.X;
-                        whDir.APoint.Y = cmbRec.Top;
-                        whDir.Dir = MyDirection.Top;
+                        detour.APoint.X = sourcePoint.X;
+                        detour.APoint.Y = cmbRec.Top;
+                        detour.Dir = MyDirection.Top;
                     }
                 }
                 else if (lastDirection == MyDirection.Top || lastDirection == MyDirection.Bottom)
                 {
                     if (Math.Abs(endPoint.X - cmbRec.Left) < Math.Abs(endPoint.X - cmbRec.Right))
                     {
-                        whDir.APoint.X = cmbRec.Left;
-                        whDir.APoint.Y = sourcePoint.Y;
-                        whDir.Dir = MyDirection.Left;
+                        detour.APoint.X = cmbRec.Left;
+                        detour.APoint.Y = sourcePoint.Y;
+                        detour.Dir = MyDirection.Left;
                     }
                     else
                     {
-                        whDir.APoint.X = cmbRec.Right;
-                        whDir.APoint.Y = sourcePoint.Y;
-                        whDir.Dir = MyDirection.Right;
+                        detour.APoint.X = cmbRec.Right;
+                        detour.APoint.Y = sourcePoint.Y;
+                        detour.Dir = MyDirection.Right;
                     }
                 }
             }
-            return whDir;
+            return detour;
         }
 
         public MyShape GetRootParentShape(MyShape aShape)
@@ -962,8 +962,8 @@ namespace Pelvivel.UltraGraphics
                             string strName1 = br.ReadString();
                             this.MyLayers[i].Name = strName1;
 
-                            bool bol1 = br.ReadBoolean();
-                            this.MyLayers[i].Visible = bol1;
+                            bool layerVisible = br.ReadBoolean();
+                            this.MyLayers[i].Visible = layerVisible;
                         }
                     }
                     currentLid = br.ReadInt32();
@@ -977,9 +977,9 @@ namespace Pelvivel.UltraGraphics
                     {
                         for (int i = 0; i < shapesNumber; i++)
                         {
-                            string name1 = br.ReadString();
+                            string typeName = br.ReadString();
 
-                            aShape = this.CreateShapeByName(name1);
+                            aShape = this.CreateShapeByName(typeName);
                             aShape.LoadFromStream(fileStream);
 
                             aShape.CenterPoint = aShape.ComputeCenterPoint();
@@ -1000,10 +1000,10 @@ namespace Pelvivel.UltraGraphics
                     // The legacy layout uses fixed byte offsets: the version text is 16 characters
                     // at offset 128, and the colour and size block starts at offset 218.
                     fileStream.Position = 128;
-                    char[] paper_szWholeFile = new char[16];
+                    char[] versionChars = new char[16];
                     for (int i = 0; i < 16; i++)
-                        paper_szWholeFile[i] = br.ReadChar();
-                    this._DiskFileVersion = new string(paper_szWholeFile);
+                        versionChars[i] = br.ReadChar();
+                    this._DiskFileVersion = new string(versionChars);
 
                     fileStream.Position = 218;
                     // The legacy colour integer is padded to six hex digits and split with blue in
@@ -1046,8 +1046,8 @@ namespace Pelvivel.UltraGraphics
                             int n = br.ReadInt32();
                             byte[] ba = new byte[n];
                             br.Read(ba, 0, n);
-                            System.Text.Encoding unicode = System.Text.Encoding.GetEncoding(encoding);
-                            this.MyLayers[i].Name = unicode.GetString(ba);
+                            System.Text.Encoding nameEncoding = System.Text.Encoding.GetEncoding(encoding);
+                            this.MyLayers[i].Name = nameEncoding.GetString(ba);
 
                             MyLayers[i].Id = br.ReadInt32();
                             if (maxLayerId < MyLayers[i].Id)
@@ -1068,18 +1068,18 @@ namespace Pelvivel.UltraGraphics
 
                     if (shapesNumber != 0)
                     {
-                        char[] wholeFileType1 = new char[16];
+                        char[] typeNameChars = new char[16];
                         for (int i = 0; i < shapesNumber; i++)
                         {
                             for (int j = 0; j < 16; j++)
                             {
-                                wholeFileType1[j] = br.ReadChar();
+                                typeNameChars[j] = br.ReadChar();
                             }
-                            string wholeFileType = new string(wholeFileType1);
+                            string typeName = new string(typeNameChars);
 
                             // Legacy shape type names occupy a fixed 16 characters and are trimmed
                             // before lookup.
-                            aShape = this.CreateShapeByName(wholeFileType.Trim());
+                            aShape = this.CreateShapeByName(typeName.Trim());
                             aShape.LoadFromOldStream(fileStream, encoding);
                             aShape.CenterPoint = aShape.ComputeCenterPoint();
                             if (maxShapeId < aShape.ShapeId)
