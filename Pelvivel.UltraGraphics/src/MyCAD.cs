@@ -122,8 +122,8 @@ namespace Pelvivel.UltraGraphics
             if (flag)
                 return;
 
-            bool boolShapeAlign1 = false;
-            bool boolShapeAlign2 = false;
+            bool shapeAlignX = false;
+            bool shapeAlignY = false;
 
             Point[] theOldCoordinate = new Point[2];
             MyShape[] lstMyShapes = new MyShape[0];
@@ -131,8 +131,8 @@ namespace Pelvivel.UltraGraphics
             if (_SnapShape)//使游標對齊圖形端點
             {
                 flag = false;
-                boolShapeAlign1 = false;
-                boolShapeAlign2 = false;
+                shapeAlignX = false;
+                shapeAlignY = false;
 
                 int i = 0;
                 for (i = 0; i < 2; i++)
@@ -161,7 +161,7 @@ namespace Pelvivel.UltraGraphics
                         if (x > AShapeRect.Left - _SnapPixel && x < AShapeRect.Left + _SnapPixel &&
                             y > AShapeRect.Top * 0.8 && y < AShapeRect.Bottom * 1.2)
                         {
-                            boolShapeAlign1 = true;
+                            shapeAlignX = true;
                             // When several shapes match, later shapes overwrite earlier ones in
                             // the same slot. Slot 0 holds left/top offsets and slot 1 holds
                             // right/bottom offsets.
@@ -171,21 +171,21 @@ namespace Pelvivel.UltraGraphics
                         if (x > AShapeRect.Right - _SnapPixel && x < AShapeRect.Right + _SnapPixel &&
                             y > AShapeRect.Top * 0.8 && y < AShapeRect.Bottom * 1.2)
                         {
-                            boolShapeAlign1 = true;
+                            shapeAlignX = true;
                             theOldCoordinate[1].X = Convert.ToInt32(x - AShapeRect.Right);
                         }
 
                         if (y > AShapeRect.Top - _SnapPixel && y < AShapeRect.Top + _SnapPixel &&
                             x > AShapeRect.Left * 0.8 && x < AShapeRect.Right * 1.2)
                         {
-                            boolShapeAlign2 = true;
+                            shapeAlignY = true;
                             theOldCoordinate[0].Y = Convert.ToInt32(y - AShapeRect.Top);
                         }
 
                         if (y > AShapeRect.Bottom - _SnapPixel && y < AShapeRect.Bottom + _SnapPixel &&
                             x > AShapeRect.Left * 0.8 && x < AShapeRect.Right * 1.2)
                         {
-                            boolShapeAlign2 = true;
+                            shapeAlignY = true;
                             theOldCoordinate[1].Y = Convert.ToInt32(y - AShapeRect.Bottom);
                         }
                     }
@@ -194,7 +194,7 @@ namespace Pelvivel.UltraGraphics
                 // As in SnapRect, 1000 marks "none", and an exact zero offset is ignored.
                 int m = 1000;
                 int n = 1000;
-                if (boolShapeAlign1)
+                if (shapeAlignX)
                 {
                     for (i = 0; i < 2; i++)
                     {
@@ -206,7 +206,7 @@ namespace Pelvivel.UltraGraphics
                     }
                 }
 
-                if (boolShapeAlign2)
+                if (shapeAlignY)
                 {
                     for (i = 0; i < 2; i++)
                     {
@@ -365,19 +365,19 @@ namespace Pelvivel.UltraGraphics
                 }
             }
 
-            int num = GetShapesCount();
+            int shapesCount = GetShapesCount();
             MyShape aShape = MyShapes[aShapeNo];
 
             i = aShapeNo;
             // Shifting the later shapes down keeps the drawing order. ShapeNo is renumbered so it
             // always matches the array position.
-            for (i = aShapeNo; i < num - 1; i++)
+            for (i = aShapeNo; i < shapesCount - 1; i++)
             {
                 MyShapes[i] = MyShapes[i + 1];
                 MyShapes[i].ShapeNo = i;
             }
 
-            MyShapes = (MyShape[])Redim(MyShapes, num - 1);
+            MyShapes = (MyShape[])Redim(MyShapes, shapesCount - 1);
             // Dispose is called only after the shape has left the array.
             aShape.Dispose();
         }
