@@ -212,7 +212,7 @@ namespace Pelvivel.UltraGraphics
 				refreshedShape = (MyShape[])Redim(refreshedShape, 0);
 				RemoveAllWorkingShapes();
 				AddWorkingShapes(WorkingShape);
-				result = Convert.ToInt32(WorkingShape.ShapeId);
+				result = WorkingShape.ShapeId;
 			}
 			// WorkingShape is cleared whether or not the add succeeded.
 			WorkingShape = null;
@@ -276,18 +276,18 @@ namespace Pelvivel.UltraGraphics
 			else
 			{
 				PushtoUndoRedoShapeList(WorkingShapes, "ACT_CHANGE");
-				float tmpMaxValue;
+				float tmpCenter;
 				int i;
 				MyShape tmpChild;
 				Rectangle tmpT = GetShapesRectangle(WorkingShapes);
 				// This is integer division on the bounding box, so the half-width is truncated:
 				// Left 10, Right 111 gives 50 + 10 = 60.
-				tmpMaxValue = (tmpT.Right - tmpT.Left) / 2 + tmpT.Left;
+				tmpCenter = (tmpT.Right - tmpT.Left) / 2 + tmpT.Left;
 				for (i = 0; i < GetWorkingShapesCount(); i++)
 				{
 					tmpChild = WorkingShapes[i];
 					// Each shape's centre, not its edge, is moved onto the common vertical line.
-					DragChangeValueDxDyforShapes(tmpChild, new Point(Convert.ToInt32(tmpChild.CenterPoint.X * _Zoom), 0), new Point(Convert.ToInt32(tmpMaxValue * _Zoom), 0));
+					DragChangeValueDxDyforShapes(tmpChild, new Point(Convert.ToInt32(tmpChild.CenterPoint.X * _Zoom), 0), new Point(Convert.ToInt32(tmpCenter * _Zoom), 0));
 				}
 				for (i = 0; i < GetWorkingShapesCount(); i++)
 				{
@@ -384,17 +384,17 @@ namespace Pelvivel.UltraGraphics
 			else
 			{
 				PushtoUndoRedoShapeList(WorkingShapes, "ACT_CHANGE");
-				float tmpMaxValue;
+				float tmpCenter;
 				int i;
 				MyShape tmpChild;
 				Rectangle tmpT = GetShapesRectangle(WorkingShapes);
 				// As in the horizontal case, the half-height is truncated: Top 0, Bottom 9 gives
 				// 4.
-				tmpMaxValue = (tmpT.Bottom - tmpT.Top) / 2 + tmpT.Top;
+				tmpCenter = (tmpT.Bottom - tmpT.Top) / 2 + tmpT.Top;
 				for (i = 0; i < GetWorkingShapesCount(); i++)
 				{
 					tmpChild = WorkingShapes[i];
-					DragChangeValueDxDyforShapes(tmpChild, new Point(0, Convert.ToInt32(tmpChild.CenterPoint.Y * _Zoom)), new Point(0, Convert.ToInt32(tmpMaxValue * _Zoom)));
+					DragChangeValueDxDyforShapes(tmpChild, new Point(0, Convert.ToInt32(tmpChild.CenterPoint.Y * _Zoom)), new Point(0, Convert.ToInt32(tmpCenter * _Zoom)));
 				}
 				for (i = 0; i < GetWorkingShapesCount(); i++)
 				{
@@ -731,15 +731,15 @@ namespace Pelvivel.UltraGraphics
 					{
 						// LinkShapesNo holds ShapeNos, which are used here as indices into
 						// MyShapes.
-						MyShape temShape = MyShapes[WorkingShapes[i].LinkShapesNo[j]];
+						MyShape linkedShape = MyShapes[WorkingShapes[i].LinkShapesNo[j]];
 						// Lines that are already selected are skipped so they are not listed
 						// twice.
-						if (IsInWorkingShape(temShape) == -1)
+						if (IsInWorkingShape(linkedShape) == -1)
 						{
 							IdsToBeDelete = (int[])Redim(IdsToBeDelete, IdsToBeDelete.Length + 1);
-							IdsToBeDelete[IdsToBeDelete.Length - 1] = temShape.ShapeId;
+							IdsToBeDelete[IdsToBeDelete.Length - 1] = linkedShape.ShapeId;
 							refreshedShape = (MyShape[])Redim(refreshedShape, refreshedShape.Length + 1);
-							refreshedShape[refreshedShape.Length - 1] = temShape;
+							refreshedShape[refreshedShape.Length - 1] = linkedShape;
 						}
 					}
 				}
@@ -820,13 +820,13 @@ namespace Pelvivel.UltraGraphics
 				idsToDelete = (int[])Redim(idsToDelete, 0);
 				// Layer details are copied before the array is shifted, so the delete event still
 				// reports the removed layer.
-				int tmpId = MyLayers[i].Id; string tmpStr = MyLayers[i].Name; bool TmpBool = MyLayers[i].Visible;
+				int tmpId = MyLayers[i].Id; string tmpName = MyLayers[i].Name; bool tmpVisible = MyLayers[i].Visible;
 				for (int k = i; k < GetLayersCount() - 1; k++)
 				{
 					MyLayers[k] = MyLayers[k + 1];
 				}
 				MyLayers = (MyLayerRecord[])Redim(MyLayers, MyLayers.Length - 1);
-				if (OnDeleteLayer != null) { LayerOperationEventArgs e = new LayerOperationEventArgs(tmpId, tmpStr, TmpBool); OnDeleteLayer(this, e); }
+				if (OnDeleteLayer != null) { LayerOperationEventArgs e = new LayerOperationEventArgs(tmpId, tmpName, tmpVisible); OnDeleteLayer(this, e); }
 				if (GetLayersCount() == 0) _CurrentLayerId = -1;
 				else _CurrentLayerId = MyLayers[0].Id;
 				result = true;
@@ -869,13 +869,13 @@ namespace Pelvivel.UltraGraphics
 					IdsToBeDelete[IdsToBeDelete.Length - 1] = WorkingShapes[i].ShapeId;
 					for (j = 0; j < WorkingShapes[i].LinkShapesNo.Length; j++)
 					{
-						MyShape temShape = MyShapes[WorkingShapes[i].LinkShapesNo[j]];
-						if (IsInWorkingShape(temShape) == -1)
+						MyShape linkedShape = MyShapes[WorkingShapes[i].LinkShapesNo[j]];
+						if (IsInWorkingShape(linkedShape) == -1)
 						{
 							IdsToBeDelete = (int[])Redim(IdsToBeDelete, IdsToBeDelete.Length + 1);
-							IdsToBeDelete[IdsToBeDelete.Length - 1] = temShape.ShapeId;
+							IdsToBeDelete[IdsToBeDelete.Length - 1] = linkedShape.ShapeId;
 							refreshedShape = (MyShape[])Redim(refreshedShape, refreshedShape.Length + 1);
-							refreshedShape[refreshedShape.Length - 1] = temShape;
+							refreshedShape[refreshedShape.Length - 1] = linkedShape;
 						}
 					}
 				}
@@ -897,27 +897,27 @@ namespace Pelvivel.UltraGraphics
 		/// </summary>
 		public void DeleteShapeById(int aShapeId, bool NeedSaved)
 		{
-			int idToDel, k;
+			int shapeNoToDel, k;
 			MyShape[] mySavedShape = new MyShape[] { };//存储被删除对象（含连线及子集合）用于撤销操作
-			idToDel = GetShapeNoById(aShapeId);
-			if (MyShapes[idToDel].Lock) return;
+			shapeNoToDel = GetShapeNoById(aShapeId);
+			if (MyShapes[shapeNoToDel].Lock) return;
 			int[] IdsDeleted = new int[] { };
 			// The event fires before removal, while the shape is still intact.
 			if (ShapeDeleted != null)
 			{
-				ShapeDeletedEventArgs e = new ShapeDeletedEventArgs(MyShapes[idToDel]);
+				ShapeDeletedEventArgs e = new ShapeDeletedEventArgs(MyShapes[shapeNoToDel]);
 				ShapeDeleted(this, e);
 			}
 			if (NeedSaved)
 			{
 				mySavedShape = (MyShape[])Redim(mySavedShape, 1);
-				mySavedShape[0] = MyShapes[idToDel];
+				mySavedShape[0] = MyShapes[shapeNoToDel];
 				PushtoUndoRedoShapeList(mySavedShape, "ACT_DELETE");
 				mySavedShape = (MyShape[])Redim(mySavedShape, 0);
 			}
 
 			IdsDeleted = (int[])Redim(IdsDeleted, 0);
-			SUB_LoopDelete(idToDel, ref IdsDeleted);
+			SUB_LoopDelete(shapeNoToDel, ref IdsDeleted);
 			// Shapes are removed one at a time, and the shapes after each removed one are moved
 			// down to close the gap.
 			for (k = 0; k < IdsDeleted.Length; k++)
