@@ -156,7 +156,7 @@ namespace Pelvivel.UltraGraphics
 						// Keeps the drag point from before this move, so the erase pass redraws
 						// exactly what the previous move drew, even when the new point gets
 						// snapped.
-						Point Snap_dragPosition = dragPosition;
+						Point prevDragPosition = dragPosition;
 						int xx = e.X;
 						int yy = e.Y;
 						// Snap only runs once the mouse has left the press point; a zero offset
@@ -168,14 +168,14 @@ namespace Pelvivel.UltraGraphics
                                 // selected shapes, shifted by the mouse offset. For example, a box
                                 // at (10,10)-(50,40) dragged by (+5,+3) is snapped as
                                 // (15,13)-(55,43), and SnapRect adjusts xx and yy to match.
-                                Rectangle SumRegion = GetShapesRectangleInZoom(this.WorkingShapes);
-                                Rect Sumrect = new Rect();
-                                Sumrect.Top = SumRegion.Top; Sumrect.Left = SumRegion.Left; Sumrect.Right = SumRegion.Right; Sumrect.Bottom = SumRegion.Bottom;
-                                Sumrect.Left = Sumrect.Left + (e.X - this.originPosition.X);
-                                Sumrect.Top = SumRegion.Top + (e.Y - this.originPosition.Y);
-                                Sumrect.Right = SumRegion.Right + (e.X - this.originPosition.X);
-                                Sumrect.Bottom = SumRegion.Bottom + (e.Y - this.originPosition.Y);
-                                SnapRect(Sumrect, ref xx, ref yy);
+                                Rectangle selectionBounds = GetShapesRectangleInZoom(this.WorkingShapes);
+                                Rect shiftedRect = new Rect();
+                                shiftedRect.Top = selectionBounds.Top; shiftedRect.Left = selectionBounds.Left; shiftedRect.Right = selectionBounds.Right; shiftedRect.Bottom = selectionBounds.Bottom;
+                                shiftedRect.Left = shiftedRect.Left + (e.X - this.originPosition.X);
+                                shiftedRect.Top = selectionBounds.Top + (e.Y - this.originPosition.Y);
+                                shiftedRect.Right = selectionBounds.Right + (e.X - this.originPosition.X);
+                                shiftedRect.Bottom = selectionBounds.Bottom + (e.Y - this.originPosition.Y);
+                                SnapRect(shiftedRect, ref xx, ref yy);
                             }
 						for (int i = 0; i < GetWorkingShapesCount(); i++)
 						{
@@ -190,7 +190,7 @@ namespace Pelvivel.UltraGraphics
 							IntPtr gPen = CreatePen(penStyle, 1, BLACK_PEN);
 							SetROP2(hdc, R2_XORPEN);
 							SetDragResizeRotateMode(hdc, gPen);
-							DraggingforShapes(hdc, tmpShape, originPosition, Snap_dragPosition);
+							DraggingforShapes(hdc, tmpShape, originPosition, prevDragPosition);
 							DeleteObject(gPen);
 							g.ReleaseHdc(hdc);
 							dragPosition = new Point(xx, yy);
@@ -465,15 +465,15 @@ namespace Pelvivel.UltraGraphics
 
 							if (_Snap || _SnapShape)
 							{
-								Rectangle SumRegion = GetShapesRectangleInZoom(this.WorkingShapes);
-								Rect Sumrect = new Rect();
-								Sumrect.Top = SumRegion.Top; Sumrect.Left = SumRegion.Left; Sumrect.Right = SumRegion.Right; Sumrect.Bottom = SumRegion.Bottom;
-								Sumrect.Left = Sumrect.Left + (e.X - this.originPosition.X);
-								Sumrect.Top = SumRegion.Top + (e.Y - this.originPosition.Y);
-								Sumrect.Right = SumRegion.Right + (e.X - this.originPosition.X);
-								Sumrect.Bottom = SumRegion.Bottom + (e.Y - this.originPosition.Y);
+								Rectangle selectionBounds = GetShapesRectangleInZoom(this.WorkingShapes);
+								Rect shiftedRect = new Rect();
+								shiftedRect.Top = selectionBounds.Top; shiftedRect.Left = selectionBounds.Left; shiftedRect.Right = selectionBounds.Right; shiftedRect.Bottom = selectionBounds.Bottom;
+								shiftedRect.Left = shiftedRect.Left + (e.X - this.originPosition.X);
+								shiftedRect.Top = selectionBounds.Top + (e.Y - this.originPosition.Y);
+								shiftedRect.Right = selectionBounds.Right + (e.X - this.originPosition.X);
+								shiftedRect.Bottom = selectionBounds.Bottom + (e.Y - this.originPosition.Y);
 
-								SnapRect(Sumrect, ref x, ref y);
+								SnapRect(shiftedRect, ref x, ref y);
 								dragPosition = new Point(x, y);
 								GetMousePointbyDragMode(originPosition, ref dragPosition);
 							}
