@@ -659,20 +659,20 @@ namespace Pelvivel.UltraGraphics
 		/// </summary>
 		public string GetBackgroundColor()
 		{
-			string fc = "";
+			string result = "";
 
-			string fd = Convert.ToString(this.BackgroundColor.R, 16);
-			if (fd.Length < 2)
-				fd = "0" + fd;
+			string red = Convert.ToString(this.BackgroundColor.R, 16);
+			if (red.Length < 2)
+				red = "0" + red;
 
-			string ff = Convert.ToString(this.BackgroundColor.G, 16);
-			if (ff.Length < 2)
-				ff = "0" + ff;
-			string ffr = Convert.ToString(this.BackgroundColor.B, 16);
-			if (ffr.Length < 2)
-				ffr = "0" + ffr;
-			fc = "#" + fd + ff + ffr;
-			return fc;
+			string green = Convert.ToString(this.BackgroundColor.G, 16);
+			if (green.Length < 2)
+				green = "0" + green;
+			string blue = Convert.ToString(this.BackgroundColor.B, 16);
+			if (blue.Length < 2)
+				blue = "0" + blue;
+			result = "#" + red + green + blue;
+			return result;
 
 		}
 
@@ -691,21 +691,21 @@ namespace Pelvivel.UltraGraphics
 
 		public string GetBrushColor()
 		{
-			string fc = "";
+			string result = "";
 
 			// The brush is cast to a solid brush, so any other brush type throws.
-			string fd = Convert.ToString(((SolidBrush)this.Brush).Color.R, 16);
-			if (fd.Length < 2)
-				fd = "0" + fd;
+			string red = Convert.ToString(((SolidBrush)this.Brush).Color.R, 16);
+			if (red.Length < 2)
+				red = "0" + red;
 
-			string ff = Convert.ToString(((SolidBrush)this.Brush).Color.G, 16);
-			if (ff.Length < 2)
-				ff = "0" + ff;
-			string ffr = Convert.ToString(((SolidBrush)this.Brush).Color.B, 16);
-			if (ffr.Length < 2)
-				ffr = "0" + ffr;
-			fc = "#" + fd + ff + ffr;
-			return fc;
+			string green = Convert.ToString(((SolidBrush)this.Brush).Color.G, 16);
+			if (green.Length < 2)
+				green = "0" + green;
+			string blue = Convert.ToString(((SolidBrush)this.Brush).Color.B, 16);
+			if (blue.Length < 2)
+				blue = "0" + blue;
+			result = "#" + red + green + blue;
+			return result;
 		}
 
 		public void SetBrushColor(string brushColor)
@@ -841,20 +841,20 @@ namespace Pelvivel.UltraGraphics
 
 		public string GetGridColor()
 		{
-			string fc = "";
+			string result = "";
 
-			string fd = Convert.ToString(this.GridColor.R, 16);
-			if (fd.Length < 2)
-				fd = "0" + fd;
+			string red = Convert.ToString(this.GridColor.R, 16);
+			if (red.Length < 2)
+				red = "0" + red;
 
-			string ff = Convert.ToString(this.GridColor.G, 16);
-			if (ff.Length < 2)
-				ff = "0" + ff;
-			string ffr = Convert.ToString(this.GridColor.B, 16);
-			if (ffr.Length < 2)
-				ffr = "0" + ffr;
-			fc = "#" + fd + ff + ffr;
-			return fc;
+			string green = Convert.ToString(this.GridColor.G, 16);
+			if (green.Length < 2)
+				green = "0" + green;
+			string blue = Convert.ToString(this.GridColor.B, 16);
+			if (blue.Length < 2)
+				blue = "0" + blue;
+			result = "#" + red + green + blue;
+			return result;
 		}
 
 		public void SetGridColor(string gridColor)
@@ -868,20 +868,20 @@ namespace Pelvivel.UltraGraphics
 
 		public string GetHotColor()
 		{
-			string fc = "";
+			string result = "";
 
-			string fd = Convert.ToString(this.HotColor.R, 16);
-			if (fd.Length < 2)
-				fd = "0" + fd;
+			string red = Convert.ToString(this.HotColor.R, 16);
+			if (red.Length < 2)
+				red = "0" + red;
 
-			string ff = Convert.ToString(this.HotColor.G, 16);
-			if (ff.Length < 2)
-				ff = "0" + ff;
-			string ffr = Convert.ToString(this.HotColor.B, 16);
-			if (ffr.Length < 2)
-				ffr = "0" + ffr;
-			fc = "#" + fd + ff + ffr;
-			return fc;
+			string green = Convert.ToString(this.HotColor.G, 16);
+			if (green.Length < 2)
+				green = "0" + green;
+			string blue = Convert.ToString(this.HotColor.B, 16);
+			if (blue.Length < 2)
+				blue = "0" + blue;
+			result = "#" + red + green + blue;
+			return result;
 		}
 
 		public void SetHotColor(string hotColor)
@@ -895,20 +895,20 @@ namespace Pelvivel.UltraGraphics
 
 		public string GetPenColor()
 		{
-			string fc = "";
+			string result = "";
 
-			string fd = Convert.ToString(this.Pen.Color.R, 16);
-			if (fd.Length < 2)
-				fd = "0" + fd;
+			string red = Convert.ToString(this.Pen.Color.R, 16);
+			if (red.Length < 2)
+				red = "0" + red;
 
-			string ff = Convert.ToString(this.Pen.Color.G, 16);
-			if (ff.Length < 2)
-				ff = "0" + ff;
-			string ffr = Convert.ToString(this.Pen.Color.B, 16);
-			if (ffr.Length < 2)
-				ffr = "0" + ffr;
-			fc = "#" + fd + ff + ffr;
-			return fc;
+			string green = Convert.ToString(this.Pen.Color.G, 16);
+			if (green.Length < 2)
+				green = "0" + green;
+			string blue = Convert.ToString(this.Pen.Color.B, 16);
+			if (blue.Length < 2)
+				blue = "0" + blue;
+			result = "#" + red + green + blue;
+			return result;
 		}
 
 		public void SetPenColor(string penColor)
