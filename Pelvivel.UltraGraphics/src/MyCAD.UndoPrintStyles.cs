@@ -192,7 +192,7 @@ namespace Pelvivel.UltraGraphics
 
 		public int PopfromUndoRedoShapeList()
 		{
-			bool lIsUngroup, lIsRegroup;
+			bool lIsUngroup, lIsRestore;
 			MyShape[] lShapes = new MyShape[0];
 			int Cnt, ActionId, ShpNo, i, j;
 			MyShape lShp;
@@ -205,7 +205,7 @@ namespace Pelvivel.UltraGraphics
 			if (_UndoRedoSize == 0) return lRedoId;
 			if (UndoRedoShapes.Length == 0) return lRedoId;
 			lIsUngroup = false;
-			lIsRegroup = false;
+			lIsRestore = false;
 			lShapes = (MyShape[])Redim(lShapes, 0);
 			Cnt = 0;
 
@@ -222,7 +222,7 @@ namespace Pelvivel.UltraGraphics
 			for (i = UndoRedoShapes.Length - 1; i >= 0; i--)
 			{
 				if (UndoRedoShapes[i].SavedUndoRedoId != ActionId) break;
-				lShape = UndoRedoShapes[i].SavedShape as MyShape;
+				lShape = UndoRedoShapes[i].SavedShape;
 				ShpNo = lShape.ShapeNo;
 				Cnt += 1;
 				if (UndoRedoShapes[i].SavedAction == "ACT_ADD")
@@ -234,7 +234,7 @@ namespace Pelvivel.UltraGraphics
 				{
 					lShapes = (MyShape[])Redim(lShapes, lShapes.Length + 1);
 					lShapes[lShapes.Length - 1] = lShape;
-					lIsRegroup = true;
+					lIsRestore = true;
 				}
 
 				if (UndoRedoShapes[i].SavedAction == "ACT_CHANGE")
@@ -289,7 +289,7 @@ namespace Pelvivel.UltraGraphics
 
 			// Deleted shapes come back as new shapes appended at the end of the list, not at their
 			// old positions.
-			if (lIsRegroup)
+			if (lIsRestore)
 			{
 				#region 1. check relation shapes then remove from shape's link
 				for (i = 0; i < lShapes.Length; i++)
@@ -510,10 +510,10 @@ namespace Pelvivel.UltraGraphics
 						tmpId = i;
 				}
 
-				int dlt = tmpId - startTableId + 1;
+				int dropCount = tmpId - startTableId + 1;
 
 				i = UndoRedoShapes.Length - 1;
-				for (int j = 0; j < dlt; j++)
+				for (int j = 0; j < dropCount; j++)
 				{
 					startId = tmpId;
 					while (startId < i + 1)
@@ -527,7 +527,7 @@ namespace Pelvivel.UltraGraphics
 					i--;
 					tmpId--;
 				}
-				UndoRedoShapes = (MySavedShape[])Redim(UndoRedoShapes, UndoRedoShapes.Length - dlt);
+				UndoRedoShapes = (MySavedShape[])Redim(UndoRedoShapes, UndoRedoShapes.Length - dropCount);
 
 				for (i = 0; i < UndoRedoShapes.Length; i++)
 				{
@@ -597,12 +597,12 @@ namespace Pelvivel.UltraGraphics
 			BinaryReader bR = new BinaryReader(fileStream);
 			// The image is prefixed by an 8-byte length; a length of zero or less leaves the
 			// bitmap untouched.
-			int jLen = Convert.ToInt32(bR.ReadInt64());
-			if (jLen > 0)
+			int imageLength = Convert.ToInt32(bR.ReadInt64());
+			if (imageLength > 0)
 			{
 				MemoryStream tempStream = new MemoryStream();
 				byte[] buffer = new byte[81920];
-				int remaining = jLen;
+				int remaining = imageLength;
 				while (remaining > 0)
 				{
 					int n = bR.Read(buffer, 0, Math.Min(buffer.Length, remaining));
@@ -719,8 +719,7 @@ namespace Pelvivel.UltraGraphics
 
 		public string GetFontName()
 		{
-			string lFontName = this.Font.Name;
-			return lFontName;
+			return this.Font.Name;
 		}
 		public void SetFontName(string name)
 		{
