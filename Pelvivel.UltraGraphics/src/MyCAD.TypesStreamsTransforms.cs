@@ -195,8 +195,8 @@ namespace Pelvivel.UltraGraphics
                     {
                         // The full CLR type name is written ahead of each shape, and the shape
                         // then serializes itself directly onto the same stream.
-                        string typeOffset = MyShapes[i].ToString();
-                        myBw.Write(typeOffset);
+                        string typeName = MyShapes[i].ToString();
+                        myBw.Write(typeName);
                         // Shape data bypasses myBw, so the writer must hold no unflushed bytes at
                         // this point; BinaryWriter writes through to the stream for these calls.
                         MyShapes[i].SaveToStream(fileStream);
@@ -327,12 +327,12 @@ namespace Pelvivel.UltraGraphics
                 {
                     for (int i = 0; i < LayersCount; i++)
                     {
-                        String tmp = MyLayers[i].Name;
+                        String layerName = MyLayers[i].Name;
                         // A layer name is written as an int character count followed by its
                         // characters one by one, not as a length-prefixed .NET string.
-                        myBw.Write(tmp.Length);
-                        for (int j = 0; j < tmp.Length; j++)
-                            myBw.Write(tmp[j]);
+                        myBw.Write(layerName.Length);
+                        for (int j = 0; j < layerName.Length; j++)
+                            myBw.Write(layerName[j]);
                         int id = MyLayers[i].Id;
                         myBw.Write(id);
 
@@ -356,41 +356,41 @@ namespace Pelvivel.UltraGraphics
                 {
                     for (int i = 0; i < shapesCount; i++)
                     {
-                        String tmpOffset = MyShapes[i].ToString();
+                        String typeName = MyShapes[i].ToString();
                         //改成vcl相名稱用字符串拼接(加<空白>的方法湊字符長度)       
 
-                        switch (tmpOffset)
+                        switch (typeName)
                         {
                             case "Pelvivel.UltraGraphics.MyLine":
-                                tmpOffset = "TMyLine"; break;
+                                typeName = "TMyLine"; break;
                             case "Pelvivel.UltraGraphics.MyRectangle":
-                                tmpOffset = "TMyRectangle"; break;
+                                typeName = "TMyRectangle"; break;
                             case "Pelvivel.UltraGraphics.MyPolyBezier":
-                                tmpOffset = "TMyPolyBezier"; break;
+                                typeName = "TMyPolyBezier"; break;
                             case "Pelvivel.UltraGraphics.MyElliArc":
-                                tmpOffset = "TMyElliArc"; break;
+                                typeName = "TMyElliArc"; break;
                             case "Pelvivel.UltraGraphics.MyRuleLine":
-                                tmpOffset = "TMyRuleLine"; break;
+                                typeName = "TMyRuleLine"; break;
                             case "Pelvivel.UltraGraphics.MyLinkLine":
-                                tmpOffset = "TMyLinkLine"; break;
+                                typeName = "TMyLinkLine"; break;
                             case "Pelvivel.UltraGraphics.MyPolyLine":
-                                tmpOffset = "TMyPolyLine"; break;
+                                typeName = "TMyPolyLine"; break;
                             case "Pelvivel.UltraGraphics.MyPolygon":
-                                tmpOffset = "TMyPolygon"; break;
+                                typeName = "TMyPolygon"; break;
                             case "Pelvivel.UltraGraphics.MyImage":
-                                tmpOffset = "TMyImage"; break;
+                                typeName = "TMyImage"; break;
                             case "Pelvivel.UltraGraphics.MyEllipse":
-                                tmpOffset = "TMyEllipse"; break;
+                                typeName = "TMyEllipse"; break;
                             case "Pelvivel.UltraGraphics.MyText":
-                                tmpOffset = "TMyText"; break;
+                                typeName = "TMyText"; break;
                             case "Pelvivel.UltraGraphics.MyGroup":
-                                tmpOffset = "TMyGroup"; break;
+                                typeName = "TMyGroup"; break;
                             case "Pelvivel.UltraGraphics.MyCombine":
-                                tmpOffset = "TMyCombine"; break;
+                                typeName = "TMyCombine"; break;
                             case "Pelvivel.UltraGraphics.MyLinkPoint":
-                                tmpOffset = "TMyLinkPoint"; break;
+                                typeName = "TMyLinkPoint"; break;
                             case "Pelvivel.UltraGraphics.MyLineLinkLine":
-                                tmpOffset = "TMyLineLinkLine"; break;
+                                typeName = "TMyLineLinkLine"; break;
                             case "Pelvivel.UltraGraphics.MyFreeLine":
                                 break;
                             case "Pelvivel.UltraGraphics.MyWaveLine":
@@ -398,17 +398,17 @@ namespace Pelvivel.UltraGraphics
                             case "Pelvivel.UltraGraphics.MyRoundRectangle":
                                 break;
                         }
-                        len = tmpOffset.Length;
+                        len = typeName.Length;
                         spaceLine = "";
                         // Type names are padded to 16 characters. A full .NET name such as
                         // "Pelvivel.UltraGraphics.MyFreeLine" is longer than that, so it goes out
                         // unpadded and the record gets longer.
                         for (int j = len; j < 16; j++)
                             spaceLine += " ";
-                        tmpOffset += spaceLine;
+                        typeName += spaceLine;
                          
-                        for (int j = 0; j < tmpOffset.Length; j++)
-                            myBw.Write(tmpOffset[j]);
+                        for (int j = 0; j < typeName.Length; j++)
+                            myBw.Write(typeName[j]);
 
                         MyShapes[i].SaveToVclStream(fileStream);
                     }
@@ -467,7 +467,7 @@ namespace Pelvivel.UltraGraphics
             }
             else
             {
-                long streamEmpty = (long)0;
+                long streamEmpty = 0;
                 myBw.Write(streamEmpty);
             }
 
