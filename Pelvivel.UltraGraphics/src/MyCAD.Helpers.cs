@@ -51,13 +51,13 @@ namespace Pelvivel.UltraGraphics
 
         /// <summary>
         /// The loaders size MyShapes to the file's shape count first, so a shape read from a file
-        /// goes straight into its own slot. With flag set the shape keeps the layer read from the
+        /// goes straight into its own slot. With keepLayer set the shape keeps the layer read from the
         /// file, otherwise it goes to the current layer.
         /// </summary>
-        private void AddShapeforLoadFromStream(int aShapeNo, MyShape aShape, bool flag)
+        private void AddShapeforLoadFromStream(int aShapeNo, MyShape aShape, bool keepLayer)
         {
             aShape.ShapeNo = aShapeNo;
-            if (!flag)
+            if (!keepLayer)
                 aShape.LayerId = _CurrentLayerId;
             MyShapes[aShapeNo] = aShape;
         }
@@ -82,13 +82,13 @@ namespace Pelvivel.UltraGraphics
                     {
                         MyShape endShape = k == 0 ? aLine.GetStartShape() : aLine.GetEndShape();
                         if (endShape == null) continue;
-                        int e = k == 0 ? 0 : n, nb = k == 0 ? 1 : n - 1;
+                        int endId = k == 0 ? 0 : n, nextId = k == 0 ? 1 : n - 1;
                         PointF lp = endShape.GetLinkPoint(k == 0 ? aLine.StartSpPtId : aLine.EndSpPtId);
-                        if (aLine.IsLineHV(p[e], p[nb]) == MyLinklineStyle.Horizontal)
-                            p[nb].Y = lp.Y;
+                        if (aLine.IsLineHV(p[endId], p[nextId]) == MyLinklineStyle.Horizontal)
+                            p[nextId].Y = lp.Y;
                         else
-                            p[nb].X = lp.X;
-                        p[e] = lp;
+                            p[nextId].X = lp.X;
+                        p[endId] = lp;
                     }
                     aLine.CenterPoint = aLine.ComputeCenterPoint();
                 }
@@ -300,25 +300,25 @@ namespace Pelvivel.UltraGraphics
         /// After a detour around a shape (guide Top or Bottom) the route goes on horizontally, past
         /// the shape. Each entry is the direction of a leg and the point where it ends.
         /// </summary>
-        private void GetReferDir(PointF startPoint, PointF endPoint, ref MyDirAndPoint[] whos, MyDirection guideDirection)
+        private void GetReferDir(PointF startPoint, PointF endPoint, ref MyDirAndPoint[] legs, MyDirection guideDirection)
         {
             MyDirAndPoint h, v;
             h.Dir = endPoint.X < startPoint.X ? MyDirection.Left : MyDirection.Right;
             v.Dir = endPoint.Y < startPoint.Y ? MyDirection.Top : MyDirection.Bottom;
-            whos = (MyDirAndPoint[])Redim(whos, 2);
+            legs = (MyDirAndPoint[])Redim(legs, 2);
             if (guideDirection == MyDirection.Left || guideDirection == MyDirection.Right)
             {
                 v.APoint = new PointF(startPoint.X, endPoint.Y);
                 h.APoint = endPoint;
-                whos[0] = v;
-                whos[1] = h;
+                legs[0] = v;
+                legs[1] = h;
             }
             else
             {
                 h.APoint = new PointF(endPoint.X, startPoint.Y);
                 v.APoint = endPoint;
-                whos[0] = h;
-                whos[1] = v;
+                legs[0] = h;
+                legs[1] = v;
             }
         }
 
