@@ -36,8 +36,8 @@ namespace Pelvivel.UltraGraphics
 			double Theta = Angle;
 			double WidthValue = GetMyWidth() * Owner.Zoom / 2;
 			double HeightValue = GetMyHeight() * Owner.Zoom / 2;
-			double sinA = Math.Cos(Theta);
-			double cosA = Math.Sin(Theta);
+			double cosA = Math.Cos(Theta);
+			double sinA = Math.Sin(Theta);
 
 			Point[] PointsInt = new Point[0];
 			PointsInt = (Point[])Redim(PointsInt, 73);
@@ -47,8 +47,8 @@ namespace Pelvivel.UltraGraphics
 				double RoundX = WidthValue * Math.Sin(i * Math.PI / 36);
 				double RoundY = HeightValue * Math.Cos(i * Math.PI / 36);
 
-				int Xp = Convert.ToInt32((RoundX * sinA) - (RoundY * cosA) + Ctp.X);
-				int Yp = Convert.ToInt32((RoundX * cosA) + (RoundY * sinA) + Ctp.Y);
+				int Xp = Convert.ToInt32((RoundX * cosA) - (RoundY * sinA) + Ctp.X);
+				int Yp = Convert.ToInt32((RoundX * sinA) + (RoundY * cosA) + Ctp.Y);
 
 				PointsInt[i].X = Xp;
 				PointsInt[i].Y = Yp;
@@ -111,8 +111,8 @@ namespace Pelvivel.UltraGraphics
 			double Theta = Angle;
 			double WidthValue = GetMyWidth() * Owner.Zoom / 2;
 			double HeightValue = GetMyHeight() * Owner.Zoom / 2;
-			double sinA = Math.Cos(Theta);
-			double cosA = Math.Sin(Theta);
+			double cosA = Math.Cos(Theta);
+			double sinA = Math.Sin(Theta);
 
 			Point[] PointsInt = new Point[0];
 			PointsInt = (Point[])Redim(PointsInt, 73);
@@ -122,8 +122,8 @@ namespace Pelvivel.UltraGraphics
 				double RoundX = WidthValue * Math.Sin(i * Math.PI / 36);
 				double RoundY = HeightValue * Math.Cos(i * Math.PI / 36);
 
-				int Xp = Convert.ToInt32((RoundX * sinA) - (RoundY * cosA) + Ctp.X);
-				int Yp = Convert.ToInt32((RoundX * cosA) + (RoundY * sinA) + Ctp.Y);
+				int Xp = Convert.ToInt32((RoundX * cosA) - (RoundY * sinA) + Ctp.X);
+				int Yp = Convert.ToInt32((RoundX * sinA) + (RoundY * cosA) + Ctp.Y);
 
 				PointsInt[i].X = Xp;
 				PointsInt[i].Y = Yp;
@@ -145,40 +145,40 @@ namespace Pelvivel.UltraGraphics
 			double WidthValue = GetLengthInPixel(this.ThePoints[0], this.ThePoints[1]) / 2.0f;
 			double HeightValue = GetLengthInPixel(this.ThePoints[1], this.ThePoints[2]) / 2.0f;
 
-			double Rs = Math.PI * Owner.Ratio * Owner.Ratio;
-			double Dpx = grp.DpiX * grp.DpiX;
+			double piRatioSquared = Math.PI * Owner.Ratio * Owner.Ratio;
+			double dpiSquared = grp.DpiX * grp.DpiX;
 			double AreaValue;
 
 
 			switch (Owner.UnitType)
 			{
 				case MyUnitType.Pixel:
-					AreaValue = System.Math.Round(Rs * WidthValue * HeightValue, 2);
+					AreaValue = System.Math.Round(piRatioSquared * WidthValue * HeightValue, 2);
 					ResultString += AreaValue.ToString() + "Pixel(s)2";
 					break;
 
 				case MyUnitType.Millimeter:
-					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4, 2);
+					AreaValue = System.Math.Round((piRatioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4, 2);
 					ResultString += AreaValue.ToString() + "MM2";
 					break;
 
 				case MyUnitType.Centimeter:
-					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 100.0, 2);
+					AreaValue = System.Math.Round(((piRatioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4) / 100.0, 2);
 					ResultString += AreaValue.ToString() + "CM2";
 					break;
 
 				case MyUnitType.Decimeter:
-					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 10000.0, 2);
+					AreaValue = System.Math.Round(((piRatioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4) / 10000.0, 2);
 					ResultString += AreaValue.ToString() + "DM2";
 					break;
 
 				case MyUnitType.Meter:
-					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 1000000.0, 2);
+					AreaValue = System.Math.Round(((piRatioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4) / 1000000.0, 2);
 					ResultString += AreaValue.ToString() + "M2";
 					break;
 
 				case MyUnitType.Inch:
-					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue, 2);
+					AreaValue = System.Math.Round((piRatioSquared / dpiSquared) * WidthValue * HeightValue, 2);
 					ResultString += AreaValue.ToString() + "Inch2";
 					break;
 			}//switch (Owner.UnitType) end
