@@ -259,39 +259,39 @@ namespace Pelvivel.UltraGraphics
 
 			// Ratio and dpi are both squared because the value is an area. Dividing by dpi squared
 			// gives square inches, and multiplying by 25.4 squared gives square millimetres.
-			double Rs = Owner.Ratio * Owner.Ratio;
-			double Dpx = grp.DpiX * grp.DpiX;
+			double ratioSquared = Owner.Ratio * Owner.Ratio;
+			double dpiSquared = grp.DpiX * grp.DpiX;
 			double AreaValue;
 
 			switch (Owner.UnitType)
 			{
 				case MyUnitType.Pixel:
-					AreaValue = System.Math.Round(Rs * WidthValue * HeightValue, 2);
+					AreaValue = System.Math.Round(ratioSquared * WidthValue * HeightValue, 2);
 					ResultString += AreaValue.ToString() + "Pixel(s)2";
 					break;
 
 				case MyUnitType.Millimeter:
-					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4, 2);
+					AreaValue = System.Math.Round((ratioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4, 2);
 					ResultString += AreaValue.ToString() + "MM2";
 					break;
 
 				case MyUnitType.Centimeter:
-					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 100.0, 2);
+					AreaValue = System.Math.Round(((ratioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4) / 100.0, 2);
 					ResultString += AreaValue.ToString() + "CM2";
 					break;
 
 				case MyUnitType.Decimeter:
-					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 10000.0, 2);
+					AreaValue = System.Math.Round(((ratioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4) / 10000.0, 2);
 					ResultString += AreaValue.ToString() + "DM2";
 					break;
 
 				case MyUnitType.Meter:
-					AreaValue = System.Math.Round(((Rs / Dpx) * WidthValue * HeightValue * 25.4 * 25.4) / 1000000.0, 2);
+					AreaValue = System.Math.Round(((ratioSquared / dpiSquared) * WidthValue * HeightValue * 25.4 * 25.4) / 1000000.0, 2);
 					ResultString += AreaValue.ToString() + "M2";
 					break;
 
 				case MyUnitType.Inch:
-					AreaValue = System.Math.Round((Rs / Dpx) * WidthValue * HeightValue, 2);
+					AreaValue = System.Math.Round((ratioSquared / dpiSquared) * WidthValue * HeightValue, 2);
 					ResultString += AreaValue.ToString() + "Inch2";
 					break;
 			}//switch (Owner.UnitType) end
