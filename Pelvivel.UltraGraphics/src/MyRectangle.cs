@@ -77,10 +77,10 @@ namespace Pelvivel.UltraGraphics
             {
 				// The new corners are built from the zoomed first point, so the row of index 1 and
 				// the column of index 3 line up with what was seen on screen.
-				PointF FPoint = GetPointInZoom(0);
-				AddPoint(new PointF(aPoint.X, FPoint.Y));//3번
+				PointF firstPoint = GetPointInZoom(0);
+				AddPoint(new PointF(aPoint.X, firstPoint.Y));//3번
 				AddPoint((PointF)aPoint);//2번
-				AddPoint(new PointF(FPoint.X, aPoint.Y));//1번
+				AddPoint(new PointF(firstPoint.X, aPoint.Y));//1번
 			}//if (GetPointsCount() == 0) else end
 		}//public override void AddPointByMouse(Point aPoint) end
 
@@ -178,7 +178,7 @@ namespace Pelvivel.UltraGraphics
 			PointF[] PointsInt = new PointF[8];
 
 			for (i = 0; i < 4; i++)
-				PointsInt[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), (float)(0 - Angle));//일단 원위치로 회전 복귀하고
+				PointsInt[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), 0 - Angle);//일단 원위치로 회전 복귀하고
 
 			PointsInt[4] = new PointF(PointsInt[0].X + (PointsInt[1].X - PointsInt[0].X) / 2.0f, PointsInt[0].Y);
 			PointsInt[5] = new PointF(PointsInt[1].X, PointsInt[1].Y + (PointsInt[2].Y - PointsInt[1].Y) / 2.0f);
@@ -249,13 +249,13 @@ namespace Pelvivel.UltraGraphics
 		{
 			//##Area
 			string ResultString = "Area=";
-			PointF Np = new PointF(0, 0);
+			PointF sharedCorner = new PointF(0, 0);
 			
-			Np.X = this.ThePoints[1].X;
-			Np.Y = this.ThePoints[1].Y;
+			sharedCorner.X = this.ThePoints[1].X;
+			sharedCorner.Y = this.ThePoints[1].Y;
 
-        	double WidthValue = GetLengthInPixel(this.ThePoints[0], Np);
-			double HeightValue = GetLengthInPixel(Np, this.ThePoints[2]);
+        	double WidthValue = GetLengthInPixel(this.ThePoints[0], sharedCorner);
+			double HeightValue = GetLengthInPixel(sharedCorner, this.ThePoints[2]);
 
 			// Ratio and dpi are both squared because the value is an area. Dividing by dpi squared
 			// gives square inches, and multiplying by 25.4 squared gives square millimetres.
@@ -313,7 +313,7 @@ namespace Pelvivel.UltraGraphics
 			int i;
 
 			for (i = 0; i < 4; i++)
-				PointsInt[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), (float)(0 - Angle));//일단 원위치로 회전 복귀하고
+				PointsInt[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), 0 - Angle);//일단 원위치로 회전 복귀하고
 
 			PointsInt[4] = new PointF(PointsInt[0].X + (PointsInt[1].X - PointsInt[0].X) / 2.0f, PointsInt[0].Y);
 			PointsInt[5] = new PointF(PointsInt[1].X, PointsInt[1].Y + (PointsInt[2].Y - PointsInt[1].Y) / 2.0f);
@@ -425,51 +425,51 @@ namespace Pelvivel.UltraGraphics
 			dPoint.X = Convert.ToSingle(dPoint.X / Owner.Zoom);
 			dPoint.Y = Convert.ToSingle(dPoint.Y / Owner.Zoom);
 
-			int MovingPt = 0;
+			int movingIndex = 0;
 			int Post1 = 0;
 			int Post2 = 0;
-			// For a corner handle, MovingPt is the corner itself. Post1 shares its row and takes
+			// For a corner handle, movingIndex is the corner itself. Post1 shares its row and takes
 			// only the Y change, and Post2 shares its column and takes only the X change. For an
 			// edge handle, Post1 and Post2 are the two ends of that edge.
 			switch (SelectedHotId)
 			{
 				case 0:
-					MovingPt = 0;
+					movingIndex = 0;
 					Post1 = 1;
 					Post2 = 3;
 					break;
 				case 1:
-					MovingPt = 1;
+					movingIndex = 1;
 					Post1 = 0;
 					Post2 = 2;
 					break;
 				case 2:
-					MovingPt = 2;
+					movingIndex = 2;
 					Post1 = 3;
 					Post2 = 1;
 					break;
 				case 3:
-					MovingPt = 3;
+					movingIndex = 3;
 					Post1 = 2;
 					Post2 = 0;
 					break;
 				case 4:
-					MovingPt = 0;
+					movingIndex = 0;
 					Post1 = 0;
 					Post2 = 1;
 					break;
 				case 5:
-					MovingPt = 1;
+					movingIndex = 1;
 					Post1 = 1;
 					Post2 = 2;
 					break;
 				case 6:
-					MovingPt = 2;
+					movingIndex = 2;
 					Post1 = 2;
 					Post2 = 3;
 					break;
 				case 7:
-					MovingPt = 3;
+					movingIndex = 3;
 					Post1 = 3;
 					Post2 = 0;
 					break;
@@ -485,20 +485,20 @@ namespace Pelvivel.UltraGraphics
 			SetShapeAngle(TempAngle);
 
 			//회전했을 때 움직일 점을 기준점을 중심으로 회전 시킨다.
-			PointF Smp = RotateAPoint(ThePoints[MovingPt], Ctp, TempAngle * -1);
+			PointF unrotatedFrom = RotateAPoint(ThePoints[movingIndex], Ctp, TempAngle * -1);
 			//움직일 점을 기준점을 중심으로 회전 시키고 Zoom을 적용한 점
-			PointF Rdp = RotateAPoint(dPoint, Ctp, TempAngle * -1);
+			PointF unrotatedTo = RotateAPoint(dPoint, Ctp, TempAngle * -1);
 
-			float DiffX = Rdp.X - Smp.X;
-			float DiffY = Rdp.Y - Smp.Y;
+			float DiffX = unrotatedTo.X - unrotatedFrom.X;
+			float DiffY = unrotatedTo.Y - unrotatedFrom.Y;
 
 			// An edge handle may move only across its edge. Handles 4 and 6 lose the X change, and
 			// handles 5 and 7 lose the Y change.
 			if (SelectedHotId > 3)
 			{//중간 점을 움직일 때는 움직이는 방향의 이동값을 0으로 만든다.
-				if (MovingPt == 0 || MovingPt == 2)
+				if (movingIndex == 0 || movingIndex == 2)
 					DiffX = 0;
-				if (MovingPt == 1 || MovingPt == 3)
+				if (movingIndex == 1 || movingIndex == 3)
 					DiffY = 0;
 			}//if (SelectedHotId > 3) end
 
@@ -508,7 +508,7 @@ namespace Pelvivel.UltraGraphics
 			//움직이는 점 이동: 점을 옮기고 회전
 			if (SelectedHotId < 4)
 			{//기준점을 거꾸로 회전시킨 상태에서 차이값을 적용한 후 원위치로 복귀
-				ThePoints[MovingPt] = RotateAPoint(Rdp, Ctp, TempAngle);
+				ThePoints[movingIndex] = RotateAPoint(unrotatedTo, Ctp, TempAngle);
 			}
 
 			//후속 점 이동: 회전 먼저 시키고 좌표를 옮김
@@ -542,49 +542,49 @@ namespace Pelvivel.UltraGraphics
 				PointsInt[i] = GetPointInZoom(i);
 
 			PointF Ctp = GetCenterPointInZoom();
-			int MovingPt = -1;
+			int movingIndex = -1;
 			int Post1 = -1;
 			int Post2 = -1;
 
 			switch (SelectedHotId)
 			{
 				case 0:
-					MovingPt = 0;
+					movingIndex = 0;
 					Post1 = 1;
 					Post2 = 3;
 					break;
 				case 1:
-					MovingPt = 1;
+					movingIndex = 1;
 					Post1 = 0;
 					Post2 = 2;
 					break;
 				case 2:
-					MovingPt = 2;
+					movingIndex = 2;
 					Post1 = 3;
 					Post2 = 1;
 					break;
 				case 3:
-					MovingPt = 3;
+					movingIndex = 3;
 					Post1 = 2;
 					Post2 = 0;
 					break;
 				case 4:
-					MovingPt = 0;
+					movingIndex = 0;
 					Post1 = 0;
 					Post2 = 1;
 					break;
 				case 5:
-					MovingPt = 1;
+					movingIndex = 1;
 					Post1 = 1;
 					Post2 = 2;
 					break;
 				case 6:
-					MovingPt = 2;
+					movingIndex = 2;
 					Post1 = 2;
 					Post2 = 3;
 					break;
 				case 7:
-					MovingPt = 3;
+					movingIndex = 3;
 					Post1 = 3;
 					Post2 = 0;
 					break;
@@ -598,31 +598,31 @@ namespace Pelvivel.UltraGraphics
 			PointF osLb = ZoomedValuePt(GetLeftBottom());
 			SetShapeAngle(TempAngle);
 
-			PointF Smp = RotateAPoint(PointsInt[MovingPt], Ctp, 0 - TempAngle);//회전했을 때 움직일 점을 기준점을 중심으로 회전 시킨다.
-			PointF Rdp = RotateAPoint((PointF)toPt, Ctp, 0 - TempAngle);//움직일 점을 기준점을 중심으로 회전 시키고 Zoom을 적용한 점
+			PointF unrotatedFrom = RotateAPoint(PointsInt[movingIndex], Ctp, 0 - TempAngle);//회전했을 때 움직일 점을 기준점을 중심으로 회전 시킨다.
+			PointF unrotatedTo = RotateAPoint((PointF)toPt, Ctp, 0 - TempAngle);//움직일 점을 기준점을 중심으로 회전 시키고 Zoom을 적용한 점
 
 			float DiffX = 0;
 			float DiffY = 0;
 
 			// Same corner and edge rules as SizeChangeValue, but the delta comes from GetDxDy on
 			// the unrotated points.
-			GetDxDy(Smp, Rdp, ref DiffX, ref DiffY);
+			GetDxDy(unrotatedFrom, unrotatedTo, ref DiffX, ref DiffY);
 			if (SelectedHotId > 3)
 			{//중간 점을 움직일 때는 움직이는 방향의 이동값을 0으로 만든다.
-				if (MovingPt == 0 || MovingPt == 2)
+				if (movingIndex == 0 || movingIndex == 2)
 					DiffX = 0;
-				if (MovingPt == 1 || MovingPt == 3)
+				if (movingIndex == 1 || movingIndex == 3)
 					DiffY = 0;
 			}//if (SelectedHotId > 3) end
 
 			//x값과 y값을 변경하여 짝을 이루는 x,y값을 맞춰줌
 			if (SelectedHotId < 4)
 			{//움직이는 점 이동
-				Smp.X = Smp.X + DiffX;
-				Smp.Y = Smp.Y + DiffY;
+				unrotatedFrom.X = unrotatedFrom.X + DiffX;
+				unrotatedFrom.Y = unrotatedFrom.Y + DiffY;
 			}
 
-			PointsInt[MovingPt] = RotateAPoint(Smp, Ctp, TempAngle);//움직이는 점을 원위치로 복귀
+			PointsInt[movingIndex] = RotateAPoint(unrotatedFrom, Ctp, TempAngle);//움직이는 점을 원위치로 복귀
 			PointsInt[Post1] = RotateAPoint(PointsInt[Post1], Ctp, 0 - TempAngle);//원 위치로 복귀
 			PointsInt[Post1].Y = PointsInt[Post1].Y + DiffY;//y값만 이동
 			if (SelectedHotId > 3) PointsInt[Post1].X = PointsInt[Post1].X + DiffX;//Scaling일때만 x 값 이동
