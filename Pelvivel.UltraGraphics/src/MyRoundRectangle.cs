@@ -102,7 +102,7 @@ namespace Pelvivel.UltraGraphics
 			Pen lPen = (Pen)Pen.Clone();
 			lPen.Color = Color.FromArgb((int)_Alpha, lPen.Color);
 
-			System.Drawing.Drawing2D.Matrix lOldPath = grp.Transform;
+			System.Drawing.Drawing2D.Matrix lOldTransform = grp.Transform;
 			grp.TranslateTransform(diffOrigin.X, diffOrigin.Y);
 			// Angle is in radians, while RotateTransform takes degrees.
 			grp.RotateTransform(Convert.ToSingle(Angle * 180.0 / Math.PI));
@@ -134,8 +134,8 @@ namespace Pelvivel.UltraGraphics
 			}//if (_BrushShow) end
 
 			// Restores the matrix so that DrawInfo and later shapes are drawn untransformed.
-			grp.Transform = lOldPath;//Matrix 복원
-			lOldPath.Dispose();
+			grp.Transform = lOldTransform;//Matrix 복원
+			lOldTransform.Dispose();
 			lPath.Dispose();
 			lPen.Dispose();
             
