@@ -156,13 +156,13 @@ namespace Pelvivel.UltraGraphics
                 grp.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 // Only the alpha row of the matrix is scaled. Example: _Alpha 128 gives 128/255 ≈
                 // 0.502, about half opacity.
-                float ALPHA = _Alpha / 255f;
-                float[][] ptsArray ={ new float[]{1, 0, 0, 0, 0},
+                float alpha = _Alpha / 255f;
+                float[][] matrixItems ={ new float[]{1, 0, 0, 0, 0},
                     new float[]{0, 1, 0, 0, 0},
                     new float[]{0, 0, 1, 0, 0},
-                    new float[]{0, 0, 0, ALPHA, 0},
+                    new float[]{0, 0, 0, alpha, 0},
                     new float[]{0, 0, 0, 0, 1}};
-                System.Drawing.Imaging.ColorMatrix clrMatrix = new System.Drawing.Imaging.ColorMatrix(ptsArray);
+                System.Drawing.Imaging.ColorMatrix clrMatrix = new System.Drawing.Imaging.ColorMatrix(matrixItems);
                 System.Drawing.Imaging.ImageAttributes imgAttributes = new System.Drawing.Imaging.ImageAttributes();
                 imgAttributes.SetColorMatrix(clrMatrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
                 // MakeTransparent works on a clone so the stored bitmap is never changed by
