@@ -300,7 +300,7 @@ namespace Pelvivel.UltraGraphics
             bw.Write(LinesCount);
             for (int i = 0; i < LinesCount; i++)
             {
-                string textBuffer = (string)this.Lines[i];
+                string textBuffer = this.Lines[i];
                 // Each line is an Int32 character count followed by its characters written one by
                 // one with the writer's encoding. LoadFromOldStream reads them back with ReadChar.
                 bw.Write(textBuffer.Length);
@@ -338,7 +338,7 @@ namespace Pelvivel.UltraGraphics
                     this.Lines = (string[])MyShape.Redim(Lines, itemLinesChild.Count);
                     for (int j = 0; j < itemLinesChild.Count; j++)
                     {
-                        _Lines[j] = (string)itemLinesChild.Item(j).Attributes.GetNamedItem("Value").Value;
+                        _Lines[j] = itemLinesChild.Item(j).Attributes.GetNamedItem("Value").Value;
                     }
                 }
                 if (shapeChild.Item(i).Name == "VAlignment")
