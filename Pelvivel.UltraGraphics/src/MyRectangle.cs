@@ -175,15 +175,15 @@ namespace Pelvivel.UltraGraphics
         public override void DrawHot(Graphics grp)
 		{
 			int i;
-			PointF[] PointsInt = new PointF[8];
+			PointF[] hotPoints = new PointF[8];
 
 			for (i = 0; i < 4; i++)
-				PointsInt[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), 0 - Angle);//일단 원위치로 회전 복귀하고
+				hotPoints[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), 0 - Angle);//일단 원위치로 회전 복귀하고
 
-			PointsInt[4] = new PointF(PointsInt[0].X + (PointsInt[1].X - PointsInt[0].X) / 2.0f, PointsInt[0].Y);
-			PointsInt[5] = new PointF(PointsInt[1].X, PointsInt[1].Y + (PointsInt[2].Y - PointsInt[1].Y) / 2.0f);
-			PointsInt[6] = new PointF(PointsInt[3].X + (PointsInt[2].X - PointsInt[3].X) / 2.0f, PointsInt[2].Y); 
-			PointsInt[7] = new PointF(PointsInt[0].X, PointsInt[1].Y + (PointsInt[2].Y - PointsInt[1].Y) / 2.0f);
+			hotPoints[4] = new PointF(hotPoints[0].X + (hotPoints[1].X - hotPoints[0].X) / 2.0f, hotPoints[0].Y);
+			hotPoints[5] = new PointF(hotPoints[1].X, hotPoints[1].Y + (hotPoints[2].Y - hotPoints[1].Y) / 2.0f);
+			hotPoints[6] = new PointF(hotPoints[3].X + (hotPoints[2].X - hotPoints[3].X) / 2.0f, hotPoints[2].Y); 
+			hotPoints[7] = new PointF(hotPoints[0].X, hotPoints[1].Y + (hotPoints[2].Y - hotPoints[1].Y) / 2.0f);
 
 			if (Owner.HotShow)
 			{
@@ -193,16 +193,16 @@ namespace Pelvivel.UltraGraphics
 				{
 					for (i = 0; i < 4; i++)
                     {
-						PointsInt[i] = RotateAPoint(PointsInt[i], GetCenterPoint(), this.Angle);
-						Owner.DrawSquare(grp, this, PointsInt[i]);
+						hotPoints[i] = RotateAPoint(hotPoints[i], GetCenterPoint(), this.Angle);
+						Owner.DrawSquare(grp, this, hotPoints[i]);
 					}//for (i = 0; i < 4; i++) end
 				}
 				else //Scaling, Resizing, Dragging
                 {
 					for (i = 0; i < 8; i++)
 					{
-						PointsInt[i] = RotateAPoint(PointsInt[i], GetCenterPoint(), this.Angle);
-						Owner.DrawSquare(grp, this, PointsInt[i]);
+						hotPoints[i] = RotateAPoint(hotPoints[i], GetCenterPoint(), this.Angle);
+						Owner.DrawSquare(grp, this, hotPoints[i]);
 					}//for (i = 0; i < 8; i++) end
 				}	
 
@@ -210,7 +210,7 @@ namespace Pelvivel.UltraGraphics
 				Owner.DrawDiamond(grp, this, ZoomedValuePt(TextOutPoint), false);
 			}//if (Owner.HotShow) end
 
-			PointsInt = (PointF[])Redim(PointsInt, 0);
+			hotPoints = (PointF[])Redim(hotPoints, 0);
 		}//public override void DrawHot(Graphics grp) end
 
 
@@ -307,23 +307,23 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         public override int InWhichHot(Point aPoint)
 		{
-            PointF[] PointsInt = new PointF[8];
+            PointF[] hotPoints = new PointF[8];
 			Rectangle aRectangle;
 
 			int i;
 
 			for (i = 0; i < 4; i++)
-				PointsInt[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), 0 - Angle);//일단 원위치로 회전 복귀하고
+				hotPoints[i] = RotateAPoint(GetPointInZoom(i), GetCenterPoint(), 0 - Angle);//일단 원위치로 회전 복귀하고
 
-			PointsInt[4] = new PointF(PointsInt[0].X + (PointsInt[1].X - PointsInt[0].X) / 2.0f, PointsInt[0].Y);
-			PointsInt[5] = new PointF(PointsInt[1].X, PointsInt[1].Y + (PointsInt[2].Y - PointsInt[1].Y) / 2.0f);
-			PointsInt[6] = new PointF(PointsInt[3].X + (PointsInt[2].X - PointsInt[3].X) / 2.0f, PointsInt[2].Y);
-			PointsInt[7] = new PointF(PointsInt[0].X, PointsInt[1].Y + (PointsInt[2].Y - PointsInt[1].Y) / 2.0f);
+			hotPoints[4] = new PointF(hotPoints[0].X + (hotPoints[1].X - hotPoints[0].X) / 2.0f, hotPoints[0].Y);
+			hotPoints[5] = new PointF(hotPoints[1].X, hotPoints[1].Y + (hotPoints[2].Y - hotPoints[1].Y) / 2.0f);
+			hotPoints[6] = new PointF(hotPoints[3].X + (hotPoints[2].X - hotPoints[3].X) / 2.0f, hotPoints[2].Y);
+			hotPoints[7] = new PointF(hotPoints[0].X, hotPoints[1].Y + (hotPoints[2].Y - hotPoints[1].Y) / 2.0f);
 
 			//각 히트포인트를 회전한만큼 회전한다.
 			for (i = 0; i < 8; i++)
             {
-				PointsInt[i] = RotateAPoint(PointsInt[i], GetCenterPoint(), this.Angle);
+				hotPoints[i] = RotateAPoint(hotPoints[i], GetCenterPoint(), this.Angle);
 			}//for (i = 0; i < 8; i++) end
 
 			SelectedHotId = -1;
@@ -332,7 +332,7 @@ namespace Pelvivel.UltraGraphics
 			{
 				for (i = 0; i < 4; i++)
 				{
-					aRectangle = new Rectangle(Convert.ToInt32(PointsInt[i].X - Owner.HotSize), Convert.ToInt32(PointsInt[i].Y - Owner.HotSize), Owner.HotSize * 2, Owner.HotSize * 2);
+					aRectangle = new Rectangle(Convert.ToInt32(hotPoints[i].X - Owner.HotSize), Convert.ToInt32(hotPoints[i].Y - Owner.HotSize), Owner.HotSize * 2, Owner.HotSize * 2);
 					if (aRectangle.Contains(aPoint))
 						SelectedHotId = i;
 				}//for (i = 0; i < 4; i++) end
@@ -341,13 +341,13 @@ namespace Pelvivel.UltraGraphics
 			{
 				for (i = 0; i < 8; i++)
 				{
-					aRectangle = new Rectangle(Convert.ToInt32(PointsInt[i].X - Owner.HotSize), Convert.ToInt32(PointsInt[i].Y - Owner.HotSize), Owner.HotSize * 2, Owner.HotSize * 2);
+					aRectangle = new Rectangle(Convert.ToInt32(hotPoints[i].X - Owner.HotSize), Convert.ToInt32(hotPoints[i].Y - Owner.HotSize), Owner.HotSize * 2, Owner.HotSize * 2);
 					if (aRectangle.Contains(aPoint))
 						SelectedHotId = i;
 				}//for (i = 0; i < 8; i++) end
 			}//if (Owner.DrawType == MyDrawType.RotateSelecting) else end
 
-			PointsInt = (PointF[])Redim(PointsInt, 0);
+			hotPoints = (PointF[])Redim(hotPoints, 0);
 			return SelectedHotId;
 		}//public override int InWhichHot(Point aPoint) end
 
