@@ -71,43 +71,43 @@ namespace Pelvivel.UltraGraphics
             myPen.StartCap = LineCap.Round;
             myPen.EndCap = LineCap.Round;
             Point[] points = new Point[0];
-            int wd;
-            int hg = _WaveHeight;
-            int w = _WaveWidth;
+            int lineLength;
+            int waveHeight = _WaveHeight;
+            int waveWidth = _WaveWidth;
             int t = 0;
             // Endpoints are rotated back by -Angle about the centre. Wave points are built only
             // when the unrotated endpoints share a Y or an X.
             Point p1 = Point.Round(RotateAPoint(GetPointInZoom(0), GetCenterPointInZoom(), -1.0f * this.Angle));
             Point p2 = Point.Round(RotateAPoint(GetPointInZoom(1), GetCenterPointInZoom(), -1.0f * this.Angle));
-            Point og = p1;
+            Point wavePt = p1;
             if (p1.Y == p2.Y)
             {
                 // The endpoints are swapped so the wave is always built toward increasing X,
-                // starting from og at the left end.
+                // starting from wavePt at the left end.
                 if (p1.X > p2.X)
                 {
-                    og = p2;
+                    wavePt = p2;
                     p2 = p1;
-                    p1 = og;
+                    p1 = wavePt;
                 };
-                wd = Convert.ToInt32(p2.X - p1.X);
+                lineLength = Convert.ToInt32(p2.X - p1.X);
                 t = 0;
                 // Each full wave adds its start and its peak at half width. With p1 (0,0), p2
                 // (50,0), width 20 and height 8 this gives (0,0), (10,-8), (20,0), (30,-8), then
-                // (40,0) for the partial wave and (50,0). w / 2 is integer division, so width 21
+                // (40,0) for the partial wave and (50,0). waveWidth / 2 is integer division, so width 21
                 // puts the peak at 10.
-                while (t < wd / w)
+                while (t < lineLength / waveWidth)
                 {
                     points = (Point[])Redim(points, points.Length + 2);
-                    points[points.Length - 2] = og;
-                    points[points.Length - 1] = new Point((og.X + w / 2), og.Y - hg);
-                    og = new Point(og.X + w, og.Y);
+                    points[points.Length - 2] = wavePt;
+                    points[points.Length - 1] = new Point((wavePt.X + waveWidth / 2), wavePt.Y - waveHeight);
+                    wavePt = new Point(wavePt.X + waveWidth, wavePt.Y);
                     t = t + 1;
                 };
-                if (og.X < p2.X)
+                if (wavePt.X < p2.X)
                 {
                     points = (Point[])Redim(points, points.Length + 1);
-                    points[points.Length - 1] = og;
+                    points[points.Length - 1] = wavePt;
                 };
                 points = (Point[])Redim(points, points.Length + 1);
                 points[points.Length - 1] = p2;
@@ -116,25 +116,25 @@ namespace Pelvivel.UltraGraphics
             {
                 if (p1.Y > p2.Y)
                 {
-                    og = p2;
+                    wavePt = p2;
                     p2 = p1;
-                    p1 = og;
+                    p1 = wavePt;
                 };
-                wd = Convert.ToInt32(p2.Y - p1.Y);
+                lineLength = Convert.ToInt32(p2.Y - p1.Y);
                 t = 0;
                 // Vertical waves peak toward larger X; horizontal ones peak toward smaller Y.
-                while (t < wd / w)
+                while (t < lineLength / waveWidth)
                 {
                     points = (Point[])Redim(points, points.Length + 2);
-                    points[points.Length - 2] = og;
-                    points[points.Length - 1] = new Point((og.X + hg), og.Y + w / 2);
-                    og = new Point(og.X, og.Y + w);
+                    points[points.Length - 2] = wavePt;
+                    points[points.Length - 1] = new Point((wavePt.X + waveHeight), wavePt.Y + waveWidth / 2);
+                    wavePt = new Point(wavePt.X, wavePt.Y + waveWidth);
                     t = t + 1;
                 };
-                if (og.Y < p2.Y)
+                if (wavePt.Y < p2.Y)
                 {
                     points = (Point[])Redim(points, points.Length + 1);
-                    points[points.Length - 1] = og;
+                    points[points.Length - 1] = wavePt;
                 };
                 points = (Point[])Redim(points, points.Length + 1);
                 points[points.Length - 1] = p2;
@@ -197,10 +197,8 @@ namespace Pelvivel.UltraGraphics
         {
             base.SaveToStream(fileStream);
             BinaryWriter aWriter = new BinaryWriter(fileStream);
-            byte b1 = (byte)this.WaveWidth;
-            aWriter.Write(b1);
-            byte b2 = (byte)this.WaveHeight;
-            aWriter.Write(b2);
+            aWriter.Write(this.WaveWidth);
+            aWriter.Write(this.WaveHeight);
             aWriter.Flush();
         }
 
