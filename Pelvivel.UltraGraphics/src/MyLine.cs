@@ -482,14 +482,10 @@ namespace Pelvivel.UltraGraphics
             // shapes.
             BinaryWriter aWriter = new BinaryWriter(fileStream);
 
-            int i1 = (int)this.ArrowAngle;
-            aWriter.Write(i1);
-            byte b2 = (byte)this.ArrowLength;
-            aWriter.Write(b2);
-            byte b3 = (byte)this.ArrowOffset;
-            aWriter.Write(b3);
-            byte b4 = (byte)Convert.ToByte(this.ArrowStyle);
-            aWriter.Write(b4);
+            aWriter.Write(this.ArrowAngle);
+            aWriter.Write(this.ArrowLength);
+            aWriter.Write(this.ArrowOffset);
+            aWriter.Write(Convert.ToByte(this.ArrowStyle));
             
             aWriter.Flush();
         }
@@ -498,14 +494,10 @@ namespace Pelvivel.UltraGraphics
         {
             base.SaveToVclStream(fileStream);
             BinaryWriter aWriter = new BinaryWriter(fileStream);
-            int i1 = (int)this.ArrowAngle;
-            aWriter.Write(i1);
-            byte b2 = (byte)this.ArrowLength;
-            aWriter.Write(b2);
-            byte b3 = (byte)this.ArrowOffset;
-            aWriter.Write(b3);
-            byte b4 = (byte)Convert.ToByte(this.ArrowStyle);
-            aWriter.Write(b4);
+            aWriter.Write(this.ArrowAngle);
+            aWriter.Write(this.ArrowLength);
+            aWriter.Write(this.ArrowOffset);
+            aWriter.Write(Convert.ToByte(this.ArrowStyle));
             aWriter.Flush();
         }
 
