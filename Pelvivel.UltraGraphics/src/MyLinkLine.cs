@@ -220,15 +220,15 @@ namespace Pelvivel.UltraGraphics
         }
         public override void Drawing(IntPtr hdc, Point fromPt, Point toPt)
         {
-            MyShape Temp1, Temp2;
+            MyShape startShape, endShape;
             PointF p1, p2;
             MyLinkLine aLine = this;
-            Temp1 = GetStartShape();
-            if (Temp1 == null) { p1 = (PointF)fromPt; } else p1 = GetStartPoint();
-            Temp2 = GetEndShape();
-            if (Temp2 == null) { p2 = (PointF)toPt; } else p2 = GetEndPoint();
+            startShape = GetStartShape();
+            if (startShape == null) { p1 = (PointF)fromPt; } else p1 = GetStartPoint();
+            endShape = GetEndShape();
+            if (endShape == null) { p2 = (PointF)toPt; } else p2 = GetEndPoint();
             if (_LinklineDrawStyle == MyLinklineDrawStyle.HorizontalVertical) 
-            { Owner.GetPath(hdc, ref aLine, Temp1, p1, Temp2, p2, MyCAD.MyDirection.None); } 
+            { Owner.GetPath(hdc, ref aLine, startShape, p1, endShape, p2, MyCAD.MyDirection.None); } 
             else 
             { MoveToEx(hdc, Convert.ToInt32(p1.X), Convert.ToInt32(p1.Y), 0); LineTo(hdc, Convert.ToInt32(p2.X), Convert.ToInt32(p2.Y)); }
         }
@@ -669,18 +669,13 @@ namespace Pelvivel.UltraGraphics
         public override void SaveToStream(Stream fileStream)
         {
             base.SaveToStream(fileStream);
-            BinaryWriter br = new BinaryWriter(fileStream);
-            int spno = StartSpNo;
-            br.Write(spno);
-            int pid = StartSpPtId;
-            br.Write(pid);
-            int epno = EndSpNo;
-            br.Write(epno);
-            int epid = EndSpPtId;
-            br.Write(epid);
-            byte LDS = Convert.ToByte(LinklineDrawStyle);
-            br.Write(LDS);
-            br.Flush();
+            BinaryWriter bw = new BinaryWriter(fileStream);
+            bw.Write(StartSpNo);
+            bw.Write(StartSpPtId);
+            bw.Write(EndSpNo);
+            bw.Write(EndSpPtId);
+            bw.Write(Convert.ToByte(LinklineDrawStyle));
+            bw.Flush();
         }
         /// <summary>
         /// Writes the same trailing layout as SaveToStream.
@@ -688,18 +683,13 @@ namespace Pelvivel.UltraGraphics
         public override void SaveToVclStream(Stream fileStream)
         {
             base.SaveToVclStream(fileStream);
-            BinaryWriter br = new BinaryWriter(fileStream);
-            int spno = StartSpNo;
-            br.Write(spno);
-            int pid = StartSpPtId;
-            br.Write(pid);
-            int epno = EndSpNo;
-            br.Write(epno);
-            int epid = EndSpPtId;
-            br.Write(epid);
-            byte LDS = Convert.ToByte(LinklineDrawStyle);
-            br.Write(LDS);
-            br.Flush();
+            BinaryWriter bw = new BinaryWriter(fileStream);
+            bw.Write(StartSpNo);
+            bw.Write(StartSpPtId);
+            bw.Write(EndSpNo);
+            bw.Write(EndSpPtId);
+            bw.Write(Convert.ToByte(LinklineDrawStyle));
+            bw.Flush();
         }
         public override void LoadFromStream(Stream fileStream)
         {
@@ -1002,12 +992,12 @@ namespace Pelvivel.UltraGraphics
         /// Hop radius in unzoomed units. It is scaled by Owner.Zoom when drawn.
         /// </summary>
         private int R = 8;
-        private void DrawHalfCircle(Graphics grp, PointF CenterPoint, Pen p)
+        private void DrawHalfCircle(Graphics grp, PointF center, Pen aPen)
         {
             int CircleR = Convert.ToInt32(R * Owner.Zoom);
             // Start angle 180 with sweep 180 runs clockwise through 270°, which is the upper half
             // in screen coordinates. The hop therefore arches above the horizontal line.
-            grp.DrawArc(p, Convert.ToSingle(CenterPoint.X - CircleR), Convert.ToSingle(CenterPoint.Y - CircleR), 2 * CircleR, 2 * CircleR, 180, 180);
+            grp.DrawArc(aPen, Convert.ToSingle(center.X - CircleR), Convert.ToSingle(center.Y - CircleR), 2 * CircleR, 2 * CircleR, 180, 180);
         }
         private void DrawStartEnd(Graphics grp, PointF aPoint)
         {
