@@ -350,25 +350,25 @@ namespace Pelvivel.UltraGraphics
         /// <summary>
         /// This method return the angle between line and x-axis.
         /// </summary>
-        /// <param name="fp">the fp param specifies the from point.</param>
-        /// <param name="cp">the cp param specifies the to point.</param>
+        /// <param name="fromPt">the fromPt param specifies the from point.</param>
+        /// <param name="toPt">the toPt param specifies the to point.</param>
         /// <returns>the angle</returns>
-        private double GetSlopeAngle(PointF fp, PointF cp)
+        private double GetSlopeAngle(PointF fromPt, PointF toPt)
         {
             double dR;
 
             // A vertical line has no finite slope, so it is set to a right angle instead of
             // dividing by zero.
-            if (fp.X - cp.X == 0)
+            if (fromPt.X - toPt.X == 0)
                 dR = Math.PI / 2;
             else
-                dR = Math.Atan((fp.Y - cp.Y) / (fp.X - cp.X));
+                dR = Math.Atan((fromPt.Y - toPt.Y) / (fromPt.X - toPt.X));
 
             // Atan only gives results between -PI/2 and PI/2; these checks move the angle into the
             // right quadrant so the result covers the full circle, from 0 to 2*PI.
-            if (PointInQuadrantX(fp, cp) > 0 && PointInQuadrantY(fp, cp) < 0) dR = Math.PI + dR;
-            if (PointInQuadrantX(fp, cp) > 0 && PointInQuadrantY(fp, cp) > 0) dR = Math.PI + Math.Abs(dR);
-            if (PointInQuadrantX(fp, cp) < 0 && PointInQuadrantY(fp, cp) > 0) dR = Math.PI * 2 - Math.Abs(dR);
+            if (PointInQuadrantX(fromPt, toPt) > 0 && PointInQuadrantY(fromPt, toPt) < 0) dR = Math.PI + dR;
+            if (PointInQuadrantX(fromPt, toPt) > 0 && PointInQuadrantY(fromPt, toPt) > 0) dR = Math.PI + Math.Abs(dR);
+            if (PointInQuadrantX(fromPt, toPt) < 0 && PointInQuadrantY(fromPt, toPt) > 0) dR = Math.PI * 2 - Math.Abs(dR);
             
             return dR;
         }
@@ -501,13 +501,13 @@ namespace Pelvivel.UltraGraphics
         public override void Draw(Graphics grp)
         {
             int i;
-            PointF fp, cp;
+            PointF startPt, endPt;
             float fR;
 
-            Point fp1 = new Point(0, 0);
-            Point fp2 = new Point(0, 0);
-            Point fp3 = new Point(0, 0);
-            Point fp4 = new Point(0, 0);
+            Point startTickTop = new Point(0, 0);
+            Point startTickBottom = new Point(0, 0);
+            Point endTickTop = new Point(0, 0);
+            Point endTickBottom = new Point(0, 0);
             PointF ptInfo = new PointF(0, 0);
             Pen aPen;
 
@@ -534,12 +534,12 @@ namespace Pelvivel.UltraGraphics
                     break;
             }
 
-            fp = GetPointInZoom(0);
-            cp = GetPointInZoom(1);
+            startPt = GetPointInZoom(0);
+            endPt = GetPointInZoom(1);
 
-            // The arguments are passed as (cp, fp), so the angle is measured from the second point
+            // The arguments are passed as (endPt, startPt), so the angle is measured from the second point
             // toward the first.
-            fR = Convert.ToSingle(GetSlopeAngle(cp, fp));
+            fR = Convert.ToSingle(GetSlopeAngle(endPt, startPt));
 
             RecaclinRad(ref fR);
 
@@ -550,28 +550,28 @@ namespace Pelvivel.UltraGraphics
             // Both ends are rotated by the opposite angle around the centre so the ruler lies
             // flat; the ticks and text position can then be worked out along plain X and Y before
             // rotating back.
-            fp = RotateAPoint(fp, GetCenterPointInZoom(), -1 * fR);
-            cp = RotateAPoint(cp, GetCenterPointInZoom(), -1 * fR);
+            startPt = RotateAPoint(startPt, GetCenterPointInZoom(), -1 * fR);
+            endPt = RotateAPoint(endPt, GetCenterPointInZoom(), -1 * fR);
 
 
-            fp1.X = Convert.ToInt32(fp.X);
+            startTickTop.X = Convert.ToInt32(startPt.X);
             // In the flat frame each tick is a vertical line 20 pixels long, 10 above and 10 below
             // the end point; rotating it back makes it stand at right angles to the ruler.
-            fp1.Y = Convert.ToInt32(fp.Y - 10);
-            fp2.X = Convert.ToInt32(fp.X);
-            fp2.Y = Convert.ToInt32(fp.Y + 10);
-            fp1 = Point.Round(RotateAPoint(fp1, GetCenterPointInZoom(), fR));
-            fp2 = Point.Round(RotateAPoint(fp2, GetCenterPointInZoom(), fR));
-            fp3.X = Convert.ToInt32(cp.X);
-            fp3.Y = Convert.ToInt32(cp.Y - 10);
-            fp4.X = Convert.ToInt32(cp.X);
-            fp4.Y = Convert.ToInt32(cp.Y + 10);
-            fp3 = Point.Round(RotateAPoint(fp3, GetCenterPointInZoom(), fR));
-            fp4 = Point.Round(RotateAPoint(fp4, GetCenterPointInZoom(), fR));
+            startTickTop.Y = Convert.ToInt32(startPt.Y - 10);
+            startTickBottom.X = Convert.ToInt32(startPt.X);
+            startTickBottom.Y = Convert.ToInt32(startPt.Y + 10);
+            startTickTop = Point.Round(RotateAPoint(startTickTop, GetCenterPointInZoom(), fR));
+            startTickBottom = Point.Round(RotateAPoint(startTickBottom, GetCenterPointInZoom(), fR));
+            endTickTop.X = Convert.ToInt32(endPt.X);
+            endTickTop.Y = Convert.ToInt32(endPt.Y - 10);
+            endTickBottom.X = Convert.ToInt32(endPt.X);
+            endTickBottom.Y = Convert.ToInt32(endPt.Y + 10);
+            endTickTop = Point.Round(RotateAPoint(endTickTop, GetCenterPointInZoom(), fR));
+            endTickBottom = Point.Round(RotateAPoint(endTickBottom, GetCenterPointInZoom(), fR));
             if (_TickStyle == MyTickStyle.Line)
             {
-                grp.DrawLine(aPen, fp1, fp2);
-                grp.DrawLine(aPen, fp3, fp4);
+                grp.DrawLine(aPen, startTickTop, startTickBottom);
+                grp.DrawLine(aPen, endTickTop, endTickBottom);
             }
             String s = "";
             if (_ShowUserInfo)
@@ -580,15 +580,15 @@ namespace Pelvivel.UltraGraphics
             }
             else
             {
-                s = GetLengthByUnit(grp, Point.Round(fp), Point.Round(cp));
+                s = GetLengthByUnit(grp, Point.Round(startPt), Point.Round(endPt));
                 // The measured text is kept in _Info only when it is measured; a custom label
                 // leaves _Info unchanged.
                 _Info = s;
             }
             //如果填写了信息内容则只显示信息内容，否则显示距离信息
-            ptInfo.X = Math.Min(fp.X, cp.X)+(GetLengthInPixel(fp,cp)-GetRuleTextWidthHeight(grp, s).Width)/2;
+            ptInfo.X = Math.Min(startPt.X, endPt.X)+(GetLengthInPixel(startPt,endPt)-GetRuleTextWidthHeight(grp, s).Width)/2;
             // The text sits 3 pixels above the ruler, on the lower end's Y in the flat frame.
-            ptInfo.Y = Math.Max(fp.Y, cp.Y) - GetRuleTextWidthHeight(grp, s).Height -3;
+            ptInfo.Y = Math.Max(startPt.Y, endPt.Y) - GetRuleTextWidthHeight(grp, s).Height -3;
             ptInfo = RotateAPoint(ptInfo, GetCenterPointInZoom(), fR);
             // The transform is backed up because translate and rotate change the shared Graphics
             // for all shapes drawn after this one.
