@@ -134,7 +134,7 @@ namespace Pelvivel.UltraGraphics
             PointF[] centerPts = new PointF[0];
             PointF startPt = new PointF(0, 0);
             PointF endPt = new PointF(0, 0);
-            PointF crossPt;
+            PointF drawnToPt;
             PointF P1, P2, P3;
             PointF APt = new PointF(0, 0);
             Pen TempPen = (Pen)(Pen).Clone();
@@ -168,29 +168,29 @@ namespace Pelvivel.UltraGraphics
                             startPt = GetPointInZoom(index);
                             endPt = GetPointInZoom(index + 1);
                         }
-                        crossPt = startPt;
-                        // Crossings come out in ascending X order. crossPt marks how far the
+                        drawnToPt = startPt;
+                        // Crossings come out in ascending X order. drawnToPt marks how far the
                         // segment has been drawn so far.
                         while (PopSmallestCrossPt(ref centerPts, ref APt))
                         {
                             // P1 and P2 are the left and right feet of the hop, a radius of R
                             // scaled by zoom on each side of the crossing. For example, with R 8
                             // and zoom 1.5 they sit 12 px to the left and right.
-                            P1 = new PointF(Convert.ToSingle(APt.X - Math.Round(R * Owner.Zoom)), crossPt.Y);  
-                            P2 = new PointF(Convert.ToSingle(APt.X + Math.Round(R * Owner.Zoom)), crossPt.Y);  
+                            P1 = new PointF(Convert.ToSingle(APt.X - Math.Round(R * Owner.Zoom)), drawnToPt.Y);  
+                            P2 = new PointF(Convert.ToSingle(APt.X + Math.Round(R * Owner.Zoom)), drawnToPt.Y);  
                             // A hop is drawn only when it fits wholly after the part already drawn
                             // and before the segment end. A crossing too close to an end or to the
                             // previous hop is skipped and drawn straight.
-                            if (endPt.X > P2.X && P1.X > crossPt.X)
+                            if (endPt.X > P2.X && P1.X > drawnToPt.X)
                             {
-                                grp.DrawLine(TempPen, crossPt, P1);
+                                grp.DrawLine(TempPen, drawnToPt, P1);
                                 DrawHalfCircle(grp, APt, TempPen);
-                                crossPt = P2;
+                                drawnToPt = P2;
                             }
                         }
                         // Finish the segment from the last hop, or from its left end if no hop
                         // fit.
-                        grp.DrawLine(TempPen, crossPt, endPt);
+                        grp.DrawLine(TempPen, drawnToPt, endPt);
                     }
                     else
                         grp.DrawLine(TempPen, GetPointInZoom(index), GetPointInZoom(index + 1));
