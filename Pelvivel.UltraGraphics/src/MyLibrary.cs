@@ -100,12 +100,12 @@ namespace Pelvivel.UltraGraphics
         public void SaveToFile(string fileName)
         {
             FileStream fileStream = new FileStream(fileName, FileMode.Create);
-            byte[] lb = new byte[LibraryStream.Length];
+            byte[] bytes = new byte[LibraryStream.Length];
 
             LibraryStream.Position = 0;
             BinaryReader binaryReader = new BinaryReader(LibraryStream);
-            binaryReader.Read(lb, 0, lb.Length);
-            fileStream.Write(lb, 0, lb.Length);
+            binaryReader.Read(bytes, 0, bytes.Length);
+            fileStream.Write(bytes, 0, bytes.Length);
             fileStream.Flush();
             fileStream.Close();
         }
@@ -123,7 +123,7 @@ namespace Pelvivel.UltraGraphics
             try
             {
                 fileStream = new FileStream(fileName, FileMode.Open);
-                byte[] lb = new byte[fileStream.Length];
+                byte[] bytes = new byte[fileStream.Length];
                 BinaryReader binaryReader = new BinaryReader(fileStream);
 
                 string st = binaryReader.ReadString();
@@ -141,10 +141,10 @@ namespace Pelvivel.UltraGraphics
                 // the file.
                 fileStream.Position = 0;
 
-                binaryReader.Read(lb, 0, lb.Length);
+                binaryReader.Read(bytes, 0, bytes.Length);
                 LibraryStream.Position = 0;
 				LibraryStream.SetLength(0);
-				LibraryStream.Write(lb, 0, Convert.ToInt32(lb.Length));
+				LibraryStream.Write(bytes, 0, bytes.Length);
 				fileStream.Close();
 				_FileName = fileName;
 			}
@@ -218,7 +218,7 @@ namespace Pelvivel.UltraGraphics
 		public void DeleteShape(string combineShapeName, string encoding)
 		{
 			long position = 0, size = 0;
-            byte[] lba = new byte[0];
+            byte[] bytes = new byte[0];
 
 			if(GetExistShape(combineShapeName, ref position, ref size, encoding))
 			{
@@ -228,18 +228,18 @@ namespace Pelvivel.UltraGraphics
 				tmpStream = LibraryStream;
 				tmpStream.Position = 0;
 				LibraryStream = new MemoryStream();
-                lba = (byte[])(MyLibrary.Redim(lba, position));
+                bytes = (byte[])(MyLibrary.Redim(bytes, position));
 				BinaryReader binaryReader = new BinaryReader(tmpStream);
-				binaryReader.Read(lba, 0, lba.Length);
-				LibraryStream.Write(lba, 0, lba.Length);
+				binaryReader.Read(bytes, 0, bytes.Length);
+				LibraryStream.Write(bytes, 0, bytes.Length);
 				LibraryStream.Flush();
 				// When the record is the last one there is no tail to copy.
 				if(tmpStream.Length - (position + size) > 0)
 				{
 					tmpStream.Position = (position + size);
-					lba = (byte[])(MyLibrary.Redim(lba, tmpStream.Length - position - size));
-					binaryReader.Read(lba, 0, lba.Length);
-					LibraryStream.Write(lba, 0, lba.Length);
+					bytes = (byte[])(MyLibrary.Redim(bytes, tmpStream.Length - position - size));
+					binaryReader.Read(bytes, 0, bytes.Length);
+					LibraryStream.Write(bytes, 0, bytes.Length);
 					LibraryStream.Flush();
 				}
 				tmpStream.Close();
@@ -274,18 +274,18 @@ namespace Pelvivel.UltraGraphics
             long count = 0;
             long position = 0;
 
-            byte[] lba = new byte[0];
+            byte[] bytes = new byte[0];
 
 			ReadLibraryTag(ref count, ref position);
-            lba = (byte[])(MyLibrary.Redim(lba, LibraryStream.Length - position));
+            bytes = (byte[])(MyLibrary.Redim(bytes, LibraryStream.Length - position));
 			LibraryStream.Position = position;
             BinaryReader binaryReader = new BinaryReader(LibraryStream);
-			binaryReader.Read(lba, 0, lba.Length);
+			binaryReader.Read(bytes, 0, bytes.Length);
 			LibraryStream = new MemoryStream();
 			count = 0;
 			position = 0;
 			WriteLibraryTag(ref count, ref position);
-			LibraryStream.Write(lba, 0, lba.Length);
+			LibraryStream.Write(bytes, 0, bytes.Length);
 			LibraryStream.Flush();
 		}
 
@@ -313,9 +313,9 @@ namespace Pelvivel.UltraGraphics
 				position = iCount;
 				if(combineShapeName == ReadCombineShapeName(newPosition, ref count, ref newPosition, encoding))
 				{
-					long size1 = count;
+					long nameCount = count;
 					size = ReadCombineShapeSize(newPosition, ref count, ref newPosition);
-					size = size1 + size + count;
+					size = nameCount + size + count;
 					Result = true;
 					break;
 				}
@@ -648,19 +648,19 @@ namespace Pelvivel.UltraGraphics
                 // strings.
                 if (isOldLibrary)
                 {
-                    int iLength = binaryReader.ReadInt32();
+                    int keyLength = binaryReader.ReadInt32();
                     count += 4;
-                    byte[] baKey = new byte[iLength];
-                    binaryReader.Read(baKey, 0, iLength);
+                    byte[] baKey = new byte[keyLength];
+                    binaryReader.Read(baKey, 0, keyLength);
 
                     System.Text.Encoding tEncoding;
                     tEncoding = System.Text.Encoding.GetEncoding(encoding);
                     _key = tEncoding.GetString(baKey);
 
-                    int iValue = binaryReader.ReadInt32();
+                    int valueLength = binaryReader.ReadInt32();
                     count += 4;
-                    byte[] baValue = new byte[iValue];
-                    binaryReader.Read(baValue, 0, iValue);
+                    byte[] baValue = new byte[valueLength];
+                    binaryReader.Read(baValue, 0, valueLength);
                     _value = tEncoding.GetString(baValue);
                 }
                 else
@@ -713,7 +713,7 @@ namespace Pelvivel.UltraGraphics
             myCAD.DeleteAllShapes();
 
             long tmpPosition;
-            long tmpCount;
+            long endPosition;
 
             if (shapeCount > 0)
             {
@@ -740,24 +740,24 @@ namespace Pelvivel.UltraGraphics
 
                     if ((isConvertToLink) && ((tmpTypeStr == "Pelvivel.UltraGraphics.MyLinkPoint") || (tmpTypeStr.Trim() == "TMyLinkPoint")))
                     {
-                        MyShape ttmpShape = myCAD.CreateShapeByName(tmpTypeStr.Trim());
+                        MyShape linkPointShape = myCAD.CreateShapeByName(tmpTypeStr.Trim());
                         if (!isOldLibrary)
-                            ttmpShape.LoadFromStream(LibraryStream);
+                            linkPointShape.LoadFromStream(LibraryStream);
                         else
-                            ttmpShape.LoadFromOldStream(LibraryStream, encoding);
-                        tmpCount = LibraryStream.Position;
-                        count = count + tmpCount - tmpPosition;
+                            linkPointShape.LoadFromOldStream(LibraryStream, encoding);
+                        endPosition = LibraryStream.Position;
+                        count = count + endPosition - tmpPosition;
 
-                        for (i = 0; i < ttmpShape.GetPointsCount(); i++)
+                        for (i = 0; i < linkPointShape.GetPointsCount(); i++)
                         {
-                            ttmpShape.ThePoints[i].X = ttmpShape.ThePoints[i].X * mWidth;
-                            ttmpShape.ThePoints[i].Y = ttmpShape.ThePoints[i].Y * mHeight;
+                            linkPointShape.ThePoints[i].X = linkPointShape.ThePoints[i].X * mWidth;
+                            linkPointShape.ThePoints[i].Y = linkPointShape.ThePoints[i].Y * mHeight;
                         }
 
                         lstLinkPoint = (PointF[])(MyLibrary.Redim(lstLinkPoint, lstLinkPoint.Length + 1));
 
-                        lstLinkPoint[lstLinkPoint.Length - 1] = ttmpShape.GetCenterPoint();
-                        ttmpShape.Dispose();
+                        lstLinkPoint[lstLinkPoint.Length - 1] = linkPointShape.GetCenterPoint();
+                        linkPointShape.Dispose();
                     }
                     else
                     {
@@ -770,8 +770,8 @@ namespace Pelvivel.UltraGraphics
 
                         // Names are cleared so loaded shapes carry none of their saved identity.
                         lstShape[lstShape.Length - 1].Name = "";
-                        tmpCount = LibraryStream.Position;
-                        count = count + tmpCount - tmpPosition;
+                        endPosition = LibraryStream.Position;
+                        count = count + endPosition - tmpPosition;
                         for (i = 0; i < lstShape[lstShape.Length - 1].GetPointsCount(); i++)
                         {
                             lstShape[lstShape.Length - 1].ThePoints[i].X = lstShape[lstShape.Length - 1].ThePoints[i].X * mWidth;
@@ -932,8 +932,8 @@ namespace Pelvivel.UltraGraphics
                     lstShape[i].TextOutPoint.X = lstShape[i].TextOutPoint.X * baseWidth + rect.Left;
                     lstShape[i].TextOutPoint.Y = lstShape[i].TextOutPoint.Y * baseHeight + rect.Top;
 
-                    long tmpCount = LibraryStream.Position;
-                    count = count + tmpCount - tmpPosition;
+                    long endPosition = LibraryStream.Position;
+                    count = count + endPosition - tmpPosition;
                 }
             }
             nowPosition = LibraryStream.Position;
@@ -949,59 +949,59 @@ namespace Pelvivel.UltraGraphics
         {
             bool needInsert = false;
             MemoryStream insertStream = new MemoryStream();
-            byte[] lba = new byte[0];
+            byte[] tailBytes = new byte[0];
             LibraryStream.Position = 0;
             BinaryReader binaryReader = new BinaryReader(LibraryStream);
 
-            long position = 0;
-            long count = 0;
+            long writtenCount = 0;
+            long nowPosition = 0;
 
             long insertPosition;
 
             int iSize;
             long oldPosition;
-            long count1 = 0;
-            long count2 = 0;
-            long count3 = 0;
+            long widthHeightCount = 0;
+            long userDataCount = 0;
+            long shapesCount = 0;
 
             // At or next to the end of the stream nothing is kept as a tail.
             if (fromPosition < LibraryStream.Length - 1)
             {
                 needInsert = true;
-                lba = (byte[])(MyLibrary.Redim(lba, LibraryStream.Length - fromPosition));
+                tailBytes = (byte[])(MyLibrary.Redim(tailBytes, LibraryStream.Length - fromPosition));
                 LibraryStream.Position = fromPosition;
-                binaryReader.Read(lba, 0, lba.Length);
-                insertStream = new MemoryStream(lba, 0, lba.Length);
+                binaryReader.Read(tailBytes, 0, tailBytes.Length);
+                insertStream = new MemoryStream(tailBytes, 0, tailBytes.Length);
                 LibraryStream.SetLength(fromPosition);
                 LibraryStream.Position = 0;
             }
 
-            // The ref arguments are passed in swapped order, so the local named count receives the
+            // The name's byte count goes to writtenCount, and nowPosition receives the
             // stream position after the name. Each following writer starts from that running
             // position.
-            WriteCombineShapeName(combineShapeName, fromPosition, ref position, ref count);
+            WriteCombineShapeName(combineShapeName, fromPosition, ref writtenCount, ref nowPosition);
 
             iSize = 0;
-            oldPosition = count;
-            insertPosition = count;
+            oldPosition = nowPosition;
+            insertPosition = nowPosition;
             // A zero size is written as a placeholder. The real size is known only after the body
             // is written, so it is patched in at insertPosition below.
-            WriteCombineShapeSize(iSize, count, ref position, ref count);
-            WriteWidthHeight(baseWidth, baseHeight, count, ref count1, ref count);
-            WriteUserDataRecords(ref myUserData, count, ref count2, ref count);
-            WriteShapes(lstShape, baseWidth, baseHeight, count, ref count3, ref count);
+            WriteCombineShapeSize(iSize, nowPosition, ref writtenCount, ref nowPosition);
+            WriteWidthHeight(baseWidth, baseHeight, nowPosition, ref widthHeightCount, ref nowPosition);
+            WriteUserDataRecords(ref myUserData, nowPosition, ref userDataCount, ref nowPosition);
+            WriteShapes(lstShape, baseWidth, baseHeight, nowPosition, ref shapesCount, ref nowPosition);
 
             LibraryStream.Position = insertPosition;
             // The body size is the sum of the width/height, user-data and shape byte counts. It
             // must match what readers skip in GetExistShape.
-            iSize = Convert.ToInt32(count1 + count2 + count3);
-            WriteCombineShapeSize(iSize, insertPosition, ref position, ref count);
+            iSize = Convert.ToInt32(widthHeightCount + userDataCount + shapesCount);
+            WriteCombineShapeSize(iSize, insertPosition, ref writtenCount, ref nowPosition);
 
             if (needInsert)
             {
                 LibraryStream.Position = LibraryStream.Length;
                 insertStream.Position = 0;
-                LibraryStream.Write(lba, 0, lba.Length);
+                LibraryStream.Write(tailBytes, 0, tailBytes.Length);
             }
         }
 
