@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Pelvivel.UltraGraphics
 {
 	/// <summary>
-	/// Summary description for DXF2DIMPORT.
+	/// Summary description for DXF2DImport.
 	/// </summary>
 	public class DXF2DImport
 	{
@@ -266,7 +266,7 @@ namespace Pelvivel.UltraGraphics
 				if (Convert.ToString(DXFRead.GroupValue)=="LWPOLYLINE")  //多段线的顶点在它自己的组里，由ReadLWPolyline2D读取
 					Entry[0]=DXFRead.GroupValue;
 				else
-					DXFRead.ReadAnEntry((ushort)0,ref Entry);
+					DXFRead.ReadAnEntry(0,ref Entry);
 				FCAD.CurrentLayerId=FCAD.GetLayerIdByName(Convert.ToString(Entry[8]));
 
 			if (Convert.ToString(Entry[0])=="LINE")
@@ -413,11 +413,11 @@ namespace Pelvivel.UltraGraphics
 					tempShape=new MyPolygon(FCAD);
 				else
 					tempShape=new MyPolyLine(FCAD);
-				_DXFRead.ReadAnEntry((ushort)0,ref Vertices);  //第一个输入顶点
+				_DXFRead.ReadAnEntry(0,ref Vertices);  //第一个输入顶点
 				while (Convert.ToString(Vertices[0])=="VERTEX")
 				{
 					tempShape.AddPoint(ModeChange(mm2pixel(new PointF(Convert.ToSingle(Vertices[10]),Convert.ToSingle(Vertices[20]))),FCAD.Height));
-					_DXFRead.ReadAnEntry((ushort)0,ref Vertices);
+					_DXFRead.ReadAnEntry(0,ref Vertices);
 				}
 
 				if (isPolygon)
@@ -426,11 +426,11 @@ namespace Pelvivel.UltraGraphics
 			else   //将没有更多点的多边形处理为多线段
 			{
 				tempShape=new MyPolyLine(FCAD);
-				_DXFRead.ReadAnEntry((ushort)0,ref Vertices);  //第一个输入顶点
+				_DXFRead.ReadAnEntry(0,ref Vertices);  //第一个输入顶点
 				while (Convert.ToString(Vertices[0])=="VERTEX")
 				{
 					tempShape.AddPoint(ModeChange(mm2pixel(new PointF(Convert.ToSingle(Vertices[10]),Convert.ToSingle(Vertices[20]))),FCAD.Height));
-					_DXFRead.ReadAnEntry((ushort)0,ref Vertices);
+					_DXFRead.ReadAnEntry(0,ref Vertices);
 				}
 
 			}
@@ -499,17 +499,17 @@ namespace Pelvivel.UltraGraphics
 
 		private PointF mm2pixel(PointF myPoint)
 		{
-			PointF Point=new PointF(0,0);
-			Point.X=(myPoint.X+_OffsetX)*_ScaleX;
-			Point.Y=(myPoint.Y+_OffsetY)*_ScaleY;
-			return Point;
+			PointF pixelPoint=new PointF(0,0);
+			pixelPoint.X=(myPoint.X+_OffsetX)*_ScaleX;
+			pixelPoint.Y=(myPoint.Y+_OffsetY)*_ScaleY;
+			return pixelPoint;
 		}
 
 		private PointF ModeChange(PointF myPoint,int height)
 		{
-			PointF Point=myPoint;
-			Point.Y=height-myPoint.Y;
-			return Point;
+			PointF flippedPoint=myPoint;
+			flippedPoint.Y=height-myPoint.Y;
+			return flippedPoint;
 		}
 		public void ReadDXF()
 		{
