@@ -79,26 +79,26 @@ namespace Pelvivel.UltraGraphics
 		}
 		public bool ConsumeGroup()
 		{
-			bool myBool = false;
+			bool groupRead = false;
 			char myDecimalSeparator;
 
 			try
 			{
 				_GroupCode = Convert.ToUInt16( streamReader.ReadLine() );
-				string myString = streamReader.ReadLine();
-				if ( myString == null )
+				string valueLine = streamReader.ReadLine();
+				if ( valueLine == null )
 				{
 					_GroupValue = null;
-					myBool = false;
-					return myBool;
+					groupRead = false;
+					return groupRead;
 				}
 				if ( ( ( _GroupCode >= 0 ) && ( _GroupCode <= 9 ) ) || ( _GroupCode == 999 ) || ( ( _GroupCode >= 1000 ) && ( _GroupCode <= 1009 ) ) )
 				{
-					_GroupValue = myString.Trim();
+					_GroupValue = valueLine.Trim();
 				}
 				else if ( ( ( _GroupCode >= 10 ) && ( _GroupCode <= 59 ) ) || ( ( _GroupCode >= 140 ) && ( _GroupCode <= 147 ) ) || ( ( _GroupCode >= 210 ) && ( _GroupCode <= 239 ) ) || ( ( _GroupCode >= 1010 ) && ( _GroupCode <= 1059 ) ) )
 				{
-					if ( myString.IndexOf( '.' ) >= 0 )
+					if ( valueLine.IndexOf( '.' ) >= 0 )
 						myDecimalSeparator = '.';
 					else
 						myDecimalSeparator = ',';
@@ -106,7 +106,7 @@ namespace Pelvivel.UltraGraphics
 					myFormat.NumberDecimalSeparator = myDecimalSeparator.ToString();
 					try
 					{
-						_GroupValue = Convert.ToSingle( myString.Trim(), myFormat );
+						_GroupValue = Convert.ToSingle( valueLine.Trim(), myFormat );
 					}
 					catch
 					{
@@ -115,7 +115,7 @@ namespace Pelvivel.UltraGraphics
 				}
 				else if ( ( ( _GroupCode >= 60 ) && ( _GroupCode <= 79 ) ) || ( ( _GroupCode >= 170 ) && ( _GroupCode <= 175 ) ) || ( ( _GroupCode >= 1060 ) && ( _GroupCode <= 1079 ) ) )
 				{
-					if ( myString.IndexOf( '.' ) > 0 )
+					if ( valueLine.IndexOf( '.' ) > 0 )
 					{
 						myDecimalSeparator = '.';
 					}
@@ -123,7 +123,7 @@ namespace Pelvivel.UltraGraphics
 						myDecimalSeparator = ',';
 					try
 					{
-						_GroupValue = Convert.ToInt32( myString.Trim() );
+						_GroupValue = Convert.ToInt32( valueLine.Trim() );
 					}
 					catch
 					{
@@ -132,15 +132,15 @@ namespace Pelvivel.UltraGraphics
 				}
 				else
 				{
-					_GroupValue = myString;
+					_GroupValue = valueLine;
 				}
-				myBool = true;
+				groupRead = true;
 			}
 			finally
 			{
 				myDecimalSeparator = '.';
 			}
-			return myBool;
+			return groupRead;
 		}
 		public void NextSection()
 		{
