@@ -490,12 +490,12 @@ namespace Pelvivel.UltraGraphics
         public PointF GetMagicPoint(MyShape aShape, PointF aPoint)
         {
             Rectangle r = Owner.GetShapesRectangleInZoom(new MyShape[] { aShape });
-            float dl = Math.Abs(aPoint.X - r.Left), dr = Math.Abs(r.Right - aPoint.X);
-            float dt = Math.Abs(aPoint.Y - r.Top), db = Math.Abs(r.Bottom - aPoint.Y);
-            float m = Math.Min(Math.Min(dl, dr), Math.Min(dt, db));
-            if (m == dl) return new PointF(r.Left - 20, aPoint.Y);
-            if (m == dr) return new PointF(r.Right + 20, aPoint.Y);
-            if (m == dt) return new PointF(aPoint.X, r.Top - 20);
+            float distLeft = Math.Abs(aPoint.X - r.Left), distRight = Math.Abs(r.Right - aPoint.X);
+            float distTop = Math.Abs(aPoint.Y - r.Top), distBottom = Math.Abs(r.Bottom - aPoint.Y);
+            float nearest = Math.Min(Math.Min(distLeft, distRight), Math.Min(distTop, distBottom));
+            if (nearest == distLeft) return new PointF(r.Left - 20, aPoint.Y);
+            if (nearest == distRight) return new PointF(r.Right + 20, aPoint.Y);
+            if (nearest == distTop) return new PointF(aPoint.X, r.Top - 20);
             return new PointF(aPoint.X, r.Bottom + 20);
         }//public PointF GetMagicPoint(MyShape aShape, PointF aPoint) end
 
@@ -696,7 +696,7 @@ namespace Pelvivel.UltraGraphics
         {
             System.Type t = origArray.GetType().GetElementType();
             System.Array newArray = System.Array.CreateInstance(t, desiredSize);
-            System.Array.Copy(origArray, 0, newArray, 0, System.Math.Min((long)origArray.Length, desiredSize));
+            System.Array.Copy(origArray, 0, newArray, 0, System.Math.Min(origArray.Length, desiredSize));
             return newArray;
         }
 

@@ -53,7 +53,7 @@ int DeleteObject(void *obj)
 {
     REGION *r = obj;
     if (obj == NULL) return 0;
-    if (obj != (void *)&dummy_object) {
+    if (obj != &dummy_object) {
         free(r->pts);
         free(r);
     }
