@@ -308,9 +308,9 @@ namespace Pelvivel.UltraGraphics
 			ReadLibraryTag(ref count, ref newPosition);
 			// Each pass jumps over one record using its stored size. A wrong size field makes
 			// every later record unreadable.
-			for(long iCount = newPosition; iCount < LibraryStream.Length; iCount = newPosition)
+			for(long recordPosition = newPosition; recordPosition < LibraryStream.Length; recordPosition = newPosition)
 			{
-				position = iCount;
+				position = recordPosition;
 				if(combineShapeName == ReadCombineShapeName(newPosition, ref count, ref newPosition, encoding))
 				{
 					long nameCount = count;
@@ -347,8 +347,8 @@ namespace Pelvivel.UltraGraphics
 			LibraryStream.Position = 0;
             long count = 0;
             ReadLibraryTag(ref count, ref position);
-			long iCount;
-			for(iCount = position; iCount < LibraryStream.Length; iCount = position)
+			long recordPosition;
+			for(recordPosition = position; recordPosition < LibraryStream.Length; recordPosition = position)
 			{
 				ReadCombineShapeName(position, ref count, ref position, encoding);
 				int size = ReadCombineShapeSize(position, ref count, ref position);
@@ -375,8 +375,8 @@ namespace Pelvivel.UltraGraphics
 			LibraryStream.Position = 0;
             long count = 0;
             ReadLibraryTag(ref count, ref position);
-			long iCount;
-			for(iCount = position; iCount < LibraryStream.Length; iCount = position)
+			long recordPosition;
+			for(recordPosition = position; recordPosition < LibraryStream.Length; recordPosition = position)
 			{
 				string tmpStr = ReadCombineShapeName(position, ref count, ref position, encoding);
 				if(index == id)
