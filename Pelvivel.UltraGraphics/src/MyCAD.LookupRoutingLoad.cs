@@ -223,7 +223,7 @@ namespace Pelvivel.UltraGraphics
             PointF[] pts = new PointF[0];     //路过点
 
             PointF targetPoint;
-            MyDirAndPoint[] referDirs = new MyDirAndPoint[0];
+            MyDirAndPoint[] legs = new MyDirAndPoint[0];
             MyDirAndPoint currentDir;      //现在的方向和点;
 
             currentDir.APoint = new PointF(0, 0);
@@ -299,13 +299,13 @@ namespace Pelvivel.UltraGraphics
                     InsertAPointBeforeId(endPoint, pts.Length - 1, ref pts);
                 }
 
-                this.GetReferDir(startPoint, endPoint, ref referDirs, GuideDirection);//获取参考方向
+                this.GetReferDir(startPoint, endPoint, ref legs, GuideDirection);//获取参考方向
                 // Reference directions are pushed in reverse order, so taking elements from the
                 // end of pendingDirs visits them in their original order.
-                for (i = referDirs.Length - 1; !(i < 0); i--)      //返向加入
+                for (i = legs.Length - 1; !(i < 0); i--)      //返向加入
                 {
                     pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length + 1);
-                    pendingDirs[pendingDirs.Length - 1] = referDirs[i];
+                    pendingDirs[pendingDirs.Length - 1] = legs[i];
                 }
 
                 theLastNo = -1;
@@ -391,11 +391,11 @@ namespace Pelvivel.UltraGraphics
                                 theLastNo = pendingDirs.Length;         //目前的数量为0为-1
                             }
 
-                            this.GetReferDir(detour.APoint, endPoint, ref referDirs, detour.Dir);//获取参考方向
-                            for (i = referDirs.Length - 1; !(i < 0); i--)      //返向加入
+                            this.GetReferDir(detour.APoint, endPoint, ref legs, detour.Dir);//获取参考方向
+                            for (i = legs.Length - 1; !(i < 0); i--)      //返向加入
                             {
                                 pendingDirs = (MyDirAndPoint[])Redim(pendingDirs, pendingDirs.Length + 1);
-                                pendingDirs[pendingDirs.Length - 1] = referDirs[i];
+                                pendingDirs[pendingDirs.Length - 1] = legs[i];
                             }
 
                             // The detour point is pushed last so it is popped first, ahead of the

@@ -264,7 +264,7 @@ namespace Pelvivel.UltraGraphics
             }
             // Hit testing uses the filled area of the polygon, not just its outline, so a click
             // anywhere inside selects it.
-            hRgn = MyShape.CreatePolygonRgn(aPoints, GetPointsCount(), 1);// 1 = ALTERNATE, the default fill mode
+            hRgn = MyShape.CreatePolygonRgn(aPoints, GetPointsCount(), ALTERNATE);// the default fill mode
             aResult = MyShape.PtInRegion(hRgn, aPoint.X, aPoint.Y) ;
             aPoints = (Point[])MyShape.Redim(aPoints, 0);
             // The region handle is a GDI object and must be deleted after each test, or every
