@@ -36,6 +36,7 @@ public class FileTests
         Add(cad, MyDrawType.FreeLine, 300, 100, 310, 105, 320, 103);
         ((MyElliArc)cad.GetShapeById(Add(cad, MyDrawType.ElliArc, 400, 100, 440, 60, 480, 100))).ArcMode = MyArcMode.Ellipse;
         cad.AddImageShapeByCode("img", new Point(400, 200), new Bitmap(20, 10));
+        cad.AddImageShapeByCode("strip", new Point(450, 200), new Bitmap(1, 10));
         int g1 = Add(cad, MyDrawType.Line, 10, 300, 50, 300), g2 = Add(cad, MyDrawType.Line, 10, 320, 50, 320);
         cad.SelectShapeByCode(g1, true); cad.SelectShapeByCode(g2, false); cad.GroupWorkingShapes();
         cad.NewLayer("second", false);

@@ -301,10 +301,10 @@ namespace Pelvivel.UltraGraphics
         {
             base.LoadFromStream(fileStream);
             BinaryReader br = new BinaryReader(fileStream);
-            // A 1x1 placeholder is passed by ref. The result is kept only when both its width and
-            // height differ from 1; otherwise it is disposed and the current bitmap stays.
+            // A 1x1 placeholder is passed by ref. The result is kept unless it is still 1x1;
+            // then it is disposed and the current bitmap stays.
             Bitmap aImage = new Bitmap(1, 1); this.Owner.ReadBitmap(fileStream, ref aImage);
-            if (aImage.Width != 1 && aImage.Height != 1) this._Bitmap = aImage; else aImage.Dispose();
+            if (aImage.Width != 1 || aImage.Height != 1) this._Bitmap = aImage; else aImage.Dispose();
             // Read order matches SaveToStream.
             this._Border = br.ReadBoolean();
             this._Brightness = br.ReadInt32();
@@ -318,7 +318,7 @@ namespace Pelvivel.UltraGraphics
             base.LoadFromOldStream(fileStream, encoding);
             BinaryReader br = new BinaryReader(fileStream);
             Bitmap aImage = new Bitmap(1, 1); this.Owner.ReadBitmap(fileStream, ref aImage);
-            if (aImage.Width != 1 && aImage.Height != 1) _Bitmap = aImage; else aImage.Dispose();
+            if (aImage.Width != 1 || aImage.Height != 1) _Bitmap = aImage; else aImage.Dispose();
             // The old format is read as bytes, where any non-zero value means true, in the order
             // written by SaveToVclStream.
             _Transparent = System.Convert.ToBoolean(br.ReadByte());
