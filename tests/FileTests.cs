@@ -270,7 +270,7 @@ public class FileTests
         });
     }
 
-    // Unique handles after a flat arc and a Bezier, text lines downward, '.' numbers under de-DE, and the arc keeps its centre.
+    // Unique handles after a flat arc and a Bezier, text lines downward (the drawn lines, not Info; an empty text is skipped), '.' numbers under de-DE, and the arc keeps its centre.
     [Fact]
     public void DxfHandlesLinesAndNumbers()
     {
@@ -282,7 +282,10 @@ public class FileTests
             Add(cad, MyDrawType.Line, 10, 20, 30, 40);
             Add(cad, MyDrawType.PolyBezier, 10, 10, 40, 80, 70, 10, 100, 10);
             Add(cad, MyDrawType.Line, 10.5f, 20, 30, 40);
-            ((MyText)cad.GetShapeById(cad.AddShapeByCode(cad, "t", MyDrawType.Text, P(50, 50, 90, 50, 90, 90, 50, 90), 0, "a"))).Lines = new[] { "a", "b" };
+            MyText text = (MyText)cad.GetShapeById(cad.AddShapeByCode(cad, "t", MyDrawType.Text, P(50, 50, 90, 50, 90, 90, 50, 90), 0, "a"));
+            text.Lines = new[] { "a", "b" };
+            text.Info = "hidden";
+            ((MyText)cad.GetShapeById(cad.AddShapeByCode(cad, "e", MyDrawType.Text, P(50, 150, 90, 150, 90, 190, 50, 190), 0, ""))).Lines = new string[0];
             PointF c = arc.CenterPoint;
             var old = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
@@ -295,6 +298,7 @@ public class FileTests
             Assert.Contains("ARC|5|20|8|Layer0|10|340|20|" + (cad.Height - 100) + "|30|0.0|40|40|50|0|51|180|", string.Join("|", d));
             Assert.True(double.Parse(d[Array.IndexOf(d, "b") - 8]) < double.Parse(d[Array.IndexOf(d, "a") - 8]));
             Assert.Equal(c, arc.CenterPoint);
+            Assert.DoesNotContain("hidden", d);
         });
     }
 

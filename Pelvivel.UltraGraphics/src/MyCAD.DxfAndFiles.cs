@@ -45,9 +45,9 @@ namespace Pelvivel.UltraGraphics
 				// always use a '.' decimal point.
 				if (MyShapes[i].ToString() == "Pelvivel.UltraGraphics.MyText")
 				{
-					// A text with Info becomes one TEXT entity whose height is the vertical
-					// distance between points 3 and 0.
-					if ((MyShapes[i] as MyText).Info != "")
+					// A text with no lines but an Info becomes one TEXT entity whose height is the
+					// vertical distance between points 3 and 0, as MyText draws Info only then.
+					if ((MyShapes[i] as MyText).Lines.Length == 0 && (MyShapes[i] as MyText).Info != "")
 					{
 						// Y is flipped as Height - Y because the control's Y axis points down and
 						// DXF's points up. For example, Height 400 and Y 100 give 300.
@@ -74,10 +74,10 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("1");
 						tStringList.Add((MyShapes[i] as MyText).Info);
 					}
-					else
+					else if ((MyShapes[i] as MyText).Lines.Length > 0)
 					{
 						// Each line's vertical step is the measured height of the first line, so
-						// Lines must hold at least one entry here.
+						// Lines must hold at least one entry here; a text with neither is left out.
 						SizeF textWidthHeight = GetTextWidthHeight(g, (MyShapes[i] as MyText).Lines[0]);
 						for (j = 0; j < (MyShapes[i] as MyText).Lines.Length; j++)
 						{
