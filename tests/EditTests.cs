@@ -333,8 +333,17 @@ public class EditTests
             Assert.Equal(new Rectangle(300, 300, 10, 10), Box(cad, c));
 
             cad.DeleteAllShapes();
+            cad.PopfromUndoRedoShapeList();
             Assert.Equal(0, cad.GetShapesCount());
             Assert.Equal(0, Rect(cad, 1, 1, 5, 5));
+
+            // Two selected shapes that share a line list it once.
+            a = S(cad, Rect(cad, 10, 10, 50, 40)); b = S(cad, Rect(cad, 200, 100, 30, 30));
+            a.AddLinkPoint(new PointF(60, 30)); b.AddLinkPoint(new PointF(200, 115));
+            cad.CreateLink("l", a, 0, b, 0);
+            Select(cad, a.ShapeId, b.ShapeId);
+            Assert.True(cad.DeleteSelectedShapes());
+            Assert.Equal("0", Order(cad));
         });
     }
 }

@@ -68,6 +68,8 @@ public class LayerPageTests
             Assert.Equal(1, cad.GetLayersCount());
             Assert.True(cad.DeleteLayerByName("Layer0"));
             Assert.Equal(0, cad.GetShapesCount());
+            cad.PopfromUndoRedoShapeList();
+            Assert.Equal(0, cad.GetShapesCount());
             Assert.Equal(0, cad.GetLayersCount());
             Assert.Equal(new[] { "new 1 L1", "del 1 Upper", "del 0 Layer0" }, events);
         });

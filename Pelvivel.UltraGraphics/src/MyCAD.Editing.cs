@@ -732,9 +732,9 @@ namespace Pelvivel.UltraGraphics
 						// LinkShapesNo holds ShapeNos, which are used here as indices into
 						// MyShapes.
 						MyShape linkedShape = MyShapes[WorkingShapes[i].LinkShapesNo[j]];
-						// Lines that are already selected are skipped so they are not listed
-						// twice.
-						if (IsInWorkingShape(linkedShape) == -1)
+						// Lines that are already selected or listed are skipped so they are not
+						// listed twice.
+						if (Array.IndexOf(refreshedShape, linkedShape) == -1)
 						{
 							IdsToBeDelete = (int[])Redim(IdsToBeDelete, IdsToBeDelete.Length + 1);
 							IdsToBeDelete[IdsToBeDelete.Length - 1] = linkedShape.ShapeId;
@@ -777,6 +777,8 @@ namespace Pelvivel.UltraGraphics
 			if (ChildWorkingShape != null) ChildWorkingShape = null;
 			for (int i = 0; i < GetShapesCount(); i++) MyShapes[i].Dispose();
 			MyShapes = (MyShape[])Redim(MyShapes, 0);
+			// The undo steps name shapes that are gone, so they go too, as when a file is loaded.
+			ClearAllUndoStuff();
 			// Ids start again from 0 once the canvas is empty.
 			NextShapeId = 0;
 			ClearAllLinkHot();
@@ -817,6 +819,8 @@ namespace Pelvivel.UltraGraphics
 				{
 					DeleteShapeById(idsToDelete[j], false);
 				}
+				// The shapes go with no undo step, so the steps that may name them are cleared.
+				if (idsToDelete.Length > 0) ClearAllUndoStuff();
 				idsToDelete = (int[])Redim(idsToDelete, 0);
 				// Layer details are copied before the array is shifted, so the delete event still
 				// reports the removed layer.
@@ -870,7 +874,7 @@ namespace Pelvivel.UltraGraphics
 					for (j = 0; j < WorkingShapes[i].LinkShapesNo.Length; j++)
 					{
 						MyShape linkedShape = MyShapes[WorkingShapes[i].LinkShapesNo[j]];
-						if (IsInWorkingShape(linkedShape) == -1)
+						if (Array.IndexOf(refreshedShape, linkedShape) == -1)
 						{
 							IdsToBeDelete = (int[])Redim(IdsToBeDelete, IdsToBeDelete.Length + 1);
 							IdsToBeDelete[IdsToBeDelete.Length - 1] = linkedShape.ShapeId;

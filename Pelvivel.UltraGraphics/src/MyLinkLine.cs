@@ -631,7 +631,7 @@ namespace Pelvivel.UltraGraphics
                         }
                         if (IsExistPt(SelectedId + 2, p))
                         {
-                            LineTo(hdc, Convert.ToInt32(p[SelectedId + 2].X), Convert.ToInt32(p[SelectedId + 1].Y));
+                            LineTo(hdc, Convert.ToInt32(p[SelectedId + 2].X), Convert.ToInt32(p[SelectedId + 2].Y));
                         }
                         MoveToEx(hdc, Convert.ToInt32(p[SelectedId].X + dx), Convert.ToInt32(p[SelectedId].Y), 0);
                         if (IsExistPt(SelectedId - 1, p))
