@@ -907,32 +907,22 @@ namespace Pelvivel.UltraGraphics
                     // start, including the two strings already consumed for the format check.
                     fileStream.Position = 0;
 
-                    string str1 = br.ReadString();
-                    string str2 = br.ReadString();
-                    string str3 = br.ReadString();
+                    br.ReadString();
+                    br.ReadString();
+                    br.ReadString();
 
                     this._DiskFileVersion = br.ReadString();
 
                     this._BackgroundColor = Color.FromArgb(br.ReadInt32());
-                    int k1 = br.ReadInt32();
+                    this.Width = br.ReadInt32();
 
-                    this.Width = k1;
+                    this.Height = br.ReadInt32();
 
-                    int k2 = br.ReadInt32();
+                    this._Ratio = br.ReadDouble();
 
-                    this.Height = k2;
+                    this._UnitType = (MyUnitType)br.ReadByte();
 
-                    double k3 = br.ReadDouble();
-
-                    this._Ratio = k3;
-
-                    byte k4 = br.ReadByte();
-
-                    this._UnitType = (MyUnitType)k4;
-
-                    byte k5 = br.ReadByte();
-
-                    this._BackgroundBitmapMode = (MyBackgroundBitmapMode)k5;
+                    this._BackgroundBitmapMode = (MyBackgroundBitmapMode)br.ReadByte();
 
                     Bitmap BkgBitmap = new Bitmap(1, 1);
                     this.ReadBitmap(fileStream, ref BkgBitmap);
@@ -953,14 +943,12 @@ namespace Pelvivel.UltraGraphics
 
                         for (int i = 0; i < lNumber; i++)
                         {
-                            int ld = br.ReadInt32();
-                            this.MyLayers[i].Id = ld;
+                            this.MyLayers[i].Id = br.ReadInt32();
 
                             if (maxLayerId < this.MyLayers[i].Id)
                                 maxLayerId = this.MyLayers[i].Id;
 
-                            string strName1 = br.ReadString();
-                            this.MyLayers[i].Name = strName1;
+                            this.MyLayers[i].Name = br.ReadString();
 
                             bool layerVisible = br.ReadBoolean();
                             this.MyLayers[i].Visible = layerVisible;
