@@ -168,9 +168,9 @@ namespace Pelvivel.UltraGraphics
         public override void SaveToDoc(XmlDocument document, XmlElement shape)
         {
             base.SaveToDoc(document, shape);
-            XmlElement msg = document.CreateElement("ArcMode");
-            msg.InnerText = Convert.ToByte(ArcMode).ToString();
-            shape.AppendChild(msg);
+            XmlElement arcModeElement = document.CreateElement("ArcMode");
+            arcModeElement.InnerText = Convert.ToByte(ArcMode).ToString();
+            shape.AppendChild(arcModeElement);
         }
 
         public override void LoadFromDoc(XmlNode shape)

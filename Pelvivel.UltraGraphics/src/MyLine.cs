@@ -458,20 +458,20 @@ namespace Pelvivel.UltraGraphics
         public override void SaveToDoc(XmlDocument document, XmlElement shape)
         {
             base.SaveToDoc(document, shape);
-            XmlElement msg1 = document.CreateElement("ArrowAngle");
-            msg1.InnerText = this.ArrowAngle.ToString();
-            shape.AppendChild(msg1);
-            XmlElement msg2 = document.CreateElement("ArrowLength");
-            msg2.InnerText = this.ArrowLength.ToString();
-            shape.AppendChild(msg2);
-            XmlElement msg3 = document.CreateElement("ArrowOffset");
-            msg3.InnerText = this.ArrowOffset.ToString();
-            shape.AppendChild(msg3);
-            XmlElement msg4 = document.CreateElement("ArrowStyle");
+            XmlElement arrowAngleElement = document.CreateElement("ArrowAngle");
+            arrowAngleElement.InnerText = this.ArrowAngle.ToString();
+            shape.AppendChild(arrowAngleElement);
+            XmlElement arrowLengthElement = document.CreateElement("ArrowLength");
+            arrowLengthElement.InnerText = this.ArrowLength.ToString();
+            shape.AppendChild(arrowLengthElement);
+            XmlElement arrowOffsetElement = document.CreateElement("ArrowOffset");
+            arrowOffsetElement.InnerText = this.ArrowOffset.ToString();
+            shape.AppendChild(arrowOffsetElement);
+            XmlElement arrowStyleElement = document.CreateElement("ArrowStyle");
             // ArrowStyle is written as its numeric value, which LoadFromDoc reads back with
             // Convert.ToByte.
-            msg4.InnerText = Convert.ToByte(this.ArrowStyle).ToString();
-            shape.AppendChild(msg4);
+            arrowStyleElement.InnerText = Convert.ToByte(this.ArrowStyle).ToString();
+            shape.AppendChild(arrowStyleElement);
         }
 
         public override void SaveToStream(Stream fileStream)

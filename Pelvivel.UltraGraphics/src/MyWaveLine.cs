@@ -185,12 +185,12 @@ namespace Pelvivel.UltraGraphics
         public override void SaveToDoc(XmlDocument document, XmlElement shape)
         {
             base.SaveToDoc(document, shape);
-            XmlElement msg1 = document.CreateElement("WaveHeight");
-            msg1.InnerText = this.WaveHeight.ToString();
-            shape.AppendChild(msg1);
-            XmlElement msg2 = document.CreateElement("WaveWidth");
-            msg2.InnerText = this.WaveWidth.ToString();
-            shape.AppendChild(msg2);
+            XmlElement waveHeightElement = document.CreateElement("WaveHeight");
+            waveHeightElement.InnerText = this.WaveHeight.ToString();
+            shape.AppendChild(waveHeightElement);
+            XmlElement waveWidthElement = document.CreateElement("WaveWidth");
+            waveWidthElement.InnerText = this.WaveWidth.ToString();
+            shape.AppendChild(waveWidthElement);
         }
 
         public override void SaveToStream(Stream fileStream)
