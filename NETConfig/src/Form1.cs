@@ -168,12 +168,12 @@ public class Form1 : System.Windows.Forms.Form
 				// set's name is checked, not the code group.
 				bool hasExtendedPermissions = false;
 
-				XmlNodeList entity=myXmlDoc.SelectNodes("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets/PermissionSet");
-				for(int i=0;i<entity.Count;i++)
+				XmlNodeList permissionSetNodes=myXmlDoc.SelectNodes("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets/PermissionSet");
+				for(int i=0;i<permissionSetNodes.Count;i++)
 				{
 					// Every PermissionSet is expected to carry a Name attribute. Without one,
 					// GetNamedItem returns null and Value throws.
-					string str_name = entity.Item(i).Attributes.GetNamedItem("Name").Value;
+					string str_name = permissionSetNodes.Item(i).Attributes.GetNamedItem("Name").Value;
 
 					if(str_name == "Extended Permissions")
 					{
@@ -264,10 +264,10 @@ public class Form1 : System.Windows.Forms.Form
 				
 				bool hasExtendedPermissions = false;
 				
-				XmlNodeList entity=myXmlDoc.SelectNodes("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets/PermissionSet");
-				for(int i=0;i<entity.Count;i++)
+				XmlNodeList permissionSetNodes=myXmlDoc.SelectNodes("/configuration/mscorlib/security/policy/PolicyLevel/NamedPermissionSets/PermissionSet");
+				for(int i=0;i<permissionSetNodes.Count;i++)
 				{
-					string str_name = entity.Item(i).Attributes.GetNamedItem("Name").Value;
+					string str_name = permissionSetNodes.Item(i).Attributes.GetNamedItem("Name").Value;
 					
 					if(str_name == "Extended Permissions")
 					{
