@@ -45,14 +45,14 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         public override bool IsClickedMe(Point aPoint)
         {
-            bool Temp = false;
+            bool result = false;
             MyShape[] MyShapes = new MyShape[1];
             MyShapes[0] = this;
             if (Owner.GetShapesRectangleInZoom(MyShapes).Contains(aPoint))
             {
-                Temp = true;
+                result = true;
             }
-            return Temp;
+            return result;
         }
         public override void Dragging(IntPtr hdc, Point fromPt, Point toPt)
         {

@@ -207,10 +207,10 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         public override string GetInfo(Graphics grp)
         {
-            string Temp = null;
+            string result = null;
             if (this is MyRuleLine)
-                Temp = GetLengthByUnit(grp, Point.Round((GetPointInZoom(0))), Point.Round(GetPointInZoom(1)));
-            return Temp;
+                result = GetLengthByUnit(grp, Point.Round((GetPointInZoom(0))), Point.Round(GetPointInZoom(1)));
+            return result;
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace Pelvivel.UltraGraphics
         /// </summary>
         public override bool IsClickedMe(Point aPoint)
         {
-            bool Temp = false;
+            bool result = false;
             Point pt1 = new Point(0, 0);
             Point pt2 = new Point(0, 0);
             for (int i = 0; i < GetPointsCount() - 1; i++)
@@ -233,13 +233,13 @@ namespace Pelvivel.UltraGraphics
                 {
                     r = new Rectangle(Math.Min(pt1.X, pt2.X) - 8, Math.Min(pt1.Y, pt2.Y), 16, Math.Abs(pt2.Y - pt1.Y));
                     if (r.Contains(aPoint))
-                        Temp = true;
+                        result = true;
                 }
                 else if (pt1.Y == pt2.Y)
                 {
                     r = new Rectangle(Math.Min(pt1.X, pt2.X), Math.Min(pt1.Y, pt2.Y) - 8, Math.Abs(pt2.X - pt1.X), 16);
                     if (r.Contains(aPoint))
-                        Temp = true;
+                        result = true;
                 }
                 else
                 {
@@ -256,7 +256,7 @@ namespace Pelvivel.UltraGraphics
                             if ((aPoint.Y <= (float)(pt2.Y - pt1.Y) / (pt2.X - pt1.X) * (aPoint.X - pt1.X) + pt1.Y + 8) &&
                                 ((aPoint.Y >= ((float)(pt2.Y - pt1.Y) / (pt2.X - pt1.X) * (aPoint.X - pt1.X) + pt1.Y - 8))))
                             {
-                                Temp = true;
+                                result = true;
                             }
                         }
                         else
@@ -264,13 +264,13 @@ namespace Pelvivel.UltraGraphics
                             if ((aPoint.X <= (float)(pt2.X - pt1.X) / (pt2.Y - pt1.Y) * (aPoint.Y - pt1.Y) + pt1.X + 8) &&
                                 ((aPoint.X >= ((float)(pt2.X - pt1.X) / (pt2.Y - pt1.Y) * (aPoint.Y - pt1.Y) + pt1.X - 8))))
                             {
-                                Temp = true;
+                                result = true;
                             }
                         }
                     }
                 }
             }
-            return Temp;
+            return result;
         }
 
         /// <summary>
@@ -385,18 +385,18 @@ namespace Pelvivel.UltraGraphics
         {
             // Rotated preview: each point is rotated about centerPt and joined to the point before
             // it.
-            Point[] Temp = new Point[0];
-            Temp = (Point[])Redim(Temp, GetPointsCount());
+            Point[] rotatedPoints = new Point[0];
+            rotatedPoints = (Point[])Redim(rotatedPoints, GetPointsCount());
             for (int i = 0; i < GetPointsCount(); i++)
             {
-                Temp[i] = Point.Round(RotateAPoint(GetPointInZoom(i), centerPt, angle));
+                rotatedPoints[i] = Point.Round(RotateAPoint(GetPointInZoom(i), centerPt, angle));
                 if (i >= 1)
                 {
-                    MoveToEx(hdc, Temp[i].X, Temp[i].Y, 0);
-                    LineTo(hdc, Temp[i - 1].X, Temp[i - 1].Y);
+                    MoveToEx(hdc, rotatedPoints[i].X, rotatedPoints[i].Y, 0);
+                    LineTo(hdc, rotatedPoints[i - 1].X, rotatedPoints[i - 1].Y);
                 }
             }
-            Temp = (Point[])Redim(Temp, 0);
+            rotatedPoints = (Point[])Redim(rotatedPoints, 0);
         }
 
         public override void LoadFromOldStream(Stream fileStream, string encoding)
