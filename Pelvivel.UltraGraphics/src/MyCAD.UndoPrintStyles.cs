@@ -594,10 +594,10 @@ namespace Pelvivel.UltraGraphics
 
 		public void ReadBitmap(Stream fileStream, ref Bitmap bitmap)
 		{
-			BinaryReader bR = new BinaryReader(fileStream);
+			BinaryReader br = new BinaryReader(fileStream);
 			// The image is prefixed by an 8-byte length; a length of zero or less leaves the
 			// bitmap untouched.
-			int imageLength = Convert.ToInt32(bR.ReadInt64());
+			int imageLength = Convert.ToInt32(br.ReadInt64());
 			if (imageLength > 0)
 			{
 				MemoryStream tempStream = new MemoryStream();
@@ -605,7 +605,7 @@ namespace Pelvivel.UltraGraphics
 				int remaining = imageLength;
 				while (remaining > 0)
 				{
-					int n = bR.Read(buffer, 0, Math.Min(buffer.Length, remaining));
+					int n = br.Read(buffer, 0, Math.Min(buffer.Length, remaining));
 					// A stream that ends early stops the copy, and the bitmap is built from the
 					// bytes that were read.
 					if (n <= 0)

@@ -717,17 +717,17 @@ namespace Pelvivel.UltraGraphics
 
             if (shapeCount > 0)
             {
-                for (int jj = 0; jj < shapeCount; jj++)
+                for (int j = 0; j < shapeCount; j++)
                 {
                     string tmpTypeStr = "";
                     if (isOldLibrary)
                     {
                         // In the old format the type name is 16 fixed characters; Trim removes the
                         // padding before the name is looked up.
-                        char[] temp_chars = new char[16];
-                        for (int jjj = 0; jjj < 16; jjj++)
-                            temp_chars[jjj] = binaryReader.ReadChar();
-                        tmpTypeStr = new string(temp_chars);
+                        char[] typeNameChars = new char[16];
+                        for (int k = 0; k < 16; k++)
+                            typeNameChars[k] = binaryReader.ReadChar();
+                        tmpTypeStr = new string(typeNameChars);
                         count = count + 16;
                     }
                     else
