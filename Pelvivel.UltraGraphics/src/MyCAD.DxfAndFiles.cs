@@ -52,7 +52,7 @@ namespace Pelvivel.UltraGraphics
 						// Y is flipped as Height - Y because the control's Y axis points down and
 						// DXF's points up. For example, Height 400 and Y 100 give 300.
 						x1 = MyShapes[i].ThePoints[3].X;
-						y1 = (float)Height - MyShapes[i].ThePoints[3].Y;
+						y1 = Height - MyShapes[i].ThePoints[3].Y;
 						heightOrRadius = Math.Abs(MyShapes[i].ThePoints[3].Y - MyShapes[i].ThePoints[0].Y);
 						tStringList.Add("0");
 						tStringList.Add("TEXT");
@@ -84,7 +84,7 @@ namespace Pelvivel.UltraGraphics
 							x1 = MyShapes[i].ThePoints[3].X;
 							// Each next line sits one measured line height lower, so the flipped Y
 							// goes down by that height.
-							y1 = (float)Height - MyShapes[i].ThePoints[3].Y - textWidthHeight.Height * (float)j;
+							y1 = Height - MyShapes[i].ThePoints[3].Y - textWidthHeight.Height * j;
 							tStringList.Add("0");
 							tStringList.Add("TEXT");
 							tStringList.Add("5");
@@ -101,7 +101,7 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add("40");
 							// The text height comes from the absolute font height, not from the
 							// measured line height.
-							tStringList.Add(Convert.ToString((float)Math.Abs(MyShapes[i].Font.Height) / unitDivisor, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString(Math.Abs(MyShapes[i].Font.Height) / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("50");
 							tStringList.Add(Convert.ToString(MyShapes[i].Angle, CultureInfo.InvariantCulture));
 							tStringList.Add("1");
@@ -112,9 +112,9 @@ namespace Pelvivel.UltraGraphics
 				if (MyShapes[i].ToString() == "Pelvivel.UltraGraphics.MyLine")
 				{
 					x1 = (MyShapes[i] as MyLine).ThePoints[0].X;
-					y1 = (float)Height - (MyShapes[i] as MyLine).ThePoints[0].Y;
+					y1 = Height - (MyShapes[i] as MyLine).ThePoints[0].Y;
 					x2 = (MyShapes[i] as MyLine).ThePoints[1].X;
-					y2 = (float)Height - (MyShapes[i] as MyLine).ThePoints[1].Y;
+					y2 = Height - (MyShapes[i] as MyLine).ThePoints[1].Y;
 					tStringList.Add("0");
 					tStringList.Add("LINE");
 					tStringList.Add("5");
@@ -142,9 +142,9 @@ namespace Pelvivel.UltraGraphics
 					for (j = 0; j < MyShapes[i].GetPointsCount() - 1; j++)
 					{
 						x1 = MyShapes[i].ThePoints[j].X;
-						y1 = (float)Height - MyShapes[i].ThePoints[j].Y;
+						y1 = Height - MyShapes[i].ThePoints[j].Y;
 						x2 = MyShapes[i].ThePoints[j + 1].X;
-						y2 = (float)Height - MyShapes[i].ThePoints[j + 1].Y;
+						y2 = Height - MyShapes[i].ThePoints[j + 1].Y;
 						tStringList.Add("0");
 						tStringList.Add("LINE");
 						tStringList.Add("5");
@@ -192,7 +192,7 @@ namespace Pelvivel.UltraGraphics
 					for (j = 1; j < MyShapes[i].GetPointsCount() + 1; j++)
 					{
 						x1 = MyShapes[i].ThePoints[j - 1].X;
-						y1 = (float)Height - MyShapes[i].ThePoints[j - 1].Y;
+						y1 = Height - MyShapes[i].ThePoints[j - 1].Y;
 						tStringList.Add("0");
 						tStringList.Add("VERTEX");
 						tStringList.Add("5");
@@ -225,7 +225,7 @@ namespace Pelvivel.UltraGraphics
 						// The flipped center goes into a local copy; the shape's own CenterPoint is
 						// left as it is.
 						PointF center = MyShapes[i].GetCenterPoint();
-						center.Y = (float)Height - center.Y;
+						center.Y = Height - center.Y;
 						// Fills heightOrRadius with the radius and startAngle and endAngle with the start and end
 						// angles, which become groups 40, 50 and 51.
 						GetRA1A2By3Points(p1, p2, p3, center, ref heightOrRadius, ref startAngle, ref endAngle);
@@ -284,7 +284,7 @@ namespace Pelvivel.UltraGraphics
 						// example, terms 3 and 4 give a magnitude of 5, times 100 is 500, and the
 						// square root rounds to 22.
 						int arcSteps = Convert.ToInt32(Math.Sqrt(Math.Sqrt(arcAX * arcAX + arcAY * arcAY) * 100.0));
-						double arcStep = 1.0 / (double)arcSteps;
+						double arcStep = 1.0 / arcSteps;
 						double arcT = 0.0;
 						// Vertex handles continue from q, which starts at the next entity handle.
 						q = k;
@@ -304,7 +304,7 @@ namespace Pelvivel.UltraGraphics
 							tStringList.Add("10");
 							tStringList.Add(Convert.ToString(arcVertexX / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("20");
-							tStringList.Add(Convert.ToString(((float)Height - arcVertexY) / unitDivisor, CultureInfo.InvariantCulture));
+							tStringList.Add(Convert.ToString((Height - arcVertexY) / unitDivisor, CultureInfo.InvariantCulture));
 							tStringList.Add("30");
 							tStringList.Add("0.0");
 						}
@@ -336,7 +336,7 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
 					// The center Y is flipped here at write time, not when it is read.
-					tStringList.Add(Convert.ToString(((float)Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString((Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("40");
@@ -351,7 +351,7 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("10");
 					tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(((float)Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString((Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 					tStringList.Add("40");
@@ -408,7 +408,7 @@ namespace Pelvivel.UltraGraphics
 						tStringList.Add("10");
 						tStringList.Add(Convert.ToString(x1 / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("20");
-						tStringList.Add(Convert.ToString(((float)Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
+						tStringList.Add(Convert.ToString((Height - y1) / unitDivisor, CultureInfo.InvariantCulture));
 						tStringList.Add("30");
 						tStringList.Add("0.0");
 						tStringList.Add("40");
@@ -419,7 +419,7 @@ namespace Pelvivel.UltraGraphics
 						// Tracing starts at the left end of the horizontal axis, at center X minus
 						// the X radius.
 						x2 = x1 - radiusX;
-						y2 = (float)Height - y1;
+						y2 = Height - y1;
 						tStringList.Add("0");
 						tStringList.Add("POLYLINE");
 						tStringList.Add("5");
@@ -475,7 +475,7 @@ namespace Pelvivel.UltraGraphics
 							}
 							// The absolute value keeps the square root defined when float steps
 							// carry X a little past the radius.
-							y2 = (float)Height - (y1 + Math.Sqrt(Math.Abs(radiusY * radiusY * (1.0 - (x2 - x1) * (x2 - x1) / radiusX / radiusX))));
+							y2 = Height - (y1 + Math.Sqrt(Math.Abs(radiusY * radiusY * (1.0 - (x2 - x1) * (x2 - x1) / radiusX / radiusX))));
 							tStringList.Add("0");
 							tStringList.Add("VERTEX");
 							tStringList.Add("8");
@@ -510,7 +510,7 @@ namespace Pelvivel.UltraGraphics
 									x2 -= (MyShapes[i].ThePoints[0].X - MyShapes[i].ThePoints[3].X) / 90f;
 									break;
 							}
-							y2 = (float)Height - (y1 - Math.Sqrt(Math.Abs(radiusY * radiusY * (1.0 - (x2 - x1) * (x2 - x1) / radiusX / radiusX))));
+							y2 = Height - (y1 - Math.Sqrt(Math.Abs(radiusY * radiusY * (1.0 - (x2 - x1) * (x2 - x1) / radiusX / radiusX))));
 							tStringList.Add("0");
 							tStringList.Add("VERTEX");
 							tStringList.Add("8");
@@ -571,7 +571,7 @@ namespace Pelvivel.UltraGraphics
 				// Uses the same sampling rule as the non-circular arc above: the square root of
 				// 100 times the magnitude of the squared term.
 				int bezierSteps = Convert.ToInt32(Math.Sqrt(Math.Sqrt(bezierAX * bezierAX + bezierAY * bezierAY) * 100.0));
-				double bezierStep = 1.0 / (double)bezierSteps;
+				double bezierStep = 1.0 / bezierSteps;
 				double bezierT = 0.0;
 				q = k;
 				// Writes bezierSteps+1 vertices, with t going from 0 to 1 in steps of one over bezierSteps.
@@ -590,7 +590,7 @@ namespace Pelvivel.UltraGraphics
 					tStringList.Add("10");
 					tStringList.Add(Convert.ToString(bezierVertexX / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("20");
-					tStringList.Add(Convert.ToString(((float)Height - bezierVertexY) / unitDivisor, CultureInfo.InvariantCulture));
+					tStringList.Add(Convert.ToString((Height - bezierVertexY) / unitDivisor, CultureInfo.InvariantCulture));
 					tStringList.Add("30");
 					tStringList.Add("0.0");
 				}
