@@ -813,7 +813,7 @@ namespace Pelvivel.UltraGraphics{
           System.Array newArray = System.Array.CreateInstance(t,desiredSize );//this is C#
           // The copy count is the smaller length, so neither the source nor the target array is
           // read or written past its end.
-          System.Array.Copy(origArray,0,newArray,0, System.Math.Min((long)origArray.Length,desiredSize));
+          System.Array.Copy(origArray,0,newArray,0, System.Math.Min(origArray.Length,desiredSize));
           return newArray;
         }
     }

@@ -69,7 +69,7 @@ namespace Pelvivel.UltraGraphics
 				else if (Brush is System.Drawing.SolidBrush)
 				{
 					System.Drawing.SolidBrush lB = (System.Drawing.SolidBrush)Brush.Clone();
-					lB.Color = Color.FromArgb((int)_Alpha, lB.Color);
+					lB.Color = Color.FromArgb(_Alpha, lB.Color);
 					grp.FillPolygon(lB, PointsInt);
 					lB.Dispose();
 				}//if (this.Brush is System.Drawing.SolidBrush) end
@@ -81,7 +81,7 @@ namespace Pelvivel.UltraGraphics
 
 			//##Line
 			Pen lPen = (Pen)Pen.Clone();
-			lPen.Color = Color.FromArgb((int)_Alpha, lPen.Color);
+			lPen.Color = Color.FromArgb(_Alpha, lPen.Color);
 			// Antialiasing stays set on grp after this call and affects whatever is drawn next.
 			grp.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 			grp.DrawPolygon(lPen, PointsInt);

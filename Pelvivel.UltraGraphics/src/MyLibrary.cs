@@ -5,10 +5,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Text;
 using System.ComponentModel;
-using System.Data;
-using System.Drawing;
 using System.Management;
-using System.Text;
 
 namespace Pelvivel.UltraGraphics
 {

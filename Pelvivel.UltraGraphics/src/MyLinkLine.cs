@@ -138,7 +138,7 @@ namespace Pelvivel.UltraGraphics
             PointF P1, P2, P3;
             PointF APt = new PointF(0, 0);
             Pen TempPen = (Pen)(Pen).Clone();
-            TempPen.Color = Color.FromArgb((int)_Alpha, TempPen.Color);
+            TempPen.Color = Color.FromArgb(_Alpha, TempPen.Color);
             // Drop exact repeats and near-straight bends before drawing, so the hop search and the
             // handles below see the merged point list.
             MergePoints();

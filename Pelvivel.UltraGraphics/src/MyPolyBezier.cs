@@ -49,7 +49,7 @@ public class MyPolyBezier : MyShape
         var tPen = (Pen)Pen.Clone();
         // Drawing uses a clone so the shape's own Pen keeps its colour; only the clone gets the
         // alpha.
-        tPen.Color = Color.FromArgb((int)_Alpha, tPen.Color);
+        tPen.Color = Color.FromArgb(_Alpha, tPen.Color);
 
         grp.SmoothingMode = SmoothingMode.AntiAlias;
         grp.DrawPath(tPen, path);

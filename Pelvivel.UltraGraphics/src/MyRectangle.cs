@@ -143,7 +143,7 @@ namespace Pelvivel.UltraGraphics
 				else if (this.Brush is System.Drawing.SolidBrush)
 				{
 					System.Drawing.SolidBrush lB = (System.Drawing.SolidBrush)this.Brush.Clone();
-					lB.Color = Color.FromArgb((int)this._Alpha, lB.Color);
+					lB.Color = Color.FromArgb(this._Alpha, lB.Color);
 					grp.FillPolygon(lB, PointsInt);
 					lB.Dispose();
 				}//if (this.Brush is System.Drawing.SolidBrush) end
@@ -155,7 +155,7 @@ namespace Pelvivel.UltraGraphics
 
 			//##Line
             Pen lPen = (Pen)this.Pen.Clone();
-			lPen.Color = Color.FromArgb((int)this._Alpha, lPen.Color);
+			lPen.Color = Color.FromArgb(this._Alpha, lPen.Color);
 			grp.DrawPolygon(lPen, PointsInt);
 
             //##Free

@@ -100,7 +100,7 @@ namespace Pelvivel.UltraGraphics
 			}//if (Owner.Zoom < 1.0) else end
 
 			Pen lPen = (Pen)Pen.Clone();
-			lPen.Color = Color.FromArgb((int)_Alpha, lPen.Color);
+			lPen.Color = Color.FromArgb(_Alpha, lPen.Color);
 
 			System.Drawing.Drawing2D.Matrix lOldTransform = grp.Transform;
 			grp.TranslateTransform(diffOrigin.X, diffOrigin.Y);
@@ -123,7 +123,7 @@ namespace Pelvivel.UltraGraphics
 				else if (Brush is System.Drawing.SolidBrush)
 				{
 					System.Drawing.SolidBrush lB = (System.Drawing.SolidBrush)Brush.Clone();
-					lB.Color = Color.FromArgb((int)_Alpha, lB.Color);
+					lB.Color = Color.FromArgb(_Alpha, lB.Color);
 					grp.FillPath(lB, lPath);
 					lB.Dispose();
 				}//if (this.Brush is System.Drawing.SolidBrush) end
