@@ -193,12 +193,6 @@ namespace Pelvivel.UltraGraphics
 				ReadCombineShapeName(position, ref count, ref position, encoding);
 				ReadCombineShapeSize(position, ref count, ref position);
 				ReadWidthHeight(position, ref mWidth, ref mHeight, ref count, ref position);
-				long lTmp = position;                                         
-				string sTag = "";
-				if(isOldLibrary)
-					sTag = OLD_TCAD_LIB_TAG;
-				else
-					sTag = TCAD_LIB_TAG;
 				ReadUserDataRecords(position, ref myUserData, ref count, ref position, encoding);
 				ReadShapes(ref lstShape, ref lstLinkPoint, position, ref count, ref position, mWidth, mHeight, isConvertToLink, encoding);
    
@@ -945,7 +939,6 @@ namespace Pelvivel.UltraGraphics
         private void InsertNewShape(long fromPosition, string combineShapeName, MyShape[] lstShape, MyUserData myUserData, int baseWidth, int baseHeight)
         {
             bool needInsert = false;
-            MemoryStream insertStream = new MemoryStream();
             byte[] tailBytes = new byte[0];
             LibraryStream.Position = 0;
             BinaryReader binaryReader = new BinaryReader(LibraryStream);
@@ -956,7 +949,6 @@ namespace Pelvivel.UltraGraphics
             long insertPosition;
 
             int iSize;
-            long oldPosition;
             long widthHeightCount = 0;
             long userDataCount = 0;
             long shapesCount = 0;
@@ -968,7 +960,6 @@ namespace Pelvivel.UltraGraphics
                 tailBytes = (byte[])(MyLibrary.Redim(tailBytes, LibraryStream.Length - fromPosition));
                 LibraryStream.Position = fromPosition;
                 binaryReader.Read(tailBytes, 0, tailBytes.Length);
-                insertStream = new MemoryStream(tailBytes, 0, tailBytes.Length);
                 LibraryStream.SetLength(fromPosition);
                 LibraryStream.Position = 0;
             }
@@ -979,7 +970,6 @@ namespace Pelvivel.UltraGraphics
             WriteCombineShapeName(combineShapeName, fromPosition, ref writtenCount, ref nowPosition);
 
             iSize = 0;
-            oldPosition = nowPosition;
             insertPosition = nowPosition;
             // A zero size is written as a placeholder. The real size is known only after the body
             // is written, so it is patched in at insertPosition below.
@@ -997,7 +987,6 @@ namespace Pelvivel.UltraGraphics
             if (needInsert)
             {
                 LibraryStream.Position = LibraryStream.Length;
-                insertStream.Position = 0;
                 LibraryStream.Write(tailBytes, 0, tailBytes.Length);
             }
         }
