@@ -17,11 +17,11 @@ namespace Pelvivel.UltraGraphics
         private void SnapRect(Rect ARect, ref int x, ref int y)//使游標對齊網格及圖形端點
         {
             int i = 0;
-            Point[] theOldCoordinate = new Point[4];
+            Point[] snapOffsets = new Point[4];
             for (i = 0; i < 4; i++)
             {
-                theOldCoordinate[i].X = 0;
-                theOldCoordinate[i].Y = 0;
+                snapOffsets[i].X = 0;
+                snapOffsets[i].Y = 0;
             }
 
             Rect r1 = ARect;
@@ -30,23 +30,23 @@ namespace Pelvivel.UltraGraphics
             SnapXY(ref r2.Left, ref r2.Top);
             // Each entry holds how far SnapXY would move that corner, as original minus snapped.
             // For example, Left 103 snapped to 100 gives 3, and the point is later moved by -3.
-            theOldCoordinate[0].X = r1.Left - r2.Left;
-            theOldCoordinate[0].Y = r1.Top - r2.Top;
+            snapOffsets[0].X = r1.Left - r2.Left;
+            snapOffsets[0].Y = r1.Top - r2.Top;
 
             r2 = ARect;
             SnapXY(ref r2.Left, ref r2.Bottom);
-            theOldCoordinate[1].X = r1.Left - r2.Left;
-            theOldCoordinate[1].Y = r1.Bottom - r2.Bottom;
+            snapOffsets[1].X = r1.Left - r2.Left;
+            snapOffsets[1].Y = r1.Bottom - r2.Bottom;
 
             r2 = ARect;
             SnapXY(ref r2.Right, ref r2.Top);
-            theOldCoordinate[2].X = r1.Right - r2.Right;
-            theOldCoordinate[2].Y = r1.Top - r2.Top;
+            snapOffsets[2].X = r1.Right - r2.Right;
+            snapOffsets[2].Y = r1.Top - r2.Top;
 
             r2 = ARect;
             SnapXY(ref r2.Right, ref r2.Bottom);
-            theOldCoordinate[3].X = r1.Right - r2.Right;
-            theOldCoordinate[3].Y = r1.Bottom - r2.Bottom;
+            snapOffsets[3].X = r1.Right - r2.Right;
+            snapOffsets[3].Y = r1.Bottom - r2.Bottom;
 
             // The value 1000 means "no offset found". Offsets of 1000 or more in size can never be
             // chosen, and a corner that is already exactly aligned (offset 0) is skipped rather
@@ -55,13 +55,13 @@ namespace Pelvivel.UltraGraphics
             int n = 1000;
             for (i = 0; i < 4; i++)
             {
-                if (theOldCoordinate[i].X != 0)
-                    if (Math.Abs(theOldCoordinate[i].X) < Math.Abs(m))
-                        m = theOldCoordinate[i].X;
+                if (snapOffsets[i].X != 0)
+                    if (Math.Abs(snapOffsets[i].X) < Math.Abs(m))
+                        m = snapOffsets[i].X;
 
-                if (theOldCoordinate[i].Y != 0)
-                    if (Math.Abs(theOldCoordinate[i].Y) < Math.Abs(n))
-                        n = theOldCoordinate[i].Y;
+                if (snapOffsets[i].Y != 0)
+                    if (Math.Abs(snapOffsets[i].Y) < Math.Abs(n))
+                        n = snapOffsets[i].Y;
             }
 
             // X and Y are chosen separately, so the horizontal offset can come from one corner and
@@ -125,7 +125,7 @@ namespace Pelvivel.UltraGraphics
             bool shapeAlignX = false;
             bool shapeAlignY = false;
 
-            Point[] theOldCoordinate = new Point[2];
+            Point[] snapOffsets = new Point[2];
             MyShape[] lstMyShapes = new MyShape[0];
 
             if (_SnapShape)//使游標對齊圖形端點
@@ -137,8 +137,8 @@ namespace Pelvivel.UltraGraphics
                 int i = 0;
                 for (i = 0; i < 2; i++)
                 {
-                    theOldCoordinate[i].X = 0;
-                    theOldCoordinate[i].Y = 0;
+                    snapOffsets[i].X = 0;
+                    snapOffsets[i].Y = 0;
                 }
 
                 Rectangle AShapeRect;
@@ -165,28 +165,28 @@ namespace Pelvivel.UltraGraphics
                             // When several shapes match, later shapes overwrite earlier ones in
                             // the same slot. Slot 0 holds left/top offsets and slot 1 holds
                             // right/bottom offsets.
-                            theOldCoordinate[0].X = Convert.ToInt32(x - AShapeRect.Left);
+                            snapOffsets[0].X = Convert.ToInt32(x - AShapeRect.Left);
                         }
 
                         if (x > AShapeRect.Right - _SnapPixel && x < AShapeRect.Right + _SnapPixel &&
                             y > AShapeRect.Top * 0.8 && y < AShapeRect.Bottom * 1.2)
                         {
                             shapeAlignX = true;
-                            theOldCoordinate[1].X = Convert.ToInt32(x - AShapeRect.Right);
+                            snapOffsets[1].X = Convert.ToInt32(x - AShapeRect.Right);
                         }
 
                         if (y > AShapeRect.Top - _SnapPixel && y < AShapeRect.Top + _SnapPixel &&
                             x > AShapeRect.Left * 0.8 && x < AShapeRect.Right * 1.2)
                         {
                             shapeAlignY = true;
-                            theOldCoordinate[0].Y = Convert.ToInt32(y - AShapeRect.Top);
+                            snapOffsets[0].Y = Convert.ToInt32(y - AShapeRect.Top);
                         }
 
                         if (y > AShapeRect.Bottom - _SnapPixel && y < AShapeRect.Bottom + _SnapPixel &&
                             x > AShapeRect.Left * 0.8 && x < AShapeRect.Right * 1.2)
                         {
                             shapeAlignY = true;
-                            theOldCoordinate[1].Y = Convert.ToInt32(y - AShapeRect.Bottom);
+                            snapOffsets[1].Y = Convert.ToInt32(y - AShapeRect.Bottom);
                         }
                     }
                 }
@@ -198,10 +198,10 @@ namespace Pelvivel.UltraGraphics
                 {
                     for (i = 0; i < 2; i++)
                     {
-                        if (theOldCoordinate[i].X != 0)
+                        if (snapOffsets[i].X != 0)
                         {
-                            if (Math.Abs(theOldCoordinate[i].X) < Math.Abs(m))
-                                m = theOldCoordinate[i].X;
+                            if (Math.Abs(snapOffsets[i].X) < Math.Abs(m))
+                                m = snapOffsets[i].X;
                         }
                     }
                 }
@@ -210,10 +210,10 @@ namespace Pelvivel.UltraGraphics
                 {
                     for (i = 0; i < 2; i++)
                     {
-                        if (theOldCoordinate[i].Y != 0)
+                        if (snapOffsets[i].Y != 0)
                         {
-                            if (Math.Abs(theOldCoordinate[i].Y) < Math.Abs(n))
-                                n = theOldCoordinate[i].Y;
+                            if (Math.Abs(snapOffsets[i].Y) < Math.Abs(n))
+                                n = snapOffsets[i].Y;
                         }
                     }
                 }
